@@ -1,0 +1,7 @@
+#!/usr/bin/env bash
+# Builds every project, then runs the xunit tests under Mono on a virtual X display.
+set -e
+cd "$(dirname "$0")/.."
+dotnet build ProofsAndAlgorithms.sln -nologo -v q
+export MONO_IOMAP=all
+xvfb-run -a mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/net48/Tests.dll -parallel none "$@"
