@@ -1,4 +1,3 @@
-using Melmevan.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

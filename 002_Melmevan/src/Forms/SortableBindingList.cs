@@ -1,5 +1,4 @@
 using Melmevan.Events;
-using Melmevan.Interface;
 
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -105,11 +104,28 @@ namespace Melmevan.Forms
       }
 
       /// <summary>
-      /// Only stores the sort columns; the items themselves are not reordered here.
+      /// Stores the sort columns and reorders the items by them: the last clicked column is the
+      /// first key and earlier clicks break ties. A column index is the index of the item property
+      /// that the grid generated the column from.
       /// </summary>
       public virtual void Sort( List< ColSortInfo > clickInfoes )
       {
          SetColSortInfoes( clickInfoes );
+         if( !IsSorted ) return;
+
+         var props = System.Windows.Forms.ListBindingHelper.GetListItemProperties( this );
+         var comparers = new List< PropertyComparer< T > >();
+         for( int i = clickInfoes.Count - 1; i >= 0; i-- )
+         {
+            var comparer = CreatePropComparer();
+            comparer.Init( props[ clickInfoes[ i ].Index ], clickInfoes[ i ].Asc ? ListSortDirection.Ascending : ListSortDirection.Descending );
+            comparers.Add( comparer );
+         }
+         var itemList = this.OrderBy( i => i, Comparer< T >.Create( ( x, y ) => comparers.Select( c => c.Compare( x, y ) ).FirstOrDefault( r => r != 0 ) ) ).ToList();
+
+         this.Clear();
+         itemList.ForEach( ( T i ) => Add( i ) );
+         OnListChanged( new ListChangedEventArgs( ListChangedType.Reset, -1 ) );
       }
 
       public void SetColSortInfoes( List< ColSortInfo > clickInfoes )
