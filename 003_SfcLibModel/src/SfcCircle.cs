@@ -1,6 +1,5 @@
 using SfcLib.Parser;
 using System.Drawing.Drawing2D;
-using SfcLib.IO;
 using SfcLib.Model;
 
 namespace SfcLib.Model

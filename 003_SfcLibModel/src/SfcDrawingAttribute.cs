@@ -77,11 +77,11 @@ namespace SfcLib.Model
         {
         }
 
-        public override int ParamCount() => base.ParamCount() + 12;
+        public override int ParamCount() => base.ParamCount() + 13;
 
         /// <summary>
         /// Thirteen values are read in file order: seven strings, then year, month and day as
-        /// integers, then three strings. ParamCount declares twelve.
+        /// integers, then three strings.
         /// </summary>
         public override void Init()
         {

@@ -1,14 +1,13 @@
 using System.Collections.Generic;
 using SfcLib.Parser;
 using System.Drawing.Text;
-using SfcLib.IO;
 
 namespace SfcLib.Model
 {
     /// <summary>
     /// FILE_DESCRIPTION (('SIMA Standard for CADDATA Exchange, version 2.0'),'2;1');
     /// </summary>
-    public class SfcFileDescription : SfcObject
+    public class SfcFileDescription : SfcHeaderBase
     {
         public SfcFileDescription()
         {

@@ -7,7 +7,7 @@ namespace SfcLib.Model
     /// <summary>
     /// FILE_NAME is one of the entities contained in the HEADER section. It shall be present with cardinality of (1:1).
     /// </summary>
-    public class SfcFileName : SfcObject
+    public class SfcFileName : SfcHeaderBase
     {
         /// <summary>
         /// File name 

@@ -7,7 +7,7 @@ namespace SfcLib.Model
     /// The FILE_SCHEMA is one of the required entities of the HEADER section. The HEADER section information reflects the content and give further context information about the data in the file. The entries in the HEADER section provide information about the file itself and not the geometric or topological context the file communicates or contains.
     /// The FILE_SCHEMA statement identifies various parsing and validation context information, such as the application context and schema used to describe (map) the data.
     /// </summary>
-    public class SfcFileSchema : SfcObject
+    public class SfcFileSchema : SfcHeaderBase
     {
         /// <summary>
         /// Schemas are used to identify any applicable model or parse schemas that are required to be used in the context of the ISO 13567 - compliant file. Details about specific schemas are not provided in this document. It is expected that a corresponding SFC STEP appendix will be created for each unique schema.

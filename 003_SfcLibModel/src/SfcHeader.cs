@@ -29,7 +29,7 @@ namespace SfcLib.Model
         /// </summary>
         public override string ToString()
         {
-            var result = string.Format("{0};\n{1}\n{2}\n{3}\n{4};", "HEADER;", FileDescription.ToString(), FileName.ToString(), FileSchema.ToString(), "ENDSEC;");
+            var result = string.Format("{0};\n{1}\n{2}\n{3}\n{4};", "HEADER", FileDescription.ToString(), FileName.ToString(), FileSchema.ToString(), "ENDSEC");
 
             return result;
         }

@@ -1,5 +1,4 @@
 using System.Drawing.Drawing2D;
-using SfcLib.IO;
 using SfcLib.Parser;
 
 namespace SfcLib.Model

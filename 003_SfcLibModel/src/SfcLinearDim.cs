@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Text;
-using SfcLib.IO;
 using SfcLib.Parser;
 
 namespace SfcLib.Model
@@ -155,8 +154,7 @@ namespace SfcLib.Model
                 Ho2_X2,Ho2_Y2,
                 Arr1_X,Arr1_Y,
                 Arr2_X,Arr2_Y,
-                Text_X,Text_Y,
-                Width,Height
+                Text_X,Text_Y
             };
             Transform(m, coords);
             // Values are read back in the same order they were packed. If one is added or removed
@@ -184,8 +182,9 @@ namespace SfcLib.Model
             Arr2_Y = coords[i++];
             Text_X = coords[i++];
             Text_Y = coords[i++];
-            Width = coords[i++];
-            Height = coords[i++];
+            // Text sizes are lengths, not points: they are scaled as SfcText does.
+            Width = Transform(m, loc, Width);
+            Height = Transform(m, loc, Height);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
-using SfcLib.IO;
 using SfcLib.Parser;
 
 namespace SfcLib.Model

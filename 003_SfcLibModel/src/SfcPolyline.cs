@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SfcLib.Parser;
 using System.Drawing.Drawing2D;
-using SfcLib.IO;
 using System.Linq;
 
 namespace SfcLib.Model

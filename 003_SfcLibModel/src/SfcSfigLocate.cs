@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SfcLib.IO;
 using SfcLib.Parser;
 using System.Drawing.Drawing2D;
 using SfcLib.Model;
@@ -54,19 +53,19 @@ namespace SfcLib.Model
             var scaleM = new Matrix();
             scaleM.Scale((float)Ratio_X, (float)Ratio_Y);
             // Multiply defaults to Prepend, so the combined matrix applies scale first, then
-            // translation, then rotation to each point.
-            rotateM.Multiply(transM);
-            rotateM.Multiply(scaleM);
+            // rotation, then translation to each point.
+            transM.Multiply(rotateM);
+            transM.Multiply(scaleM);
 
             if (sfigOrg.SifgOrgKind == SfcSfigOrgKind.CoordGeodetic)
             {
                 var sfigOrgM = CreateCoordGeodeticMatrix();
                 // Prepending makes the geodetic axis swap apply to the source points before the
-                // scale, translation and rotation.
-                rotateM.Multiply(sfigOrgM, MatrixOrder.Prepend);
+                // scale, rotation and translation.
+                transM.Multiply(sfigOrgM, MatrixOrder.Prepend);
             }
 
-            return rotateM;
+            return transM;
         }
 
         protected virtual Matrix CreateCoordGeodeticMatrix()

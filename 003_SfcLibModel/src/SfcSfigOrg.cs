@@ -41,10 +41,9 @@ namespace SfcLib.Model
         {
             base.Init();
             var paramIndex = base.ParamCount();
-            // Reading restarts at index 0 rather than at the base offset. Name is taken raw,
-            // without ParseString.
+            // Reading restarts at index 0 rather than at the base offset.
             paramIndex = 0;
-            this.Name = this.Data[paramIndex++];
+            this.Name = ParseHelper.ParseString(this.Data[paramIndex++]);
             this.Flag = ParseHelper.Parse<int>(this.Data[paramIndex++]);
         }
 

@@ -90,10 +90,9 @@ namespace SfcLib.Model
         }
 
         /// <summary>
-        /// Four own parameters are declared, but Init reads and Write emits five values (name,
-        /// type, orient, width, height).
+        /// Five own parameters: name, type, orient, width, height.
         /// </summary>
-        public override int ParamCount() => base.ParamCount() + 4;
+        public override int ParamCount() => base.ParamCount() + 5;
 
         public override void Init()
         {

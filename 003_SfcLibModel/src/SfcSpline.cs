@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using SfcLib.Parser;
 using System.Drawing.Text;
-using SfcLib.IO;
 using System.Drawing.Drawing2D;
 using SfcLib.Model;
 

@@ -1,7 +1,6 @@
 using SfcLib.Parser;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using SfcLib.IO;
 using SfcLib.Model;
 
 namespace SfcLib.Model

@@ -43,10 +43,11 @@ namespace SfcLib.Model
 
         public override SfcWriter Write(SfcWriter writer)
         {
-            // Segment is read but not written; only the name and pitch list go out.
+            // Written in the order Init reads: name, segment count, pitch list.
             writer.BeginFeature("user_defined_font_feature")
                 .WriteTextValue(0, Name)
-                .WriteNumListValue(1, Pitch)
+                .WriteNumValue(1, Segment)
+                .WriteNumListValue(2, Pitch)
                 .EndFeature();
             return writer;
         }
