@@ -9,7 +9,7 @@ namespace Melmevan.Forms
         {
             // With no help file there is nothing to show, so the call does nothing.
             if (Filename == null) return;
-            int id = FindHelpId(control, recursive: true);
+            int id = FindHelpId(control, searchUp: true);
             // A missing or non-positive id opens the file at its default page instead of a topic.
             if (id <= 0) { Help.ShowHelp(control, Filename); return; }
 

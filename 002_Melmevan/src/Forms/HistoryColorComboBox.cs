@@ -1,6 +1,4 @@
-using Melmevan.UbItems;
 using Melmevan;
-using Melmevan.PR;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Collections.Generic;

@@ -1,9 +1,6 @@
-using Melmevan.UbItems;
 using Melmevan;
 using System;
 using System.Windows.Forms;
-using Melmevan.PR;
-using Melmevan.Types;
 
 namespace Melmevan.Forms {
     /// <summary>

@@ -1,5 +1,3 @@
-using Melmevan.PR;
-using Melmevan.Types;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,6 +67,7 @@ namespace Melmevan.Forms {
             }
         }
         private void Save() {
+            Save(HistoryFileName);
         }
         public void Save(string fileName) {
             XmlUtils.SaveToXml(this, fileName);

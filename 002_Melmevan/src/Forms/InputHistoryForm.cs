@@ -1,8 +1,6 @@
-using Melmevan.UbItems;
 using Melmevan;
 using System.Windows.Forms;
 using System.Drawing;
-using Melmevan.PR;
 using System;
 
 namespace Melmevan.Forms {

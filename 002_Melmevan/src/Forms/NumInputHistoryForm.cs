@@ -1,8 +1,5 @@
 using System.Windows.Forms;
 using Melmevan;
-using Melmevan.PR;
-using Melmevan.UbItems;
-using Melmevan.GUI.PR;
 
 namespace Melmevan.Forms {
     public class NumInputHistoryForm : InputHistoryForm<decimal, NumTextBox> {

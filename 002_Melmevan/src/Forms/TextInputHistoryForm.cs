@@ -1,7 +1,5 @@
 using System.Windows.Forms;
 using Melmevan;
-using Melmevan.PR;
-using Melmevan.UbItems;
 
 namespace Melmevan.Forms {
     public class TextInputHistoryForm : InputHistoryForm<string, TextBox> {

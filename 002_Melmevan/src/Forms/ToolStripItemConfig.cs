@@ -32,5 +32,16 @@ namespace Melmevan.Forms {
             ShortcutKeys = shortcutKeys;
             Image = image;
         }
+        /// <summary>
+        /// 作成したアイテムがクリックされた時に発生するイベント
+        /// </summary>
+        public event System.EventHandler Clicked;
+        public abstract ToolStripItem Create();
+        /// <summary>
+        /// 作成したアイテムのクリックをClickedイベントに渡す
+        /// </summary>
+        protected virtual void Item_Clicked(object sender, System.EventArgs e) {
+            Clicked?.Invoke(sender, e);
+        }
     }
 }
