@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using Melmevan.Forms;
 
 namespace Melmevan

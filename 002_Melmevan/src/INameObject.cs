@@ -1,0 +1,10 @@
+namespace Melmevan
+{
+    /// <summary>
+    /// 名前を持つオブジェクト
+    /// </summary>
+    public interface INameObject
+    {
+        string Name { get; }
+    }
+}
