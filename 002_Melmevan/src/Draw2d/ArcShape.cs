@@ -14,7 +14,7 @@ namespace Melmevan.Draw2d {
 				return _drawOption;
 			}
 			set {
-				long id;
+				long id = 0;
 				// Without a dictionary the option is kept as given, and id stays at its default of
 				// 0.
 				_drawOption = DrawOptionDict?.GetLineDrawOption(value, out id) ?? value;

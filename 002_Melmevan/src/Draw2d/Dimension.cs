@@ -60,7 +60,7 @@ namespace Melmevan.Draw2d {
 				return _drawOption;
 			}
 			set {
-				long id;
+				long id = 0;
 				_drawOption = DrawOptionDict?.GetDimensionDrawOption(value, out id) ?? value;
 				DrawOptionId = id;
 			}
