@@ -1,12 +1,14 @@
 using System;
 using DXFLib;
 using DXFLib.Table;
+using SfcLib.Model;
 
 namespace Example
 {
     /// <summary>
     /// A caller of the libraries: reads the DXF file named by the first argument, prints each layer with
     /// the number of its entities, and writes the drawing to the file named by the second argument.
+    /// Given an SFC file (.sfc), it prints each layer with the number of its features.
     /// </summary>
     internal static class Program
     {
@@ -14,14 +16,26 @@ namespace Example
         {
             if (args.Length < 1)
             {
-                Console.Error.WriteLine("usage: Example.exe <in.dxf> [out.dxf]");
+                Console.Error.WriteLine("usage: Example.exe <in.dxf> [out.dxf] | <in.sfc>");
                 return 1;
             }
+            if (args[0].EndsWith(".sfc", StringComparison.OrdinalIgnoreCase))
+                return PrintSfc(args[0]);
             var doc = new DxfReader().Load(args[0]);
             foreach (var layer in doc.LayerDict.Values)
                 Console.WriteLine($"{layer.Name}\t{layer.Entities.Count}");
             if (args.Length > 1)
                 WriteDxf(doc, args[1]);
+            return 0;
+        }
+
+        private static int PrintSfc(string path)
+        {
+            var sfc = new SfcDocument();
+            sfc.LoadFile(path);
+            var code = 0;
+            foreach (SfcLayer layer in sfc.Data.LayerList())
+                Console.WriteLine($"{layer.LayerName}\t{sfc.Data.EntitiesList<SfcFeature>(++code).Count}");
             return 0;
         }
 
