@@ -1381,7 +1381,7 @@ public class DataGridViewEx : DataGridView
                 var curCol = Columns[i];
                 // The spreadsheet column width is taken as two thirds of the column width in
                 // millimetres; this ratio is used only for spreadsheet export.
-                xlSheet.Column(i + 1).Width = Util.PixelToMm(curCol.Width) * 2.0 / 3;
+                xlSheet.Column(i + 1).Width = Excel.XlUtils.PixelToMm(curCol.Width) * 2.0 / 3;
             }
         }
         if (colFmtDict == null)
