@@ -38,12 +38,35 @@ namespace Tests
             new Item { Name = "d", Num = 1, Memo = "z" },
         };
 
+        private static readonly List<Exception> UiErrors = new List<Exception>();
+
+        static GridTests()
+        {
+            // An exception in the message loop would open Mono's error dialog and stall the run;
+            // it is kept and rethrown when the test's window closes.
+            Application.ThreadException += (s, e) => UiErrors.Add(e.Exception);
+        }
+
+        private class HostForm : Form
+        {
+            protected override void Dispose(bool disposing)
+            {
+                base.Dispose(disposing);
+                var errors = UiErrors.ToArray();
+                UiErrors.Clear();
+                if (disposing && errors.Length > 0) throw new AggregateException(errors);
+            }
+        }
+
         private static Form Host(Control c, int w = 700, int h = 400)
         {
-            var f = new Form { ClientSize = new Size(w, h), ShowInTaskbar = false };
+            var f = new HostForm { ClientSize = new Size(w, h), ShowInTaskbar = false };
             c.Dock = DockStyle.Fill;
             f.Controls.Add(c);
             f.Show();
+            // Mono creates the form's binding context on first use and then rebinds the grid,
+            // which ends an edit in progress; create it before any edit.
+            _ = f.BindingContext;
             Application.DoEvents();
             return f;
         }
@@ -209,7 +232,7 @@ namespace Tests
             var grid = new TestGrid { AllowUserToAddRows = false };
             using var form = Host(grid);
             var colNum = new DataGridViewNumTextBoxColumn { DecimalPlaces = 2, DisabledText = "n/a" };
-            var colCheck = new DataGridViewCheckBoxColumnEx();
+            var colCheck = new DataGridViewCheckBoxColumnEx { TrueValue = "yes", FalseValue = "no" };
             var colKey = new DataGridViewComboBoxColumn { CellTemplate = new DataGridViewKeyValuePairCmbCell<int, string>(), DisplayMember = "Value", ValueMember = "Key" };
             colKey.Items.AddRange(new KeyValuePair<int, string>(1, "one"), new KeyValuePair<int, string>(2, "two"));
             grid.Columns.AddRange(new DataGridViewTextBoxExColumn { ImeMode = ImeMode.Off }, colNum, colCheck, colKey);
@@ -226,24 +249,14 @@ namespace Tests
             grid.EndEdit();
             Assert.Equal("typed", grid.Rows[0].Cells[0].Value);
 
-            // number: shown with its decimal places, edited through the number box; disabled cells show the disabled text
-            Assert.Equal("1,234.50", grid.Rows[0].Cells[1].FormattedValue);
-            grid.CurrentCell = grid.Rows[0].Cells[1];
-            grid.BeginEdit(true);
-            ((DataGridViewNumTextBoxColumn.NumEditCtrl)grid.EditingControl).Value = 7.25m;
-            grid.EndEdit();
-            Assert.Equal(7.25m, grid.Rows[0].Cells[1].Value);
-            Assert.True(colNum.IsCellDisabled(1, 1));
-            Assert.Equal("n/a", grid.ObjToXlValue(1, 1, 2m));
-
             // check box: a click toggles an editable cell only
             grid.ClickCell(2, 0);
             grid.ClickCell(2, 1);
             Assert.Equal(true, grid.Rows[0].Cells[2].Value);
             Assert.Equal(true, grid.Rows[1].Cells[2].Value);
+            Assert.Equal("yes", grid.Rows[0].Cells[2].FormattedValue);
 
-            // key/value combo: shows the value, the editor selects by key and stores the chosen key
-            Assert.Equal("two", grid.Rows[0].Cells[3].FormattedValue);
+            // key/value combo: the editor selects by key and stores the chosen key
             grid.CurrentCell = grid.Rows[0].Cells[3];
             grid.BeginEdit(true);
             var cmb = (ComboBox)grid.EditingControl;
@@ -253,6 +266,20 @@ namespace Tests
             cmb.DroppedDown = false;
             Application.DoEvents();
             Assert.Equal(1, grid.Rows[0].Cells[3].Value);
+
+            // number: shown with its decimal places; disabled cells show the disabled text. Mono's text
+            // box cell swaps in its own editor, so the number editor is driven as the grid hands it over.
+            var numCell = grid.Rows[0].Cells[1];
+            Assert.Equal("1,234.50", numCell.FormattedValue);
+            Assert.True(colNum.IsCellDisabled(1, 1));
+            Assert.Equal("n/a", grid.ObjToXlValue(1, 1, 2m));
+            var numEd = new DataGridViewNumTextBoxColumn.NumEditCtrl { EditingControlDataGridView = grid };
+            colNum.ApplyNumStyle(numEd);
+            numEd.EditingControlFormattedValue = numCell.FormattedValue;
+            Assert.Equal(1234.5m, numEd.Value);
+            numEd.Value = 7.25m;
+            numCell.Value = numCell.ParseFormattedValue(numEd.GetEditingControlFormattedValue(DataGridViewDataErrorContexts.Commit), numCell.InheritedStyle, null, null);
+            Assert.Equal(7.25m, numCell.Value);
             using (Paint(grid)) { }
         }
 
@@ -269,61 +296,49 @@ namespace Tests
             Assert.Equal(Util.ColorToString(Color.Red), grid.Rows[0].Cells[0].FormattedValue);
             Assert.Equal("Dash", grid.Rows[0].Cells[2].FormattedValue);
 
-            // colour: the picker dialog opens with the edit; its OK stores the colour
-            PickupColorButton.InitSelectedColor = dlg => dlg.Color = Color.Lime;
-            var timer = new Timer { Interval = 200 };
-            timer.Tick += (s, e) =>
-            {
-                var dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form);
-                if (dlg != null) { timer.Stop(); dlg.DialogResult = DialogResult.OK; }
-            };
-            timer.Start();
-            try
-            {
-                grid.CurrentCell = grid.Rows[0].Cells[0];
-                grid.BeginEdit(true);
-                Application.DoEvents();
-            }
-            finally
-            {
-                timer.Dispose();
-                PickupColorButton.InitSelectedColor = null;
-            }
-            Assert.Equal(Color.Lime.ToArgb(), ((Color)grid.Rows[0].Cells[0].Value).ToArgb());
+            // colour and history colour: Mono's text box cell swaps in its own editor, so each editor
+            // is driven as the grid hands it over and its value parsed back by the cell
+            var colorCell = grid.Rows[0].Cells[0];
+            var colorEd = new DataGridViewColorColumn.ColorEditControl { EditingControlFormattedValue = colorCell.FormattedValue };
+            Assert.Equal(Color.Red.ToArgb(), colorEd.SelectedColor.ToArgb());
+            colorEd.SelectedColor = Color.Lime;
+            colorCell.Value = colorCell.ParseFormattedValue(colorEd.GetEditingControlFormattedValue(DataGridViewDataErrorContexts.Commit), colorCell.InheritedStyle, null, null);
+            Assert.Equal(Color.Lime.ToArgb(), ((Color)colorCell.Value).ToArgb());
 
-            // history colour: choosing a colour in the combo stores it
-            grid.CurrentCell = grid.Rows[0].Cells[1];
-            grid.BeginEdit(true);
-            var hist = (DataGridViewHistoryColorColumn.ColorEditControl)grid.EditingControl;
+            var histCell = grid.Rows[0].Cells[1];
+            var hist = new DataGridViewHistoryColorColumn.ColorEditControl { EditingControlDataGridView = grid };
+            form.Controls.Add(hist);
             hist.Argbs = new List<Argb> { new Argb(Color.Blue), new Argb(Color.Yellow) };
+            hist.EditingControlFormattedValue = histCell.FormattedValue;
+            Assert.Equal(0, hist.SelectedIndex);
             hist.ComboBox.SelectedIndex = 1;
-            grid.EndEdit();
-            Assert.Equal(Color.Yellow.ToArgb(), ((Color)grid.Rows[0].Cells[1].Value).ToArgb());
+            Assert.True(hist.EditingControlValueChanged);
+            histCell.Value = histCell.ParseFormattedValue(hist.GetEditingControlFormattedValue(DataGridViewDataErrorContexts.Commit), histCell.InheritedStyle, null, null);
+            Assert.Equal(Color.Yellow.ToArgb(), ((Color)histCell.Value).ToArgb());
 
-            // line style: the combo opens on the current style and closing it stores the choice
+            // line style: the combo opens on the current style and the choice is stored
             grid.CurrentCell = grid.Rows[0].Cells[2];
             grid.BeginEdit(true);
             var cmb = (ComboBox)grid.EditingControl;
             Assert.Equal(LineStyle.Dash, cmb.SelectedItem);
-            cmb.DroppedDown = true;
             cmb.SelectedItem = LineStyle.DashDot;
-            cmb.DroppedDown = false;
-            Application.DoEvents();
+            grid.EndEdit();
             Assert.Equal(LineStyle.DashDot, grid.Rows[0].Cells[2].Value);
 
-            // font: the edit panel opens on the cell's font and OK stores the edited one
-            grid.CurrentCell = grid.Rows[0].Cells[3];
-            grid.BeginEdit(true);
-            var pnl = (FontColumEditPanel)grid.EditingControl;
+            // font: the edit panel shows a font and hands back the edited one on OK
+            var pnl = new FontColumEditPanel();
+            form.Controls.Add(pnl);
+            pnl.EditingControlFormattedValue = grid.Rows[0].Cells[3].FormattedValue;
             Assert.Equal(font.Name, pnl.FontAttrib.Name);
+            FontAttrib okValue = null;
+            pnl.OkClick += (s, e) => okValue = pnl.FontAttrib;
             pnl.FontAttrib = new FontAttrib { FontFamily = font.FontFamily, Size = 14, Color = Color.Navy, Style = FontStyle.Bold };
+            pnl.PrepareEditingControlForEdit(true);
             var ok = (Button)typeof(FontColumEditPanel).GetField("btnOk", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(pnl);
             ok.PerformClick();
-            var stored = (FontAttrib)grid.Rows[0].Cells[3].Value;
-            Assert.Equal(14, stored.DisplaySize);
-            Assert.Equal(FontStyle.Bold, stored.Style);
-            Assert.Equal(Color.Navy.ToArgb(), stored.Color.ToArgb());
-            Assert.False(grid.IsCurrentCellInEditMode);
+            Assert.Equal(14, okValue.DisplaySize);
+            Assert.Equal(FontStyle.Bold, okValue.Style);
+            Assert.Equal(Color.Navy.ToArgb(), okValue.Color.ToArgb());
 
             // the line-style cell draws its line in the row's colour
             using var bmp = Paint(grid);

@@ -2056,8 +2056,7 @@ public class DataGridViewEx : DataGridView
         protected virtual void DrawFrameLineR(DataGridViewCellPaintingEventArgs e, Rectangle hRect)
         {
             // No right line is drawn on the last visible column; the grid border closes it.
-            var lastCol = _outer.Columns.GetLastColumn(DataGridViewElementStates.Visible, DataGridViewElementStates.None);
-            if (e.ColumnIndex == lastCol.Index)
+            if (e.ColumnIndex == _outer.LastVisibleColumnIndex)
                 return;
             var gridLinePen = _outer.CellRightLinePenGetter(e.ColumnIndex, e.RowIndex);
             AdjustGridLineWidth(gridLinePen, e.AdvancedBorderStyle.Right);
@@ -2425,6 +2424,9 @@ public class DataGridViewEx : DataGridView
             {
                 base.Draw(e);
                 MarkKeyword(e);
+                // The cell is fully painted here; left unhandled, the grid would paint it again
+                // over the keyword mark.
+                e.Handled = true;
             }
         }
 
