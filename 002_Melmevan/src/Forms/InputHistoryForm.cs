@@ -58,6 +58,7 @@ namespace Melmevan.Forms {
             InputCtrl = inputCtrl;
             InitFormAttribs();
             InitListBoxAttribs();
+            InitEventHandlers();
         }
         protected virtual void InitListBoxAttribs() {
             ListBox = new ListBox();
@@ -72,8 +73,7 @@ namespace Melmevan.Forms {
             ShowInTaskbar = false;
         }
         /// <summary>
-        /// Not called by the constructor; a subclass or caller must invoke it after construction to
-        /// wire up the popup.
+        /// Called by the constructor once the list box exists, to wire up the popup.
         /// </summary>
         protected virtual void InitEventHandlers() {
             if (InputCtrl == null) {
