@@ -26,7 +26,7 @@ namespace Melmevan
             if (quoteCnt % 2 == 0) {
                 return content;
             }
-            content += this.ReadRowContent(quoteCnt);
+            content += "\n" + this.ReadRowContent(quoteCnt);
             return content;
         }
 
@@ -56,7 +56,7 @@ namespace Melmevan
         private string UnescapeCsv(string seg)
         {
             var rlt = seg;
-            var checkStockQuotePattern = string.Format(@"^{0}([^{0}][\s\S]*[^{0}]){0}$", CsvFile.Quote);
+            var checkStockQuotePattern = string.Format(@"^{0}([\s\S]*){0}$", CsvFile.Quote);
             var match = Regex.Match(seg, checkStockQuotePattern, RegexOptions.Multiline);
             if (match.Success) {
                 rlt = match.Groups[1].Value;

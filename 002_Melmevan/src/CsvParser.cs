@@ -136,14 +136,14 @@ namespace Melmevan
             if (quoteCnt % 2 == 0) {
                 return content;
             }
-            content += this.ReadRowContent(quoteCnt);
+            content += "\n" + this.ReadRowContent(quoteCnt);
             return content;
         }
 
         protected virtual string UnescapeCsv(string seg)
         {
             var rlt = seg;
-            var checkStockQuotePattern = string.Format(@"^{0}([^{0}][\s\S]*[^{0}]){0}$", _quote);
+            var checkStockQuotePattern = string.Format(@"^{0}([\s\S]*){0}$", _quote);
             var match = Regex.Match(seg, checkStockQuotePattern, RegexOptions.Multiline);
             if (match.Success) {
                 rlt = match.Groups[1].Value;

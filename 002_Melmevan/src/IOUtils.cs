@@ -183,7 +183,7 @@ namespace Melmevan
 			{
 				var m = rgx.Match(System.IO.Path.GetFileName(file));
 				if (!m.Success) continue;
-				if (m.Groups[1].Value == "") max = 1;
+				if (m.Groups[1].Value == "") max = Math.Max(max, 1);
 				else max = Math.Max(max, int.Parse(m.Groups[1].Value) + 1);
 			}
 			if (max == 0)

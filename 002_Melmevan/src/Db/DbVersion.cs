@@ -2,6 +2,7 @@ using System;
 
 namespace Melmevan.Db
 {
+    [DbTable("db_version")]
     public class DbVersion
     {
         /// <summary>
