@@ -304,7 +304,7 @@ namespace DXFLib
                 var mline = new DxfMLine();
                 var dict = new Dictionary<int, Action>
                 {
-                    { 72, () => { mline.Flag = lastInt; } },
+                    { 71, () => { mline.Flag = lastInt; } },
                     { 10, () => { mline.StartPoint = lastPoint3D; } },
                     { 11, () => { mline.Vertexes.Add(lastPoint3D); } },
                 };
@@ -367,7 +367,7 @@ namespace DXFLib
                     { 40, () => { text.Height = lastDouble; } },
                     { 41, () => { text.RefRectWidth = lastDouble; } },
                     { 1, () => { if (string.IsNullOrEmpty(text.Content)) { text.Content = lastString; } else { text.SubContent += lastString; } } },
-                    { 3, () => { text.SubContent = lastString; } },
+                    { 3, () => { text.Content += lastString; } },
                     { 7, () => { text.Style = lastString; } },
                     { 50, () => { text.Angle = lastDouble; } },
                 };

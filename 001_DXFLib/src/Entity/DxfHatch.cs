@@ -38,7 +38,7 @@ namespace DXFLib.Entity
             /// 外側のみ
             /// - 最初のものだけハッチング中
             /// </summary>
-            OnlyOuter = 1,
+            OuterArea = 1,
             /// <summary>
             /// 内外ともに
             /// - 交互にハッチング中
@@ -71,7 +71,7 @@ namespace DXFLib.Entity
             /// <summary>
             /// CADが標準意パターン
             /// </summary>
-            Selected = 1,
+            PreDefined = 1,
             /// <summary>
             /// ユーザーが独自に定義したパターン
             /// </summary>

@@ -45,7 +45,6 @@ namespace DXFLib.Entity
             writer.WriteLine(92, (int)PathTypeFlag);
             writer.WriteLine(93, EdgeCount);
             writer.WriteLine(72, (int)EdgeType);
-            writer.WriteLine(93, EdgeCount);
             // Edge data follows the edge type record: the center as 10/20, then radius, start
             // angle and end angle.
             writer.WriteXy(10, 20, Center);

@@ -34,7 +34,6 @@ namespace DXFLib.Entity
             writer.WriteLine(92, (int)PathTypeFlag);
             writer.WriteLine(93, EdgeCount);
             writer.WriteLine(72, (int)EdgeType);
-            writer.WriteLine(93, EdgeCount);
             // The start point goes under 10/20 and the end point under 11/21, so the pair order
             // must not be swapped.
             writer.WriteXy(10, 20, SeedPos);

@@ -34,7 +34,6 @@ namespace DXFLib.Entity
             // The common attributes are written first; the hatch-specific records follow.
             WriteCommonAttribs(writer);
 
-            writer.WriteLine(0, CodeName, false);
             writer.WriteHdl(5, Hdl);
             writer.WriteLine(8, Layer.Name, true);
             writer.WriteLine(100, SubClsName, false);

@@ -51,7 +51,6 @@ namespace DXFLib.Entity
             // The common attributes are written first, then the entity header and the geometry.
             WriteCommonAttribs(writer);
 
-            writer.WriteLine(0, CodeName, false);
             writer.WriteHdl(5, Hdl);
             writer.WriteLine(8, Layer.Name, true);
             writer.WriteLine(100, SubClsName, false);

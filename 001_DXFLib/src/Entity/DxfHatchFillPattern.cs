@@ -48,7 +48,6 @@ namespace DXFLib.Entity
             // pattern settings.
             WriteCommonAttribs(writer);
 
-            writer.WriteLine(0, CodeName, false);
             writer.WriteHdl(5, Hdl);
             writer.WriteLine(8, Layer.Name, true);
             writer.WriteLine(100, SubClsName, false);

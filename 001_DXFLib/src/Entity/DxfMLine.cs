@@ -61,13 +61,12 @@ namespace DXFLib.Entity
             }
             else
             {
-                // This overload writes the first vertex without explicit group codes, and each
-                // later vertex goes under 11/21/31.
+                // This overload writes the first vertex as the start point (10/20/30), and every
+                // vertex, the first included, goes under 11/21/31.
                 writer.WriteXyz(Vertexes[0]);
             }
 
-            // The loop starts at index 1 because index 0 was written above.
-            for (int i = 1; i < Vertexes.Count; i++)
+            for (int i = 0; i < Vertexes.Count; i++)
             {
                 writer.WriteXyz(11, 21, 31, Vertexes[i]);
             }
