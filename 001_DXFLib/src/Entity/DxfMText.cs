@@ -108,7 +108,7 @@ namespace DXFLib.Entity
         /// </summary>
         public string Content { get; set; }
         /// <summary>
-        /// GroupCode 3の一連の補助テキストチャンク。 すべてのチャンクは162文字以下の長さ。
+        /// 前半部に続く残りのテキスト。読み込みでは、GroupCode 3の一連のチャンクが前半部に、その後のGroupCode 1がここに入る。
         /// </summary>
         public string SubContent { get; set; }
         /// <summary>
