@@ -46,6 +46,12 @@ namespace Example
             foreach (var ltype in doc.LTypeDict.Values) tables.LTypes.Add(ltype);
             foreach (var layer in doc.LayerDict.Values) tables.Layers.Add(layer);
             foreach (var style in doc.StyleDict.Values) tables.Styles.Add(style);
+            var header = doc.Header;
+            header.ACADVer ??= "AC1015";
+            header.ExtMin ??= new DxfPoint3D();
+            header.ExtMax ??= new DxfPoint3D();
+            header.LimMin ??= new DxfPoint3D();
+            header.LimMax ??= new DxfPoint3D();
             var writer = new DxfWriter(path);
             doc.Header.Write(writer);
             tables.Write(writer);
