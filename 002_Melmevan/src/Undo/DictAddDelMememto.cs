@@ -37,6 +37,7 @@ namespace Melmevan.Undo
             // The returned memento points at this one's SaveInfoDict, not a copy, so a later Add
             // on either one changes both.
             var rlt = new DictAddDelMememto<TKey, TVal>(Dict, !ForDel, Name);
+            rlt.SaveInfoDict = this.SaveInfoDict;
             SetRestoredTo(rlt);
             if (ForDel)
             {
