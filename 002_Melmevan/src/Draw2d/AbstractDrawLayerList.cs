@@ -310,7 +310,7 @@ namespace Melmevan.Draw2d
         }
 
         public virtual void AddLine(object owner, T layerKind, 
-            double x1, double y1, double x2, double y2, LineDrawOption lineDrawOpt, bool selectable, bool snappable)
+            double x1, double y1, double x2, double y2, LineDrawOption lineDrawOpt, bool selectable = false, bool snappable = false)
         {
             this.Add(owner, layerKind, new LineDrawShape(new LineShape
             {
@@ -394,7 +394,7 @@ namespace Melmevan.Draw2d
         }
 
         public virtual TextDrawShape AddText(object owner, T layerKind, string txt, 
-            PointD pos, TextDrawOption drawOpt, bool selectable, bool snappable)
+            PointD pos, TextDrawOption drawOpt, bool selectable = false, bool snappable = false)
         {
             if (string.IsNullOrEmpty(txt))
             {

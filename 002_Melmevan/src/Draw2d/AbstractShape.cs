@@ -1,6 +1,5 @@
 using System;
 using Melmevan.Undo;
-using Melmevan.Auto;
 using System.Xml.Serialization;
 using System.Drawing.Drawing2D;
 

@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using DXFLib;
 using DXFLib.Entity;
 using Melmevan.Undo;
-using SXFLib;
 
 namespace Melmevan.Draw2d {
 	[Serializable()]

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Melmevan.Extention;
 
 namespace Melmevan.Draw2d {
 

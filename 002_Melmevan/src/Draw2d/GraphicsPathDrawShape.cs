@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Melmevan.Dxf;
 using System.Drawing;
 using DXFLib.Table;
-using Melmevan.Sxf;
 namespace Melmevan.Draw2d
 {
     /// <summary>

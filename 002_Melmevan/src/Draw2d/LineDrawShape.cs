@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Melmevan.Dxf;
 using DXFLib.Table;
-using Melmevan.Sxf;
 namespace Melmevan.Draw2d
 {
     /// <summary>

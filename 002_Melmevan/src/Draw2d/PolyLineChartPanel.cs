@@ -10,14 +10,12 @@ using ICSharpCode.SharpZipLib.Core;
 using System.ComponentModel;
 using System.Security.Cryptography.X509Certificates;
 using Melmevan.Draw2d;
-using Melmevan.Extention;
 using System.Data;
 using System.Management;
 using System.Collections.Concurrent;
 using SfcLib;
 using ClosedXML.Excel;
 using Melmevan.Undo;
-using Melmevan.Calc;
 
 namespace Melmevan.Draw2d {
     public class PolyLineChartPanel :UserControl{

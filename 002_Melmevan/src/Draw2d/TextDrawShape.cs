@@ -1,6 +1,5 @@
 using DXFLib;
 using DXFLib.Table;
-using SXFLib;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
