@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Linq;
+using Melmevan.Draw2d;
+using Melmevan.Undo;
+using Xunit;
+
+namespace Tests
+{
+    public class GeomTests
+    {
+        static readonly GeomCalc Calc = new GeomCalc();
+
+        // (x0,y0)-(x1,y1) as a counter-clockwise polygon.
+        static Polygon Rect(double x0, double y0, double x1, double y1)
+        {
+            return new Polygon(new List<PointD> { new PointD(x0, y0), new PointD(x1, y0), new PointD(x1, y1), new PointD(x0, y1) });
+        }
+
+        static double Area(IEnumerable<Polygon> polygons)
+        {
+            return polygons.Sum(p => Math.Abs(p.CalcArea()));
+        }
+
+        static void Near(double expected, double actual)
+        {
+            Assert.True(Math.Abs(expected - actual) < 1e-3, $"expected {expected}, got {actual}");
+        }
+
+        static void Near(double x, double y, PointD p)
+        {
+            Near(x, p.X);
+            Near(y, p.Y);
+        }
+
+        [Fact]
+        public void Primitives_MeasureAndTransformWithUndo()
+        {
+            var square = Rect(0, 0, 10, 10);
+            Assert.Equal(-100, square.CalcArea());
+            Assert.False(square.IsClockwise);
+            Assert.Equal(4, square.EdgeCount);
+            Assert.Equal("Line:(0,10) - (0,0)", square.GetEdge(3).ToString());
+
+            var polyline = new Polyline(new List<PointD> { new PointD(0, 0), new PointD(4, 0), new PointD(4, 6) });
+            Assert.Equal(10, polyline.EdgeLengthSum);
+            Near(4, 1, polyline.LenthCenter);
+            Assert.Equal(2, polyline.CalcDistanceTo(new PointD(6, 3), Calc));
+
+            var surface = new PolygonSurface(Rect(0, 0, 30, 30), new List<Polygon> { Rect(10, 10, 20, 20) });
+            Assert.True(Calc.IsContainedBy(surface, new PointD(5, 5), false));
+            Assert.False(Calc.IsContainedBy(surface, new PointD(15, 15), true));
+            Assert.True(Calc.IsContainedBy(surface, new PointD(10, 15), true));
+            Assert.False(Calc.IsContainedBy(surface, new PointD(10, 15), false));
+            Assert.False(Calc.IsContainedBy(surface, new Line(5, 15, 25, 15), true));
+            Assert.True(Calc.IsContainedBy(surface, new Line(5, 5, 25, 5), false));
+
+            // Move by (10,0), then turn a quarter about the origin.
+            var m = new Matrix();
+            m.Rotate(90, MatrixOrder.Append);
+            m.Translate(10, 0, MatrixOrder.Prepend);
+            var line = new Line(0, 0, 2, 0);
+            var undo = line.TransformUndoable(m);
+            Near(0, 10, line.P1);
+            Near(0, 12, line.P2);
+            undo.Restore();
+            Assert.Equal("Line:(0,0) - (2,0)", line.ToString());
+
+            var arc = new Arc(new PointD(0, 0), 2, 0, 90);
+            arc.Transform(m);
+            Near(0, 10, arc.Center);
+            Near(2, arc.Radius);
+            Near(90, arc.StartDegree);
+            Near(0, 12, arc.StartPoint);
+
+            var rect = new RectangleD(1, 1, 2, 3);
+            var scale = new Matrix();
+            scale.Scale(2, 2);
+            GeomCalc.Transform(scale, rect);
+            Assert.Equal("(L2,B2)-(R6,T8):[W4,H6]", rect.ToString());
+
+            var polygonUndo = square.TransformUndoable(scale);
+            Assert.Equal(-400, square.CalcArea());
+            polygonUndo.Restore();
+            Assert.Equal(-100, square.CalcArea());
+        }
+
+        [Fact]
+        public void BoolOp_TwoOverlappingSquares()
+        {
+            var op = new PolygonBoolOp(Calc);
+            var a = Rect(0, 0, 10, 10);
+            var b = Rect(5, 5, 15, 15);
+
+            var union = op.Add(a, b);
+            Assert.Single(union);
+            Assert.Equal(175, Area(union));
+            Assert.Equal(8, union[0].VertexCount);
+
+            var diff = op.Subtract(a, b);
+            Assert.Single(diff);
+            Assert.Equal(75, Area(diff));
+
+            var inter = op.Intersect(a, b);
+            Assert.Single(inter);
+            Assert.Equal(25, Area(inter));
+            Assert.Equal(4, inter[0].VertexCount);
+
+            // A square sharing the edge x=10 with a: the union is one 20x10 rectangle.
+            var side = op.Add(a, Rect(10, 0, 20, 10));
+            Assert.Equal(200, Area(side));
+
+            var pruned = op.PrunePolygonMutually(Rect(0, 0, 10, 10), Rect(5, 5, 15, 15));
+            Assert.Equal(2, pruned.Count);
+        }
+
+        [Fact]
+        public void Inflectors_GrowAndShrink()
+        {
+            var square = Rect(0, 0, 10, 10);
+            Assert.Equal(64, Math.Abs(new PolygonInflector(Calc, square, 1).Calculate().CalcArea()));
+            Assert.Equal(144, Math.Abs(new PolygonInflector(Calc, square, -1).Calculate().CalcArea()));
+            Assert.Equal(64, Math.Abs(new PolygonInflector2(Calc, square, 1).Calculate().CalcArea()));
+            Assert.Equal(144, Math.Abs(new PolygonInflector2(Calc, square, -1).Calculate().CalcArea()));
+
+            // A clockwise input keeps its winding.
+            var cw = Rect(0, 0, 10, 10);
+            cw.ReverseVertex();
+            var grown = new PolygonInflector2(Calc, cw, -1).Calculate();
+            Assert.True(grown.IsClockwise);
+            Assert.Equal(144, grown.CalcArea());
+        }
+
+        [Fact]
+        public void Splitters_ConvexQuads_Lines_Voronoi()
+        {
+            // L shape: one reflex vertex at (10,10).
+            var l = new Polygon(new List<PointD> { new PointD(0, 0), new PointD(20, 0), new PointD(20, 10),
+                new PointD(10, 10), new PointD(10, 20), new PointD(0, 20) });
+            var quads = Calc.SplitSurfaceToRectOrTriangle(l);
+            Assert.True(quads.Count >= 2);
+            Assert.Equal(300, Area(quads));
+            Assert.All(quads, q => Assert.InRange(q.VertexCount, 3, 4));
+
+            var holed = new PolygonSurface(Rect(0, 0, 30, 30), new List<Polygon> { Rect(10, 10, 20, 20) });
+            var pieces = Calc.SplitSurfaceToRectOrTriangle(holed);
+            Assert.Equal(800, Area(pieces));
+            Assert.All(pieces, q => Assert.InRange(q.VertexCount, 3, 4));
+
+            var byLine = new PolygonBoundarySplitter(Calc, Rect(0, 0, 10, 10), new List<Line> { new Line(4, -5, 4, 15) }).Exetute();
+            Assert.Equal(new double[] { 40, 60 }, byLine.Select(p => Math.Abs(p.CalcArea())).OrderBy(a => a));
+
+            var bySurfaceLine = new SurfaceBoundarySplitter(Calc, new PolygonSurface(Rect(0, 0, 10, 10)),
+                new List<Line> { new Line(4, 0, 4, 10) }).Exetute();
+            Assert.Equal(new double[] { 40, 60 }, bySurfaceLine.Select(p => Math.Abs(p.CalcArea())).OrderBy(a => a));
+
+            var vor = new PolygonVoronoiSplitter(new PolygonSurface(Rect(0, 0, 10, 10)),
+                new List<PointD> { new PointD(2, 5), new PointD(8, 5) }, Calc).Execute();
+            Assert.Single(vor);
+            Near(5, vor[0].X1);
+            Near(5, vor[0].X2);
+            Assert.Equal(10, vor[0].Length, 6);
+            Assert.Equal(new[] { 2d, 8d }, new[] { vor[0].LeftSiteCoord.X, vor[0].RightSiteCoord.X }.OrderBy(x => x));
+        }
+
+        [Fact]
+        public void Hatch_EachStyleOverPolygonAndSurface()
+        {
+            var square = Rect(0, 0, 10, 10);
+            var horizontal = Calc.CalcHatchLines(square, HatchStyle.Horizontal, 3);
+            Assert.Equal(new[] { 3d, 6d, 9d }, horizontal.Select(i => i.Y1));
+            Assert.All(horizontal, i => Assert.Equal(10, i.Length, 6));
+            Assert.Equal(3, Calc.CalcHatchLines(square, HatchStyle.Vertical, 3).Count);
+            Assert.Equal(6, Calc.CalcHatchLines(square, HatchStyle.Cross, 3).Count);
+            foreach (var style in new[] { HatchStyle.ForwardDiagonal, HatchStyle.BackwardDiagonal, HatchStyle.OutlinedDiamond })
+            {
+                var lines = Calc.CalcHatchLines(square, style, 3);
+                Assert.NotEmpty(lines);
+                Assert.All(lines, i => Assert.True(Calc.IsContainedBy(square, i, true)));
+            }
+
+            var holed = new PolygonSurface(Rect(0, 0, 30, 30), new List<Polygon> { Rect(10, 10, 20, 20) });
+            var surfaceLines = Calc.CalcHatchLines(holed, HatchStyle.Horizontal, 5);
+            // y = 5 and 25 cross the whole width; y = 15 is cut in two by the hole.
+            Assert.Equal(4, surfaceLines.Count);
+            Assert.Equal(70, surfaceLines.Sum(i => i.Length), 6);
+        }
+
+        [Fact]
+        public void DragRect_AndStringCutter()
+        {
+            var drag = new DragRect(true, new Point(10, 20));
+            drag.UpdateP2(new Point(4, 30));
+            Assert.Equal(new Rectangle(4, 20, 6, 10), drag.Rect);
+            Assert.Equal(DragDirect.RTLB, drag.DirectDirect);
+
+            var dragD = new DragRectD(false, 1.7, 2);
+            dragD.UpdateP2(new PointD(4.2, 0.5));
+            Assert.Equal(new Rectangle(1, 0, 3, 2), dragD.Rect);
+            Assert.Equal("(L1.7,B0.5)-(R4.2,T2):[W2.5,H1.5]", dragD.RectD.ToString());
+            Assert.Equal(DragDirect.LBRT, dragD.DirectDirect);
+
+            var cutter = new StringCutter();
+            using (var font = new Font(FontFamily.GenericSansSerif, 10))
+            {
+                var text = "abcdefghijklmnopqrstuvwxyz";
+                var width = TextShape.MeasureSize("abcdefghij", font, 1).Width;
+                var truncated = cutter.Cut(text, font, width, 100, StringCutter.CutMethod.Truncate);
+                Assert.EndsWith("...", truncated);
+                Assert.True(truncated.Length < text.Length);
+                var wrapped = cutter.Cut(text, font, width, 1000, StringCutter.CutMethod.Warp);
+                Assert.Contains("\n", wrapped);
+                Assert.Equal(text, wrapped.Replace("\n", ""));
+                Assert.Equal(text, cutter.Cut(text, font, width, 100, StringCutter.CutMethod.None));
+            }
+        }
+    }
+}
