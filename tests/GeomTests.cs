@@ -112,8 +112,10 @@ namespace Tests
             var side = op.Add(a, Rect(10, 0, 20, 10));
             Assert.Equal(200, Area(side));
 
+            // Each polygon gets the crossing points (10,5) and (5,10) inserted.
             var pruned = op.PrunePolygonMutually(Rect(0, 0, 10, 10), Rect(5, 5, 15, 15));
-            Assert.Equal(2, pruned.Count);
+            Assert.Equal("[0,0],[10,0],[10,5],[10,10],[5,10],[0,10]", pruned[0].ToString());
+            Assert.Equal("[5,5],[10,5],[15,5],[15,15],[5,15],[5,10]", pruned[1].ToString());
         }
 
         [Fact]
@@ -144,7 +146,10 @@ namespace Tests
             Assert.Equal(300, Area(quads));
             Assert.All(quads, q => Assert.InRange(q.VertexCount, 3, 4));
 
-            var holed = new PolygonSurface(Rect(0, 0, 30, 30), new List<Polygon> { Rect(10, 10, 20, 20) });
+            // The hole runs clockwise, against the frame.
+            var hole = Rect(10, 10, 20, 20);
+            hole.ReverseVertex();
+            var holed = new PolygonSurface(Rect(0, 0, 30, 30), new List<Polygon> { hole });
             var pieces = Calc.SplitSurfaceToRectOrTriangle(holed);
             Assert.Equal(800, Area(pieces));
             Assert.All(pieces, q => Assert.InRange(q.VertexCount, 3, 4));
@@ -155,6 +160,12 @@ namespace Tests
             var bySurfaceLine = new SurfaceBoundarySplitter(Calc, new PolygonSurface(Rect(0, 0, 10, 10)),
                 new List<Line> { new Line(4, 0, 4, 10) }).Exetute();
             Assert.Equal(new double[] { 40, 60 }, bySurfaceLine.Select(p => Math.Abs(p.CalcArea())).OrderBy(a => a));
+            // A clockwise outline split by a T of lines that meet at (4,4).
+            var cw = Rect(0, 0, 10, 10);
+            cw.ReverseVertex();
+            var byT = new SurfaceBoundarySplitter(Calc, new PolygonSurface(cw),
+                new List<Line> { new Line(4, 0, 4, 4), new Line(4, 4, 4, 10), new Line(4, 4, 10, 4) }).Exetute();
+            Assert.Equal(new double[] { 24, 36, 40 }, byT.Select(p => p.CalcArea()).OrderBy(a => a));
 
             var vor = new PolygonVoronoiSplitter(new PolygonSurface(Rect(0, 0, 10, 10)),
                 new List<PointD> { new PointD(2, 5), new PointD(8, 5) }, Calc).Execute();
@@ -182,10 +193,10 @@ namespace Tests
             }
 
             var holed = new PolygonSurface(Rect(0, 0, 30, 30), new List<Polygon> { Rect(10, 10, 20, 20) });
-            var surfaceLines = Calc.CalcHatchLines(holed, HatchStyle.Horizontal, 5);
-            // y = 5 and 25 cross the whole width; y = 15 is cut in two by the hole.
-            Assert.Equal(4, surfaceLines.Count);
-            Assert.Equal(70, surfaceLines.Sum(i => i.Length), 6);
+            var surfaceLines = Calc.CalcHatchLines(holed, HatchStyle.Horizontal, 7);
+            // y = 7, 21 and 28 cross the whole width; y = 14 is cut in two by the hole.
+            Assert.Equal(5, surfaceLines.Count);
+            Assert.Equal(110, surfaceLines.Sum(i => i.Length), 6);
         }
 
         [Fact]

@@ -293,9 +293,9 @@ namespace Melmevan.Draw2d
                 return segs;
             }
 
-            // The pieces are only appended, and the segs in pruneList are not taken out of segs,
-            // so segs keeps the uncut lines next to their pieces.
+            // The segs in range are taken out of segs and replaced by their pieces.
             List<Line> pruneList = Util.SubList(segs, range[0], range[1]);
+            segs.RemoveRange(range[0], range[1] - range[0] + 1);
 
             List<Line> newSegs = new List<Line>();
             pruneList.ForEach(l2 =>

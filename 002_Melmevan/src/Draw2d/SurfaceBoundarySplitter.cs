@@ -186,18 +186,20 @@ namespace Melmevan.Draw2d
         /// <returns></returns>
         protected virtual Seg GetNextSegByClockwise(Seg preSeg, List<Seg> foundSegs, List<int> indexes)
         {
-            // At a junction the candidate with the largest angle from the incoming direction is
-            // taken.
-            var q = preSeg.P1P2;
+            // The incoming direction is reversed, and the candidate with the largest angle from
+            // its own direction round to the reversed one is taken: the sharpest right turn, which
+            // keeps the region on the right of a clockwise outline.
+            var q = preSeg.P2P1;
             int maxIdx = -1;
+            Seg ret1 = null;
             var maxRad = double.MinValue;
-            foreach(int i in indexes)
+            for (int k = 0; k < foundSegs.Count; k++)
             {
-                var seg = this.AllSegs[i];
+                var seg = foundSegs[k];
                 var p = seg.P1P2;
 
-                var rad = GeomCalc.CalcVectorRadium2PI(q, p);
-                // A zero angle, which means straight on, is raised to 2π and so ranks highest.
+                var rad = GeomCalc.CalcVectorRadium2PI(p, q);
+                // A zero angle, which means running back along preSeg, is raised to 2π.
                 if (Melmevan.Draw2d.GeomCalc.Compare(rad, 0, this.GeomCalc.RadiumTolerance) == 0)
                 {
                     rad = 2 * Math.PI;
@@ -205,7 +207,8 @@ namespace Melmevan.Draw2d
 
                 if (Melmevan.Draw2d.GeomCalc.Compare(rad, maxRad, this.GeomCalc.RadiumTolerance) > 0)
                 {
-                    maxIdx = i;
+                    maxIdx = indexes[k];
+                    ret1 = seg;
                     maxRad = rad;
                 }
             }
@@ -215,7 +218,6 @@ namespace Melmevan.Draw2d
                 return null;
             }
 
-            var ret1 = AllSegs[maxIdx];
             if (ret1.Kind != SegKind.SplitLine)
             {
                 AllSegs.RemoveAt(maxIdx);
