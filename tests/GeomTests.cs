@@ -200,6 +200,127 @@ namespace Tests
         }
 
         [Fact]
+        public void Route_AroundAnObstacle()
+        {
+            // Two obstacles 4 apart: their inflated outlines overlap, and the adjuster parts them
+            // along the middle of the gap.
+            var pair = new RouteGenerateShapeInfo { Surface = new PolygonSurface(Rect(-50, -50, 100, 100)) };
+            pair.Obstacles.AddRange(new[] { Rect(0, 0, 10, 10), Rect(14, 0, 24, 10) });
+            pair.AdjustedInflatedObstacles.AddRange(pair.Obstacles.Select(o => new PolygonInflector(Calc, o, -5).Calculate()));
+            new RouteGenerateShapeInfoAdjuster(Calc, pair, 2).Execute();
+            Assert.Equal(new[] { -5d, 12d }, pair.AdjustedInflatedObstacles[0].Vertexes.Select(v => v.X).Distinct().OrderBy(x => x));
+            Assert.Equal(new[] { 12d, 29d }, pair.AdjustedInflatedObstacles[1].Vertexes.Select(v => v.X).Distinct().OrderBy(x => x));
+
+            // The goal is at the origin facing +X; the way along y = 30 is blocked, so the route
+            // bends below the obstacle.
+            var obstacle = Rect(20, 10, 30, 40);
+            var shapeInfo = new RouteGenerateShapeInfo
+            {
+                Surface = new PolygonSurface(Rect(-10, -10, 100, 100)),
+                InflatedDistance = 5,
+                InflatedSurface = new PolygonSurface(new PolygonInflector(Calc, Rect(-10, -10, 100, 100), 5).Calculate()),
+            };
+            shapeInfo.Obstacles.Add(obstacle);
+            shapeInfo.InflatedObstacles.Add(new PolygonInflector(Calc, obstacle, -5).Calculate());
+            shapeInfo.AdjustedInflatedObstacles.Add(new PolygonInflector(Calc, obstacle, -5).Calculate());
+            var generator = new RouteGenerator(Calc)
+            {
+                PosInfo = new RouteGeneratePosInfo
+                {
+                    ShapeInfo = shapeInfo,
+                    Goal = new PointD(0, 0),
+                    GoalV = new PointD(1, 0),
+                    TestStartPoses = new List<PointD> { new PointD(50, 30) },
+                },
+            };
+            generator.Run();
+            Assert.False(generator.ExistUnpassableStartPoint);
+            Assert.Equal("(50,30) (50,0) (0,0)", string.Join(" ", generator.PassPoints));
+        }
+
+        static string Geometry(AbstractShape shape)
+        {
+            switch (shape)
+            {
+                case LineShape i: return i.Line.ToString();
+                case PolylineShape i: return i.Polyline.ToString();
+                case PolygonShape i: return i.Polygon.ToString();
+                case ArcShape i: return i.Arc.ToString();
+                case CircleShape i: return i.Arc.ToString();
+                case TextShape i: return i.Pos + " " + i.Degree;
+                case Dimension i: return i.Line.ToString();
+                case RectangleDShape i: return i.Rect.ToString();
+            }
+            throw new ArgumentException(shape.GetType().Name);
+        }
+
+        [Fact]
+        public void Layer_AddTransformRemoveWithUndo()
+        {
+            var lineOpt = new LineDrawOption(Color.Black, 1, LineStyle.Solid);
+            var surfaceOpt = new SurfaceDrawOption();
+            var lineShape = new LineShape(new Line(0, 0, 10, 0), lineOpt);
+            var polygonShape = new PolygonShape(Rect(0, 0, 10, 10), surfaceOpt);
+            var shapes = new List<AbstractShape>
+            {
+                lineShape,
+                new PolylineShape(new Polyline(new List<PointD> { new PointD(0, 0), new PointD(4, 0), new PointD(4, 6) }), lineOpt),
+                polygonShape,
+                new ArcShape(new Arc(new PointD(1, 1), 2, 0, 90), lineOpt),
+                new CircleShape(new Arc(new PointD(3, 3), 1), surfaceOpt),
+                new TextShape(new PointD(2, 2), "text", new TextDrawOption()),
+                new Dimension(new Line(0, 0, 0, 5), new DimensionDrawOption()),
+                new RectangleDShape(new RectangleD(1, 2, 3, 4), surfaceOpt),
+            };
+            var layer = new Layer(1, "L1");
+            var buffer = new UndoBuffer();
+
+            var added = new AddDelMememto(false);
+            shapes.ForEach(i => { layer.ShapeItems.Add(i); added.Add(layer.ShapeItems, i); });
+            buffer.Push(added);
+            Assert.Equal(8, layer.ShapeItems.Count);
+            Assert.Same(layer.ShapeItems, lineShape.Container);
+            Assert.Equal(7, shapes.Last().Index);
+
+            var before = shapes.Select(Geometry).ToList();
+            var m = new Matrix();
+            m.Translate(5, 7);
+            var batch = new MememtoBatch();
+            shapes.ForEach(i => batch.Add(i.TransformUndoable(m)));
+            buffer.Push(batch);
+            Assert.Equal("Line:(5,7) - (15,7)", Geometry(lineShape));
+            Assert.Equal("C:6,8 R=2 D=90 Start=0 End=90", Geometry(shapes[3]));
+            Assert.Equal("(7,9) 0", Geometry(shapes[5]));
+            Assert.Equal("(L6,B9)-(R9,T13):[W3,H4]", Geometry(shapes[7]));
+            Assert.All(shapes.Select(Geometry).Zip(before, (a, b) => a != b), Assert.True);
+
+            // Snapping and picking go through the moved geometry.
+            var snaps = new List<PointD>();
+            new LineDrawShape(lineShape, true, true).GetSpecialSnapplePoints(snaps);
+            Assert.Equal("(5,7) (15,7)", string.Join(" ", snaps));
+            var polygonDrawShape = new PolygonDrawShape(polygonShape);
+            Assert.Equal(0, polygonDrawShape.CalcDistanceTo(new PointD(10, 10), Calc));
+            Assert.Equal(3, polygonDrawShape.CalcDistanceTo(new PointD(18, 10), Calc));
+            Assert.True(polygonDrawShape.IntersectWith(new RectangleD(14, 16, 10, 10), true, Calc));
+            Assert.False(polygonDrawShape.IntersectWith(new RectangleD(16, 18, 10, 10), true, Calc));
+
+            buffer.Undo();
+            Assert.Equal(before, shapes.Select(Geometry).ToList());
+
+            var removed = new AddDelMememto(true);
+            removed.Add(layer.ShapeItems, polygonShape);
+            layer.ShapeItems.Remove(polygonShape);
+            buffer.Push(removed);
+            Assert.Equal(7, layer.ShapeItems.Count);
+            buffer.Undo();
+            Assert.Contains(polygonShape, layer.ShapeItems);
+            buffer.Undo();
+            Assert.False(layer.ExistData);
+            buffer.Redo();
+            Assert.Equal(8, layer.ShapeItems.Count);
+        }
+
+        [Fact]
         public void DragRect_AndStringCutter()
         {
             var drag = new DragRect(true, new Point(10, 20));

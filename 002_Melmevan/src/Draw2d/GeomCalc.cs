@@ -105,11 +105,20 @@ namespace Melmevan.Draw2d
         }
 
         /// <summary>
-        /// 多角形を行列で変換します。
+        /// 多角形を行列で変換します。変換した頂点の新しいリストに置き換えるので、元の頂点リストを持つ
+        /// スナップショットで元に戻せます。
         /// </summary>
         public static void Transform(Matrix matrix, Polygon polygon)
         {
-            polygon.Transform(matrix);
+            var vertexes = new ListEx<PointD>();
+            foreach (var v in polygon.Vertexes)
+            {
+                var p = new PointD(v);
+                Transform(matrix, p);
+                vertexes.Add(p);
+            }
+
+            polygon.Vertexes = vertexes;
         }
 
         /// <summary>
