@@ -321,6 +321,63 @@ namespace Tests
         }
 
         [Fact]
+        public void GeomCalc_Rules()
+        {
+            Assert.Equal(0, Calc.Compare(1, 1.05));
+            Assert.Equal(-1, GeomCalc.Compare(1, 1.05, 0.01));
+            Near(Math.PI * 3 / 2, Calc.CalcVectorRadium2PI(new PointD(1, 0), new PointD(0, -1)));
+            Near(Math.PI / 2, Calc.CalcVectorRadium(new PointD(1, 0), new PointD(0, -1)));
+
+            // Segments: a touch at an end counts, parallel and missing ones give null.
+            Near(10, 0, Calc.IntersectSeg(new Line(0, 0, 10, 0), new Line(10, -5, 10, 5)));
+            Assert.Null(Calc.IntersectSeg(new Line(0, 0, 10, 0), new Line(0, 1, 10, 1)));
+            Assert.Null(Calc.IntersectSeg(new Line(0, 0, 10, 0), new Line(11, -5, 11, 5)));
+            Near(20, 0, Calc.IntersectLine(new Line(0, 0, 10, 0), new Line(20, -5, 20, 5)));
+            Assert.Equal("Line:(4,0) - (10,0)", Calc.GetOverlapSegment(new Line(0, 0, 10, 0), new Line(15, 0, 4, 0)).ToString());
+            Assert.Null(Calc.GetOverlapSegment(new Line(0, 0, 10, 0), new Line(10, 0, 20, 0)));
+            Assert.Equal(3, Calc.CutLineByOverlap(new Line(0, 0, 10, 0), new Line(2, 0, 6, 0)).Count);
+            Near(5, 0, Calc.CalcVerticalPointTo(new Line(0, 0, 10, 0), new PointD(5, 7)));
+            Assert.Equal(5, Calc.CalcDistanceToLine(new Line(0, 0, 10, 0), new PointD(13, 4)));
+
+            // A segment across the notch of an L shape leaves it, one along its edge stays in.
+            var l = new Polygon(new List<PointD> { new PointD(0, 0), new PointD(20, 0), new PointD(20, 10),
+                new PointD(10, 10), new PointD(10, 20), new PointD(0, 20) });
+            Assert.False(Calc.IsContainedBy(l, new Line(5, 15, 15, 8), true));
+            Assert.True(Calc.IsContainedBy(l, new Line(10, 15, 10, 5), true));
+            Assert.False(Calc.IsContainedBy(l, new Line(10, 15, 10, 5), false));
+            Assert.True(Calc.IsOverlapped(l, new Line(15, 15, 15, 5), false));
+            Assert.False(Calc.IsOverlapped(l, new Line(10, 25, 10, 15), false));
+            Assert.True(Calc.IsContainedBy(l, new PointD(10, 15), true, true));
+            Assert.False(Calc.IsContainedBy(l, new PointD(15, 15), true, true));
+
+            // Dashes 2 on, 1 off along (0,0)-(10,0), clipped to x <= 5: [0,2], [3,5].
+            var dashes = Calc.CutLineSegByDashPattern(new Line(0, 0, 10, 0), new float[] { 2, 1 }, new RectangleF(-1, -1, 6, 2));
+            Assert.Equal(new[] { 0d, 2, 3, 5 }, dashes.Select(p => p.X));
+
+            var arrow = Calc.CreateArrowLine(new PointD(0, 0), new PointD(10, 0), 2, 90);
+            Near(0, 2, arrow[0].P2);
+            Near(0, -2, arrow[1].P2);
+            Assert.True(Calc.InSweepRange(new PointD(0, 0), new PointD(1, 0), -Math.PI / 2, 0, -1));
+            Assert.False(Calc.InSweepRange(new PointD(0, 0), new PointD(1, 0), -Math.PI / 2, 0, 1));
+            Assert.Equal("(L1,B1)-(R5,T4):[W4,H3]", GeomCalc.Merge(new RectangleD(), GeomCalc.Merge(new RectangleD(1, 1, 1, 1), new RectangleD(3, 2, 2, 2))).ToString());
+
+            var toLocal = Calc.CreateCoordTransMatrix(new PointD(10, 10), new PointD(0, 1));
+            var p1 = new PointD(10, 15);
+            GeomCalc.Transform(toLocal, p1);
+            Near(5, 0, p1);
+
+            var pts = new List<PointD> { new PointD(0, 0), new PointD(0, 0.05), new PointD(5, 0), new PointD(10, 0), new PointD(10, 5) };
+            Calc.RemoveSamePoints(pts);
+            Calc.RemoveMidVertexInSameLine(pts);
+            Assert.Equal("(0,0) (10,0) (10,5)", string.Join(" ", pts));
+
+            // Three sites: three edges meeting at the circumcentre (5, 4.25).
+            var vor = new Voronoi(0.1).Generate(new List<PointD> { new PointD(2, 2), new PointD(8, 2), new PointD(5, 8) }, 0, 10, 0, 10);
+            Assert.Equal(3, vor.Count);
+            Assert.All(vor, e => Assert.True(Calc.IsSamePoint(e.P1, new PointD(5, 4.25)) || Calc.IsSamePoint(e.P2, new PointD(5, 4.25))));
+        }
+
+        [Fact]
         public void DragRect_AndStringCutter()
         {
             var drag = new DragRect(true, new Point(10, 20));
