@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using DXFLib;
 using DXFLib.Entity;
 using Melmevan.Undo;
-using SXFLib;
 
 namespace Melmevan.Draw2d {
 	[Serializable()]
@@ -60,7 +59,7 @@ namespace Melmevan.Draw2d {
 				return _drawOption;
 			}
 			set {
-				long id;
+				long id = 0;
 				_drawOption = DrawOptionDict?.GetDimensionDrawOption(value, out id) ?? value;
 				DrawOptionId = id;
 			}
