@@ -4,4 +4,5 @@ set -e
 cd "$(dirname "$0")/.."
 dotnet build ProofsAndAlgorithms.sln -nologo -v q
 export MONO_IOMAP=all
+export PATH="$PWD/stubs:$PATH"
 xvfb-run -a mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/net48/Tests.dll -parallel none "$@"
