@@ -66,7 +66,7 @@ namespace Tests
 
         class EnterHistoryTextBox : HistoryTextBox
         {
-            public void Enter() => ComboBox_KeyDown(ComboBox, new KeyEventArgs(Keys.Return));
+            public void PressEnter() => ComboBox_KeyDown(ComboBox, new KeyEventArgs(Keys.Return));
         }
 
         class PickTextHistory : TextInputHistoryForm
@@ -271,6 +271,7 @@ namespace Tests
             var round = new RoundPanel();
             var f = Host(kn, round);
             kn.SetItems(new List<KeyValuePair<int, string>> { new(1, "一"), new(2, "二"), new(3, "三") });
+            kn.SelectedItem = 1;
             var changed = 0;
             kn.SelectedIndexChanged += (s, e) => changed++;
             kn.BeforeSelectedIndexChanged += (s, e) => e.Cancel = e.NextIndex == 2;
@@ -310,11 +311,11 @@ namespace Tests
             try
             {
                 htb.ComboBox.Text = "東京";
-                htb.Enter();
+                htb.PressEnter();
                 htb.ComboBox.Text = "大阪";
-                htb.Enter();
+                htb.PressEnter();
                 htb.ComboBox.Text = "東京";
-                htb.Enter();
+                htb.PressEnter();
                 Assert.Equal(new[] { "東京", "大阪" }, htb.GetItems());
 
                 hnum.ComboBox.Text = "12.5";
@@ -350,6 +351,7 @@ namespace Tests
                 var reloaded = InputHistories.Load(file);
                 Assert.Equal(new[] { "東京", "大阪" }, reloaded.Get<string>("FormsTests.City"));
                 Assert.Contains(reloaded.Get<Argb>(hcol.RestoreKey), a => a.Color.ToArgb() == teal.ToArgb());
+                File.Delete(file);
             }
             finally
             {

@@ -14,6 +14,7 @@ namespace Melmevan
     [Serializable]
     public class DictionaryEx<TKey, TValue> : Dictionary<TKey, TValue>, IXmlSerializable, ICloneable
     {
+        [XmlInclude(typeof(Argb))]
         public class KeyValue
         {
             public KeyValue() { }

@@ -494,9 +494,9 @@ namespace Melmevan.Forms {
 			UpdateEditorWidth();
 		}
 		protected void UpdateEditorWidth() {
-			// Without the spin buttons the editor spans the full width, leaving the same margin on
-			// both sides.
-			this.Editor.Width = this.Width - this.Editor.Left * 2;
+			// Without the spin buttons the editor spans the full client width, leaving the same
+			// margin on both sides.
+			this.Editor.Width = this.ClientSize.Width - this.Editor.Left * 2;
 		}
 
 		protected override void OnPaint(PaintEventArgs e) {
