@@ -438,7 +438,31 @@ namespace Tests
             }
             Assert.Equal(Color.Orange.ToArgb(), btn.SelectedColor.ToArgb());
             Assert.Equal(1, picked);
+
+            btn.Cursor = CursorsEx.Instance.BlackArrow;   // the cursor is built from its bitmap resource
+            Application.DoEvents();
             f.Close();
+        }
+
+        [Fact]
+        public void PdfViewForm_ShowsTheFile()
+        {
+            // Mono's WebBrowser has no engine here, so the page stays blank; the form still comes up
+            var pdf = Path.Combine(Path.GetTempPath(), "FormsTests-" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllText(pdf, "%PDF-1.4\n%%EOF\n");
+            var v = new PdfViewForm();
+            try
+            {
+                v.LoadFile(pdf);
+                Application.DoEvents();
+                Assert.True(v.Visible);
+                v.SetBlank();
+            }
+            finally
+            {
+                v.Close();
+                File.Delete(pdf);
+            }
         }
 
         [Fact]
