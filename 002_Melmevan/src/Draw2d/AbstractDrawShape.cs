@@ -788,10 +788,10 @@ namespace Melmevan.Draw2d {
 				Layer = dxfLayer,
 				TrueColor = DxfColor.ToTrueColor(fillOpt.Argb.Color),
 				ColorIndex = DxfColor.FromColor(fillOpt.Argb.Color),
-				HatchPatternType = DxfHatch.HatchPatternTypeType.PreDefined,
+				HatchPatternType = DxfHatch.HatchPatternTypeType.Selected,
 				HatchName = fillOpt.Style.ToString(),
 				PatternDataes = patternDatas,
-				HatchStyle = DxfHatch.HatchStyleType.OuterArea,
+				HatchStyle = DxfHatch.HatchStyleType.OnlyOuter,
 				Transparancy = fillOpt.Transparency / 255
 			};
 
