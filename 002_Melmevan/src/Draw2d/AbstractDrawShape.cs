@@ -788,10 +788,10 @@ namespace Melmevan.Draw2d {
 				Layer = dxfLayer,
 				TrueColor = DxfColor.ToTrueColor(fillOpt.Argb.Color),
 				ColorIndex = DxfColor.FromColor(fillOpt.Argb.Color),
-				HatchPatternType = DxfHatch.HatchPatternTypeType.Selected,
+				HatchPatternType = DxfHatch.HatchPatternTypeType.PreDefined,
 				HatchName = fillOpt.Style.ToString(),
 				PatternDataes = patternDatas,
-				HatchStyle = DxfHatch.HatchStyleType.OnlyOuter,
+				HatchStyle = DxfHatch.HatchStyleType.OuterArea,
 				Transparancy = fillOpt.Transparency / 255
 			};
 
