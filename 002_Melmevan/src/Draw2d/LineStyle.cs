@@ -15,7 +15,7 @@ namespace Melmevan.Draw2d
         DashDot,
         /// <summary>二点鎖線</summary>
         DashDotDot,
-        /// <summary>実寸の線幅の実線</summary>
-        Real,
+        /// <summary>実線（Solidと同じ値）</summary>
+        Real = Solid,
     }
 }

@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Linq;
+using Melmevan;
+using Melmevan.Draw2d;
+using Xunit;
+using Kind = Melmevan.Draw2d.PolylineChartLayerKind;
+
+namespace Tests
+{
+    public class DrawTests
+    {
+        static readonly GeomCalc Calc = new GeomCalc();
+
+        // A white 200x200 bitmap drawn in world coordinates with y upward, as the chart panel does.
+        static Bitmap Paint(Action<Graphics> draw)
+        {
+            var bmp = new Bitmap(200, 200);
+            using (var g = Graphics.FromImage(bmp))
+            {
+                g.Clear(Color.White);
+                g.Transform = new Matrix(1, 0, 0, -1, 0, 200);
+                draw(g);
+            }
+            return bmp;
+        }
+
+        // The colour at world point (x, y).
+        static Color At(Bitmap bmp, int x, int y) => bmp.GetPixel(x, 199 - y);
+
+        static bool Same(Color expected, Color actual) => expected.ToArgb() == actual.ToArgb();
+
+        static void Is(Color expected, Color actual) => Assert.Equal(expected.ToArgb().ToString("X"), actual.ToArgb().ToString("X"));
+
+        // A thin line may fall on either neighbour of the exact pixel.
+        static void Near(Color expected, Bitmap bmp, int x, int y) =>
+            Assert.Contains(new[] { -1, 0, 1 }.SelectMany(dx => new[] { -1, 0, 1 }.Select(dy => At(bmp, x + dx, y + dy))), c => Same(expected, c));
+
+        static int Count(Bitmap bmp, Func<Color, bool> match)
+        {
+            int n = 0;
+            for (int x = 0; x < bmp.Width; x++)
+                for (int y = 0; y < bmp.Height; y++)
+                    if (match(bmp.GetPixel(x, y))) n++;
+            return n;
+        }
+
+        static TextDrawOption TextOpt(Color color) =>
+            new TextDrawOption(color, new Font(FontFamily.GenericSansSerif, 12f, FontStyle.Regular));
+
+        static SurfaceDrawOption Fill(FillOption fill, Color line) =>
+            new SurfaceDrawOption { FillOption = fill, LineDrawOption = new LineDrawOption(line, 1, LineStyle.Solid) };
+
+        [Fact]
+        public void LayersDrawFillSelectAndMarkKeyword()
+        {
+            var layers = new AbstractDrawLayerList<Kind>(Calc);
+            layers.AddLine("line", Kind.CoordLine, 10, 10, 90, 10, new LineDrawOption(Color.Red, 1, LineStyle.Solid), true, true);
+            var zigzag = new Polyline(new List<PointD> { new PointD(10, 30), new PointD(90, 30), new PointD(90, 60) });
+            layers.AddPolyline("poly", Kind.ChartLine, zigzag, new LineDrawOption(Color.Blue, 1, LineStyle.Dash), true, false);
+            layers.AddArc("arc", Kind.ChartLine, new Arc(new PointD(150, 150), 20, 0, 90), new LineDrawOption(Color.Green, 1, LineStyle.Solid), true, false);
+            layers.AddCircle("circle", Kind.SymbleSurface, new Arc(new PointD(50, 150), 20), Fill(new ColorFillOption(Color.Yellow), Color.Black), true, false);
+            var hatch = new HatchFillOption { Style = HatchStyle.Cross, Argb = new Argb(Color.Blue), EnableBackGround = false };
+            layers.AddRect("hatch", Kind.SymbleSurface, new RectangleD(110, 20, 60, 40), Fill(hatch, Color.Black), true, false, true, true);
+            var gradient = new LinearGradientFillOption { StartArgb = new Argb(Color.White), EndArgb = new Argb(Color.Black), Angle = 0 };
+            layers.AddRect("gradient", Kind.SymbleSurface, new RectangleD(110, 70, 60, 30), Fill(gradient, Color.Black), true, false, true, false);
+            layers.AddText("text", Kind.SymbleText, "a key", new PointD(10, 100), TextOpt(Color.Black), true, false);
+            var dimOpt = new DimensionDrawOption
+            {
+                Kind = DimensionKind.Arrow, ArrowLenGear = 1, ArrowDegree = 30,
+                LineDrawOption = new LineDrawOption(Color.Purple, 1, LineStyle.Solid), TextDrawOption = TextOpt(Color.Purple),
+            };
+            layers.Add("dim", Kind.CoordLine, new DimensionDrawShape(new Dimension(new Line(10, 180, 190, 180), dimOpt)) { GeomCalc = Calc });
+            Assert.Equal(8, layers.GetShapeCount());
+
+            var bmp = Paint(g => layers.DrawInClip(g, new RectangleD(0, 0, 200, 200), 1f, Calc));
+            Near(Color.Red, bmp, 50, 10);
+            Is(Color.Yellow, At(bmp, 50, 150));
+            Near(Color.Green, bmp, 170, 150);
+            Near(Color.Purple, bmp, 30, 180);
+            // The dashed edge has gaps; the hatch leaves the background white between its lines.
+            var dashed = Enumerable.Range(12, 70).Select(x => At(bmp, x, 30)).ToList();
+            Assert.Contains(dashed, c => Same(Color.Blue, c));
+            Assert.Contains(dashed, c => Same(Color.White, c));
+            var hatched = Enumerable.Range(0, 400).Select(i => At(bmp, 115 + i % 20, 25 + i / 20)).ToList();
+            Assert.Contains(hatched, c => Same(Color.Blue, c));
+            Assert.Contains(hatched, c => Same(Color.White, c));
+            Assert.True(At(bmp, 115, 85).R > At(bmp, 165, 85).R + 100);
+            Assert.Contains(Enumerable.Range(0, 2000).Select(i => At(bmp, i % 80, 85 + i / 80)), c => Same(Color.Black, c));
+
+            Assert.Equal(new object[] { "line" }, layers.SelectObjects(new PointD(50, 11), 2, Calc).ToArray());
+            Assert.Equal(new object[] { "arc", "circle" }, layers.SelectObjects(new RectangleD(25, 125, 150, 50), Calc).OrderBy(o => o).ToArray());
+            var inside = layers.SelectDrawShapes(new RectangleD(100, 0, 100, 110), true, Calc);
+            Assert.Equal(new object[] { "hatch", "gradient" }, inside.Select(s => s.Owner).ToArray());
+
+            var keyBg = Color.FromArgb(255, 0, 255, 255);
+            Assert.Equal(0, Count(bmp, c => Same(keyBg, c)));
+            layers.MarkKeyword("KEY", keyBg);
+            bmp = Paint(g => layers.Draw(g, null, 1f, Calc));
+            Assert.True(Count(bmp, c => Same(keyBg, c)) > 10);
+
+            // Shapes sharing a dictionary share one entry for equal options.
+            var dict = new DrawOptionDict();
+            var a = new LineShape { DrawOptionDict = dict, DrawOption = new LineDrawOption(Color.Red, 1, LineStyle.Solid) };
+            var b = new LineShape { DrawOptionDict = dict, DrawOption = new LineDrawOption(Color.Red, 1, LineStyle.Solid) };
+            var c2 = new LineShape { DrawOptionDict = dict, DrawOption = new LineDrawOption(Color.Red, 2, LineStyle.Solid) };
+            Assert.Same(a.DrawOption, b.DrawOption);
+            Assert.Equal(new long[] { 1, 1, 2 }, new[] { a.DrawOptionId, b.DrawOptionId, c2.DrawOptionId });
+        }
+    }
+}
