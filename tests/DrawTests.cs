@@ -109,5 +109,57 @@ namespace Tests
             Assert.Same(a.DrawOption, b.DrawOption);
             Assert.Equal(new long[] { 1, 1, 2 }, new[] { a.DrawOptionId, b.DrawOptionId, c2.DrawOptionId });
         }
-    }
+    
+        [Fact]
+        public void TableOfTextCellsLaysOutAndDraws()
+        {
+            var opt = TextOpt(Color.Black);
+            TextRect Cell(string txt) => new TextRect(new TextDrawShape(new TextShape(new PointD(0, 0), txt, opt)));
+            var rows = new[] { new[] { "Name", "Qty" }, new[] { "apple", "12" } }
+                .Select(r => new RectRowData(r.Select(t => (RectObject)Cell(t)).ToList(), StringAlignment.Far)).ToList();
+            var table = new RectColData(rows.Cast<RectObject>().ToList(), StringAlignment.Near);
+            table.SetRectDrawOpt(BorderVisibilities.Right | BorderVisibilities.Bottom, null);
+
+            // The first cell stays where it is; the others line up to its right and below it.
+            var first = ((TextRect)rows[0].RectObjects[0]).Text.Bound.Expand(new System.Windows.Forms.Padding(1));
+            Assert.Equal(first.Left, table.Bound.Left, 6);
+            Assert.Equal(first.Top, table.Bound.Top, 6);
+            table.Translate(20 - table.Bound.Left, 180 - table.Bound.Top);
+            var cells = new List<TextRect>();
+            table.VisitAll(r => { if (r is TextRect t) cells.Add(t); });
+            Assert.Equal(4, cells.Count);
+            Assert.Equal(20, cells[0].Bound.Left, 6);
+            Assert.Equal(cells[0].Bound.Right, cells[1].Bound.Left, 6);
+            Assert.Equal(cells[0].Bound.Bottom, rows[1].Bound.Top, 6);
+            Assert.Equal(cells[0].Bound.Left, cells[2].Bound.Left, 6);
+            Assert.Equal(new RectangleD(20, rows[1].Bound.Bottom, rows.Max(r => r.Bound.Width), 180 - rows[1].Bound.Bottom).ToString(), table.Bound.ToString());
+
+            // Each cell draws its text and the right and bottom edges its borders ask for.
+            var layers = new AbstractDrawLayerList<Kind>(Calc);
+            var border = new AbstractDrawLayerList<Kind>.CellLineDrawConfig
+            {
+                LineLayerKind = Kind.CoordLine,
+                RightLineDrawOpt = new LineDrawOption(Color.Red, 1, LineStyle.Solid),
+                BotLineDrawOpt = new LineDrawOption(Color.Red, 1, LineStyle.Solid),
+            };
+            foreach (var c in cells)
+            {
+                layers.Add(c, Kind.CoordText, c.Text);
+                border.ShouldDrawRightLine = c.BorderVisibilities.HasFlag(BorderVisibilities.Right);
+                border.ShouldDrawBotLine = c.BorderVisibilities.HasFlag(BorderVisibilities.Bottom);
+                var b = c.Bound;
+                layers.AddCell(c, c, null, b.Left, b.Right, b.Top, b.Bottom, null, border);
+            }
+            var bmp = Paint(g => layers.Draw(g, null, 1f, Calc));
+            var r0 = cells[0].Bound;
+            Near(Color.Red, bmp, (int)Math.Round(r0.Right), (int)r0.CenterY);
+            Near(Color.Red, bmp, (int)r0.CenterX, (int)Math.Round(r0.Bottom));
+            foreach (var c in cells)
+            {
+                var b = c.InnerBound;
+                Assert.Contains(Enumerable.Range(0, (int)b.Width * (int)b.Height)
+                    .Select(i => At(bmp, (int)b.Left + i % (int)b.Width, (int)b.Bottom + i / (int)b.Width)), p => Same(Color.Black, p));
+            }
+        }
+}
 }

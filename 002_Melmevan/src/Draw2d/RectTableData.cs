@@ -366,7 +366,7 @@ namespace Melmevan.Draw2d
             }
             double left = RectObjects[0].Bound.Right;
             // Lays the children out left to right, each one advancing the running x by its width.
-            for (int i = 0; i < RectObjects.Count; i++)
+            for (int i = 1; i < RectObjects.Count; i++)
             {
                 RectangleD rd = RectObjects[i].Bound;
                 OffsetDict[i] = new PointD(left - rd.Left, 0);
