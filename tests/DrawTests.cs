@@ -161,5 +161,32 @@ namespace Tests
                     .Select(i => At(bmp, (int)b.Left + i % (int)b.Width, (int)b.Bottom + i / (int)b.Width)), p => Same(Color.Black, p));
             }
         }
+
+        [Fact]
+        public void PolylineChartShowsAxesLinesAndLegendInAWindow()
+        {
+            using (var form = new System.Windows.Forms.Form { ClientSize = new Size(400, 300) })
+            {
+                var panel = new PolyLineChartPanel { Dock = System.Windows.Forms.DockStyle.Fill };
+                form.Controls.Add(panel);
+                form.Show();
+                panel.Draw("sales", 3, 1, 4, 10, new[] { "a", "b" }, new[] { TextOpt(Color.Red), TextOpt(Color.Blue) },
+                    new double[,] { { 0, 5 }, { 10, 15 }, { 20, 10 }, { 30, 40 } }, new List<double> { 0, 1, 2, 3 });
+                System.Windows.Forms.Application.DoEvents();
+                Assert.Equal(new double[] { 0, 3, 1, 0, 40, 10 },
+                    new[] { panel.XCoordOpt.MinCoord, panel.XCoordOpt.MaxCoord, panel.XCoordOpt.Step, panel.YCoordOpt.MinCoord, panel.YCoordOpt.MaxCoord, panel.YCoordOpt.Step });
+
+                var bmp = new Bitmap(400, 300);
+                panel.DrawToBitmap(bmp, new Rectangle(0, 0, 400, 300));
+                // Legend boxes sit right of the plot (which ends 100 px from the right) and step down by 20 px.
+                Is(Color.Red, bmp.GetPixel(315, 15));
+                Is(Color.Blue, bmp.GetPixel(315, 35));
+                // The lines run inside the plot, above the X axis at the bottom padding of 40 px.
+                var plot = Enumerable.Range(0, 250 * 200).Select(i => bmp.GetPixel(50 + i % 250, 30 + i / 250)).ToList();
+                Assert.Contains(plot, c => Same(Color.Red, c));
+                Assert.Contains(plot, c => Same(Color.Blue, c));
+                Assert.All(new[] { 100, 200 }, x => Assert.Contains(new[] { 259, 260, 261 }.Select(y => bmp.GetPixel(x, y)), c => Same(Color.Black, c)));
+            }
+        }
 }
 }
