@@ -2,7 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.IO;
 using System.Linq;
+using DXFLib;
+using DXFLib.Entity;
+using DXFLib.Header;
+using DXFLib.Table;
 using Melmevan;
 using Melmevan.Draw2d;
 using Xunit;
@@ -187,6 +192,92 @@ namespace Tests
                 Assert.Contains(plot, c => Same(Color.Blue, c));
                 Assert.All(new[] { 100, 200 }, x => Assert.Contains(new[] { 259, 260, 261 }.Select(y => bmp.GetPixel(x, y)), c => Same(Color.Black, c)));
             }
+        }
+
+        static Polygon Square(double x, double y, double w) =>
+            new Polygon(new List<PointD> { new PointD(x, y), new PointD(x + w, y), new PointD(x + w, y + w), new PointD(x, y + w) });
+
+        // One of each shape: line, polyline, arc, circle, two-line text, dimension, colour- and hatch-filled polygons.
+        static List<AbstractDrawShape> ExportShapes()
+        {
+            var blue = new LineDrawOption(Color.Blue, 1, LineStyle.Solid);
+            var dimOpt = new DimensionDrawOption
+            {
+                Kind = DimensionKind.Arrow, TextOffsetGear = 1,
+                LineDrawOption = new LineDrawOption(Color.Purple, 1, LineStyle.DashDot), TextDrawOption = TextOpt(Color.Purple),
+            };
+            var hatch = new HatchFillOption { Style = HatchStyle.Horizontal, Argb = new Argb(Color.Green) };
+            return new List<AbstractDrawShape>
+            {
+                new LineDrawShape(new LineShape(new Line(0, 0, 100, 0), new LineDrawOption(Color.Red, 2, LineStyle.Dash))),
+                new PolylineDrawShape(new PolylineShape(new Polyline(new List<PointD> { new PointD(0, 10), new PointD(50, 10), new PointD(50, 40) }), blue)),
+                new ArcDrawShape(new ArcShape(new Arc(new PointD(50, 50), 10, 0, 90), blue)),
+                new CircleDrawShape(new CircleShape(new Arc(new PointD(20, 80), 5), Fill(new ColorFillOption(Color.Yellow), Color.Black))),
+                new TextDrawShape(new TextShape(new PointD(10, 120), "AB\nCD", TextOpt(Color.Black))),
+                new DimensionDrawShape(new Dimension(new Line(0, 150, 100, 150), dimOpt)) { GeomCalc = Calc },
+                new PolygonDrawShape(new PolygonShape(Square(60, 60, 40), Fill(new ColorFillOption(Color.Yellow), Color.Black))),
+                new PolygonDrawShape(new PolygonShape(Square(110, 0, 40), Fill(hatch, Color.Black))),
+            };
+        }
+
+        [Fact]
+        public void ShapesExportToDxfAndReadBack()
+        {
+            var shapes = ExportShapes();
+            var stat = DrawInfoStatistics.Instance;
+            stat.Reset();
+            shapes.ForEach(s => s.SaveDrawInfo(stat));
+            Assert.Equal(new double[] { 0, 0, 150 }, new[] { stat.ExtLeft, stat.ExtBot, stat.ExtRight });
+            Assert.True(stat.ExtTop > 150);
+            Assert.Equal(new[] { LineStyle.Solid, LineStyle.Dash, LineStyle.DashDot }.OrderBy(s => s), stat.LineStyleSet.OrderBy(s => s));
+            Assert.Contains(Color.Green.ToArgb(), stat.ArgbSet);
+            Assert.Equal(FontFamily.GenericSansSerif.Name, stat.FontNameSet.Single());
+            Assert.Equal(new[] { shapes[3], shapes[6] }, stat.FillDrawShapes.Select(p => p.Key));
+
+            var ids = new DxfIdGenerator();
+            var tables = new DxfTables();
+            var ltypes = stat.LineStyleSet.ToDictionary(s => s, s => new DxfLType(s.ToString(), s.ToString())
+                { Pattern = AbstractDrawShape.DefaultPenManager.GetOrgDashPattern(s).Select((v, i) => i % 2 == 0 ? v : -v).ToArray() });
+            ltypes.Values.ToList().ForEach(tables.LTypes.Add);
+            var layer = new DxfLayer { Name = "L1", ColorIndex = 7, LineStyle = "Solid" };
+            tables.Layers.Add(layer);
+            var style = new DxfStyle { Name = "S1", FontName = stat.FontNameSet.Single(), Hdl = ids.NextId };
+            tables.Styles.Add(style);
+            var header = new DxfHeader { ACADVer = "AC1015", ExtMin = new DxfPoint3D(stat.ExtLeft, stat.ExtBot, 0), ExtMax = new DxfPoint3D(stat.ExtRight, stat.ExtTop, 0),
+                LimMin = new DxfPoint3D(), LimMax = new DxfPoint3D(1000, 1000, 0) };
+
+            var path = Path.GetTempFileName();
+            var writer = new DxfWriter(path);
+            header.Write(writer);
+            tables.Write(writer);
+            writer.WriteSectionStart("ENTITIES");
+            var info = new DxfWriterInfo(Calc, ids, writer) { DxfLTypeGetter = s => ltypes[s], DxfStyleGetter = f => style, HatchLinePeriod = 10 };
+            info.Matrix = new Matrix();
+            info.Matrix.Translate(1000, 0);
+            shapes.ForEach(s => s.ToDxf(info, layer));
+            writer.WriteSectionEnd().WriteLine(0, "EOF", false);
+            writer.Close();
+
+            var doc = new DxfReader().Load(path);
+            var es = doc.LayerDict["L1"].Entities;
+            var lines = es.OfType<DxfLine>().ToList();
+            // 1 line, 2 polyline edges, 4 + 4 polygon edges and the horizontal hatch lines.
+            Assert.True(lines.Count > 11);
+            Assert.Equal((1000d, 1100d, "Dash"), (lines[0].P1.X, lines[0].P2.X, lines[0].LType.Name));
+            Assert.Equal(Color.Red.ToArgb(), lines[0].Color.ToArgb());
+            Assert.Contains(lines, l => l.Color.ToArgb() == Color.Green.ToArgb() && l.P1.Y == l.P2.Y && l.P1.X >= 1110);
+            var arc = es.OfType<DxfArc>().Single();
+            Assert.Equal((1050d, 10d, 0d, 90d), (arc.Center.X, arc.Radius, arc.StartAngle, arc.EndAngle));
+            Assert.Equal((1020d, 5d), (es.OfType<DxfCircle>().Single().Center.X, es.OfType<DxfCircle>().Single().Radius));
+            Assert.Equal(new[] { "AB", "CD" }, es.OfType<DxfText>().Select(t => t.Content));
+            Assert.All(es.OfType<DxfText>(), t => Assert.Equal("S1", t.Style));
+            Assert.Equal(0, shapes[0].Bound.Left);
+
+            // Solids and dimensions are written but not read back: count them in the file.
+            var starts = File.ReadAllLines(path).Select(l => l.Trim()).ToList();
+            Assert.Equal(1, starts.Count(l => l == "SOLID"));
+            Assert.Equal(1, starts.Count(l => l == "DIMENSION"));
+            File.Delete(path);
         }
 }
 }
