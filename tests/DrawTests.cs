@@ -8,6 +8,8 @@ using DXFLib;
 using DXFLib.Entity;
 using DXFLib.Header;
 using DXFLib.Table;
+using SfcLib;
+using SfcLib.Model;
 using Melmevan;
 using Melmevan.Draw2d;
 using Xunit;
@@ -278,6 +280,47 @@ namespace Tests
             Assert.Equal(1, starts.Count(l => l == "SOLID"));
             Assert.Equal(1, starts.Count(l => l == "DIMENSION"));
             File.Delete(path);
+        }
+
+        [Fact]
+        public void ShapesExportToSfcAndLoadBack()
+        {
+            var shapes = ExportShapes();
+            var path = Path.GetTempFileName();
+            var writer = new SfcWriter(path);
+            writer.BeginSec("DATA");
+            var info = new SfcWriterInfo(Calc, writer) { HatchLinePeriod = 10 };
+            info.Matrix = new Matrix();
+            info.Matrix.Translate(1000, 0);
+            // Colour-filled circle and polygon become composite curves on layer 2, the rest goes on layer 1.
+            Assert.Equal(new[] { 0, 0, 0, 1, 0, 0, 1, 0 }, shapes.Select(s => s.ToSfcCurveOrgFeatures(info, 2)));
+            shapes.ForEach(s => s.ToSfc(info, 1));
+            writer.EndSec();
+            writer.Close();
+
+            var doc = new SfcDocument();
+            doc.LoadFile(path);
+            File.Delete(path);
+            var curves = doc.Data.TableEntities<SfcCcurveOrg>().Values.OrderBy(c => c.Id).ToList();
+            Assert.Equal(new[] { typeof(SfcCircle), typeof(SfcPolyline) }, curves.Select(c => c.Features.Single().GetType()));
+            Assert.Equal(5, ((SfcPolyline)curves[1].Features[0]).X.Count);
+            Assert.All(curves, c => Assert.Equal((1, 1), (c.Color, c.Flag)));
+
+            var lines = doc.Data.EntitiesList<SfcLine>(1);
+            // Predefined codes for red and the dash type; widths are scaled by 0.2, and 0.4 came after the curves' 0.2.
+            Assert.Equal((2, SfcPredefinedLinetype.GetCodeFrom(DashStyle.Dash), SfcWidth.UserCodeStart + 1, 1000d, 1100d),
+                (lines[0].ColorId, lines[0].LineTypeId, lines[0].LineWidthId, lines[0].Start_x, lines[0].End_x));
+            var green = info.GetColorCode(Color.Green);
+            Assert.Equal(17, info.GetColorCode(Color.Purple));
+            Assert.Equal(18, green);
+            Assert.Contains(lines, l => l.ColorId == green && l.Start_y == l.End_y);
+            Assert.Equal(new[] { 4, 1, 1 }, doc.Data.EntitiesList<SfcPolyline>(1).Select(p => p.ColorId));
+            var arc = doc.Data.EntitiesList<SfcArc>(1).Single();
+            Assert.Equal((1050d, 10d, 0d, 90d, 4), (arc.CenterX, arc.Radius, arc.StartAngle, arc.EndAngle, arc.ColorId));
+            Assert.Equal(5, doc.Data.EntitiesList<SfcCircle>(1).Single().Radius);
+            var texts = doc.Data.EntitiesList<SfcText>(1);
+            Assert.Equal(new[] { "AB", "CD", "100" }, texts.Select(t => t.Str));
+            Assert.All(texts, t => Assert.Equal(1, t.FontId));
         }
 }
 }
