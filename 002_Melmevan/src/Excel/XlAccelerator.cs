@@ -347,7 +347,6 @@ namespace Melmevan.Excel {
                 return;
             }
             XlTpl.Workbook.Worksheets.Delete(TmpSheet.Name);
-            ((IDisposable)TmpSheet).Dispose();
             TmpSheet = null;
         }
 

@@ -341,6 +341,10 @@ namespace Melmevan.Excel
             }
             return FindWithoutInner<T>(m);
         }
+        public virtual XlBlock FindTowardEnd(Predicate<XlBlock> m, bool searchInner = false)
+        {
+            return FindTowardEnd<XlBlock>(m, searchInner);
+        }
         public virtual T FindInner<T>(Predicate<XlBlock> m) where T : XlBlock
         {
             var inner = this.InnerBlock;

@@ -1,6 +1,4 @@
 using ClosedXML.Excel;
-using Melmevan.Excel.Compute;
-using Melmevan.Excel.Fml;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

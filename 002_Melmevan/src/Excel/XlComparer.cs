@@ -196,7 +196,7 @@ namespace Melmevan.Excel {
 
         private void MarkDiff(IXLCell cell) {
             // Marks the cell in memory only; the workbook is never saved here.
-            cell.GetCellRange().Style.Fill.SetBackgroundColor(XLColor.Red);
+            XlUtils.GetCellRange(cell).Style.Fill.SetBackgroundColor(XLColor.Red);
         }
 
         private void SaveDiff(string sheetName, string diff, bool fire = true) {

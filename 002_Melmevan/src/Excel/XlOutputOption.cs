@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using Microsoft.WindowsAPICodePack.Shell;
 using ClosedXML.Excel.Drawings;
 using static Melmevan.Excel.XlUtils;
 using static Melmevan.Util;

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using ClosedXML.Excel;
 using Melmevan;
 using Melmevan.Events;
-using Melmevan.Controls;
 using Melmevan.Excel.Modifiers;
 using ClosedXML.Excel.Drawings;
 
@@ -39,7 +38,7 @@ namespace Melmevan.Excel
         public XLWorkbook Workbook { get; protected set; }
 
         /// <summary> 分割されたシートへの保存オリジナル </summary>
-        public XLWorkbook.SplitSheetSaver SplitSheetSaver { get; protected set; }
+        public SplitSheetSaver SplitSheetSaver { get; protected set; }
 
         /// <summary> 出力オプションのエクセルワークシート取得 </summary>
         public IXLWorksheet OutputOptionSheet { get; protected set; }
@@ -426,7 +425,7 @@ namespace Melmevan.Excel
         /// <param name="rightColIdx">セル範囲指定の右端列インデックス</param>
         public virtual void SetRangeAsString(IXLWorksheet sheet, int topRowIdx, int leftColIdx, int bottomRowIdx, int rightColIdx)
         {
-            sheet.Range(topRowIdx, leftColIdx, bottomRowIdx, rightColIdx).DataType = XLCellValues.Text;
+            sheet.Range(topRowIdx, leftColIdx, bottomRowIdx, rightColIdx).DataType = XLDataType.Text;
         }
 
         /// <summary> 
@@ -722,8 +721,8 @@ namespace Melmevan.Excel
             IXLPicture pic = sheet.AddPicture(tmpFile);
 
             pic.MoveTo(
-                sheet.Cell(topRowIdx, leftColIdx).Address, fromOffset,      // 左上
-                sheet.Cell(botRowIdx, rightColIdx).Address, toOffset        // 右下
+                sheet.Cell(topRowIdx, leftColIdx), fromOffset,      // 左上
+                sheet.Cell(botRowIdx, rightColIdx), toOffset        // 右下
             );
             // AddPicture has already read the file, so it is deleted right after insertion.
             File.Delete(tmpFile);
@@ -798,7 +797,7 @@ namespace Melmevan.Excel
             IXLPicture pic = sheet.AddPicture(tmpFile);
 
             // 指定した行、指定した列で指定したオフセットを設定
-            pic.MoveTo(sheet.Cell(topRowIdx, leftColIdx).Address, fromOffset);  // 左上
+            pic.MoveTo(sheet.Cell(topRowIdx, leftColIdx), fromOffset);  // 左上
             File.Delete(tmpFile);
 
             return pic;
@@ -990,7 +989,7 @@ namespace Melmevan.Excel
         {
             CopyBorder(src, dst);
 
-            dst.Font.CopyFont(src.Font);
+            dst.Font = src.Font;
 
             // FillからPattern～系をコピーしないと背景色が変わらないセルが残る
             CopyFill(src.Fill, dst.Fill);
@@ -1019,7 +1018,6 @@ namespace Melmevan.Excel
         public virtual void CopyFill(IXLFill src, IXLFill dst)
         {
             dst.SetBackgroundColor(src.BackgroundColor);
-            dst.SetPatternBackgroundColor(src.PatternBackgroundColor);
             dst.SetPatternColor(src.PatternColor);
             dst.SetPatternType(src.PatternType);
         }
@@ -1054,8 +1052,8 @@ namespace Melmevan.Excel
                     if (pic.Placement == XLPicturePlacement.MoveAndSize)        // 「AddPictureMoveAndSizeMode」メソッドにより追加された図面の配置方法指定を取得
                     {
                         // 変更されるレンジ中に存在するオブジェクトのミニサイズを取得
-                        var topLeftAdr = pic.TopLeftCellAddress;
-                        var botRightAdr = pic.BottomRightCellAddress;
+                        var topLeftAdr = pic.TopLeftCell.Address;
+                        var botRightAdr = pic.BottomRightCell.Address;
                         var fromOffset = pic.GetOffset(XLMarkerPosition.TopLeft);       // 左上からのオフセットを保存
                         var toOffset = pic.GetOffset(XLMarkerPosition.BottomRight);     // 右下からのオフセットを保存
 
@@ -1070,7 +1068,7 @@ namespace Melmevan.Excel
                     else if (pic.Placement == XLPicturePlacement.Move)     // 「AddPictureMoveMode」メソッドにより追加された図面の配置方法指定を取得
                     {
                         // 変更されるレンジ中に存在するオブジェクトのミニサイズを取得
-                        var topLeftAdr = pic.TopLeftCellAddress;
+                        var topLeftAdr = pic.TopLeftCell.Address;
                         var fromOffset = pic.GetOffset(XLMarkerPosition.TopLeft);       // 左上からのオフセットを保存
 
                         AddPicByMoveMode(
@@ -1246,7 +1244,7 @@ namespace Melmevan.Excel
                 var dstRng = sheet.Range(dstBlock.TopRowIdx, leftColIdx, dstBlock.BottomRowIdx, rightColIdx);
                 // The target is cleared of contents and formats first, so nothing from earlier
                 // output mixes with the copy.
-                dstRng.Clear(XLClearOptions.ContentsAndFormats);
+                dstRng.Clear(XLClearOptions.Contents | XLClearOptions.AllFormats);
                 srcRng.CopyTo(dstRng);
             }
         }
@@ -1260,12 +1258,12 @@ namespace Melmevan.Excel
         /// <returns>重なっている場合はトルー</returns>
         protected virtual bool IsInRange(IXLRange srcRng, IXLPicture pic)
         {
-            if (pic.TopLeftCellAddress.RowNumber > srcRng.LastRow().RowNumber()) { return false; }
-            if (pic.TopLeftCellAddress.ColumnNumber > srcRng.LastColumn().ColumnNumber()) { return false; }
+            if (pic.TopLeftCell.Address.RowNumber > srcRng.LastRow().RowNumber()) { return false; }
+            if (pic.TopLeftCell.Address.ColumnNumber > srcRng.LastColumn().ColumnNumber()) { return false; }
             // The bottom-right anchor cell is treated as exclusive (the "-1"), so a picture ending
             // exactly on the range's first row or column does not count as overlapping.
-            if (pic.BottomRightCellAddress.RowNumber - 1 < srcRng.FirstRow().RowNumber()) { return false; }
-            if (pic.BottomRightCellAddress.ColumnNumber - 1 < srcRng.FirstColumn().ColumnNumber()) { return false; }
+            if (pic.BottomRightCell.Address.RowNumber - 1 < srcRng.FirstRow().RowNumber()) { return false; }
+            if (pic.BottomRightCell.Address.ColumnNumber - 1 < srcRng.FirstColumn().ColumnNumber()) { return false; }
             return true;
         }
 
@@ -1277,7 +1275,7 @@ namespace Melmevan.Excel
         /// <returns>図面の下端の行インデックス</returns>
         public virtual int CalcPicBotRowIdx(IXLPicture pic)
         {
-            int rowIdx = pic.TopLeftCellAddress.RowNumber;
+            int rowIdx = pic.TopLeftCell.Address.RowNumber;
             double totalHeight = 0d;
             // Adds rows until their total height reaches the picture height. With zero-height rows
             // the loop keeps advancing until the height is reached.
@@ -1298,7 +1296,7 @@ namespace Melmevan.Excel
         /// <returns>図面の右端の列インデックス</returns>
         public virtual int CalcPicRightColIdx(IXLPicture pic)
         {
-            int colIdx = pic.TopLeftCellAddress.ColumnNumber;
+            int colIdx = pic.TopLeftCell.Address.ColumnNumber;
             double totalWidth = 0d;
             while (true)
             {
@@ -2861,7 +2859,6 @@ namespace Melmevan.Excel
             // set before this is called.
             this.SplitSheetSaver.Save(sheet);
             sheet.Delete();
-            sheet.Dispose();
 
             Util.CleanMemoryIfOver(this.GCLimition);
         }

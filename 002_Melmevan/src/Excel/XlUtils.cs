@@ -189,7 +189,7 @@ namespace Melmevan.Excel
             {
                 return cell.AsRange();
             }
-            IXLRange mr = cell.Worksheet.FindFistContains(cell);
+            IXLRange mr = cell.MergedRange();
             return mr ?? cell.AsRange();
         }
         #endregion
@@ -273,14 +273,14 @@ namespace Melmevan.Excel
             foreach (var pic in pics)
             {
                 // 如果不在此範圍之下則略過
-                if (pic.TopLeftCellAddress.RowNumber > delRngBotRowIdx)
+                if (pic.TopLeftCell.Address.RowNumber > delRngBotRowIdx)
                 {
                     picBelows.Add(pic);
                     continue;
                 }
 
                 // 計算目前圖形在(不含)上邊界的長度
-                var curPicTopLen = CalcRowsHeight(sheet, 1, pic.TopLeftCellAddress.RowNumber);
+                var curPicTopLen = CalcRowsHeight(sheet, 1, pic.TopLeftCell.Address.RowNumber);
 
                 // 判斷如果不在範圍内則略過
                 if (curPicTopLen >= botLen || curPicTopLen + ((pic.Top + pic.Height) / 72) <= topLen)
@@ -296,10 +296,10 @@ namespace Melmevan.Excel
             var delRowsCount = delRngBotRowIdx - delRngTopRowIdx + 1;
             foreach (var pic in picBelows)
             {
-                var oldAddr = pic.TopLeftCellAddress;
+                var oldAddr = pic.TopLeftCell.Address;
                 // Assumes the rows are already removed, so the anchor moves up by the same count.
                 var newAddr = sheet.Cell(oldAddr.RowNumber - delRowsCount, oldAddr.ColumnNumber).Address;
-                pic.MoveTo(newAddr, pic.Left, pic.Top);
+                pic.MoveTo(sheet.Cell(newAddr), pic.Left, pic.Top);
             }
             return iCnt;
         }
