@@ -58,6 +58,10 @@ namespace Melmevan.Excel {
                         SaveDiff(sheet2.Name, string.Format(Resource.XlCmpWorkbookXx0SheetXx1NotFound, Path.GetFileName(file1), sheet2.Name));
                     }
                 }
+
+                // 差分をマークしたブックは保存する
+                if (Workbook1Changed) workbook1.Save();
+                if (Workbook2Changed) workbook2.Save();
             }
             finally {
                 // Both workbooks are disposed even when loading or comparing throws; a workbook
@@ -195,7 +199,7 @@ namespace Melmevan.Excel {
         }
 
         private void MarkDiff(IXLCell cell) {
-            // Marks the cell in memory only; the workbook is never saved here.
+            // The marked workbook is saved once the comparison ends.
             XlUtils.GetCellRange(cell).Style.Fill.SetBackgroundColor(XLColor.Red);
         }
 

@@ -213,6 +213,10 @@ namespace Melmevan.Excel
                     FullCalculationOnLoad = false,              // 開いたときに再計算しない
                 };
 
+                // 分割されたシートはテンプレートと同じフォルダへ１シートずつ保存する
+                SplitSheetSaver = new SplitSheetSaver(Path.GetDirectoryName(Path.GetFullPath(fullFilename)),
+                    (sheetName) => SplitSheetFileNameGenerator(sheetName));
+
                 ParseOutputOption(outputOptSheetName);          // 出力オプションを解析する
 
                 SetWorkProperties();                // エクセルワークプロパティを設定する
@@ -2855,8 +2859,7 @@ namespace Melmevan.Excel
             StepMng?.UpdateDetail(string.Format("{0}を保存します...", saveSheetName));
 
             sheet.Name = saveSheetName;
-            // The sheet is saved before it is deleted and disposed. SplitSheetSaver must have been
-            // set before this is called.
+            // The sheet is saved before it is deleted. SplitSheetSaver is created by Load.
             this.SplitSheetSaver.Save(sheet);
             sheet.Delete();
 
