@@ -146,12 +146,11 @@ namespace Melmevan.Excel
             // against this text.
             this.Name = rng.FirstCell().GetString();
             this.StartRowIdx = this.EndRowIdx = rng.FirstRow().RowNumber();
-            // The end row is first set to the start row and then replaced by the last used row, so
-            // the block spans from its first row to its last non-empty row. The end column is
-            // likewise the last used column, not the range's own edge.
-            this.EndRowIdx = rng.LastRowUsed().RowNumber();
+            // The block spans every row and column of the (merged) kind cell; ClosedXML 0.95.4 does
+            // not count the rows a merge covers as used, so the range's own edges are taken.
+            this.EndRowIdx = rng.LastRow().RowNumber();
             this.StartColIdx = rng.FirstColumn().ColumnNumber();
-            this.EndColIdx = rng.LastColumnUsed().ColumnNumber();
+            this.EndColIdx = rng.LastColumn().ColumnNumber();
         }
 
         public string GetPath()

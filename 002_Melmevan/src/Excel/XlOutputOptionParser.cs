@@ -48,7 +48,7 @@ namespace Melmevan.Excel {
 
             // A blank sheet name means no options sheet; OutputOption stays empty but non-null.
             if (outputOptSheetName.Trim() != "") {            
-                OutputOptionSheet = Workbook.Worksheet(outputOptSheetName);
+                OutputOptionSheet = XlTpl.GetSheet(outputOptSheetName);
                 // A missing sheet is reported as an error message and parsing stops without an
                 // exception.
                 if (OutputOptionSheet == null) {

@@ -2983,9 +2983,7 @@ namespace Melmevan.Excel
                 return null;
             }
 
-            // Worksheet(name) throws for a missing sheet rather than returning null, so this null
-            // check does not catch that case.
-            IXLWorksheet nominalSheet = Workbook.Worksheet(sheetName);
+            IXLWorksheet nominalSheet = GetSheet(sheetName);
             if (nominalSheet == null)
             {
                 this.FireMsg(

@@ -10,11 +10,11 @@ namespace Melmevan.Excel.Modifiers
         public override void Execute(List<string> args)
         {
             base.Execute(args);
-            // Arguments are compared as text: when 1 equals 2 the output is argument 3, otherwise
+            // Arguments are compared as text: when 0 equals 1 the output is argument 2, otherwise
             // argument 0.
-            if (this.GetParams(1) == this.GetParams(2))
+            if (this.GetParams(0) == this.GetParams(1))
             {
-                this.Result = this.GetParams(3);
+                this.Result = this.GetParams(2);
             }
             else
             {
