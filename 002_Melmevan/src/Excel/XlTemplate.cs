@@ -2173,6 +2173,7 @@ namespace Melmevan.Excel
             // Keyed by a fresh int[] per cell, so lookup by value never matches. The dictionary is
             // only ever enumerated, so each key is used once.
             Dictionary<int[], string> fList = new Dictionary<int[], string>();  // 出力範囲中の数式を保存しておく用
+            Dictionary<int[], IXLRichText> rtList = new Dictionary<int[], IXLRichText>();  // 出力範囲中のリッチテキストを保存しておく用
             for (int i = 0, rowIdx = sRowIdx; i < rowCount; i++, rowIdx++)
             {
                 object[] rows = new object[colCount];  // 行データ（一時用）
@@ -2197,6 +2198,13 @@ namespace Melmevan.Excel
                         // 数式以外の場合はクリアする
                         ConvertCellValueToSpecified(cell, specified, out orgValue, out newValue);
                     }
+                    // InsertData (ClosedXML 0.95.4) cannot write rich text, so it is pasted as text and
+                    // put back afterwards
+                    if (newValue is IXLRichText)
+                    {
+                        rtList[new int[] { rowIdx, colIdx }] = (IXLRichText)newValue;
+                        newValue = newValue.ToString();
+                    }
 
                     rows[j] = newValue;
                     orgRows[j] = orgValue;
@@ -2217,6 +2225,12 @@ namespace Melmevan.Excel
             foreach (int[] k in fList.Keys)
             {
                 sheet.Cell(k[0], k[1]).FormulaA1 = fList[k];
+            }
+
+            // rtListに退避されたリッチテキストを書き戻す
+            foreach (int[] k in rtList.Keys)
+            {
+                sheet.Cell(k[0], k[1]).Value = rtList[k];
             }
         }
 
@@ -2395,6 +2409,7 @@ namespace Melmevan.Excel
             // Keyed by a fresh int[] per cell, so lookup by value never matches. The dictionary is
             // only ever enumerated, which is enough to restore the formulas.
             Dictionary<int[], string> fList = new Dictionary<int[], string>();  // 出力範囲中の数式を保存しておく用
+            Dictionary<int[], IXLRichText> rtList = new Dictionary<int[], IXLRichText>();  // 出力範囲中のリッチテキストを保存しておく用
             for (int i = 0, rowIdx = sRowIdx; i < rowCount; i++, rowIdx++)
             {
                 object[] rows = new object[colCount];  // 行データ（一時用）
@@ -2417,6 +2432,13 @@ namespace Melmevan.Excel
                     {
                         ConvertCellValue(cell, data, out orgValue, out newValue);
                     }
+                    // InsertData (ClosedXML 0.95.4) cannot write rich text, so it is pasted as text and
+                    // put back afterwards
+                    if (newValue is IXLRichText)
+                    {
+                        rtList[new int[] { rowIdx, colIdx }] = (IXLRichText)newValue;
+                        newValue = newValue.ToString();
+                    }
 
                     rows[j] = newValue;
                     orgRows[j] = orgValue;
@@ -2436,6 +2458,12 @@ namespace Melmevan.Excel
             foreach (int[] k in fList.Keys)
             {
                 sheet.Cell(k[0], k[1]).FormulaA1 = fList[k];
+            }
+
+            // rtListに退避されたリッチテキストを書き戻す
+            foreach (int[] k in rtList.Keys)
+            {
+                sheet.Cell(k[0], k[1]).Value = rtList[k];
             }
 
             data.FireApplied(rng, orgValues, newValues);

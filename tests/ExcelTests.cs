@@ -1,0 +1,287 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using ClosedXML.Excel;
+using ClosedXML.Excel.Drawings;
+using Melmevan;
+using Melmevan.Excel;
+using Melmevan.Excel.Modifiers;
+using Xunit;
+
+namespace Tests
+{
+    public class ExcelTests
+    {
+        // A template subclass drives the blocks through the protected parse methods, as a report does.
+        class ReportTpl : XlTemplate
+        {
+            public XlBlock Block(string name)
+            {
+                ParseTextBlock(OutputOption.FindBlockOption(name));
+                return BlockManager.FindTplBlocks(name)[0];
+            }
+            public XlTable Table(string name) { return CreateTableBlock(OutputOption.FindBlockOption(name)); }
+        }
+
+        class UpperModifier : XlAbstractModifier
+        {
+            public UpperModifier(XlTemplate tpl) : base(tpl) { }
+            public override string Name => "Upper";
+            public override void Execute(List<string> args) { base.Execute(args); Result = GetString(0).ToUpper(); }
+        }
+
+        static string NewDir()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "xltest_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        // Writes one block of the output-option sheet from row; each entry is "sub|item|value",
+        // where a sub name "Img*2" starts a sub-block over 2 rows. Returns the next free row.
+        static int Opt(IXLWorksheet ws, int row, string name, params string[] rows)
+        {
+            ws.Cell(row, 1).SetValue(name);
+            if (rows.Length > 1) ws.Range(row, 1, row + rows.Length - 1, 1).Merge();
+            for (int i = 0; i < rows.Length; i++)
+            {
+                var p = rows[i].Split('|');
+                if (p[0] != "")
+                {
+                    var s = p[0].Split('*');
+                    ws.Cell(row + i, 2).SetValue(s[0]);
+                    if (s.Length > 1) ws.Range(row + i, 2, row + i + int.Parse(s[1]) - 1, 2).Merge();
+                }
+                ws.Cell(row + i, 3).SetValue(p[1]);
+                ws.Cell(row + i, 4).SetValue(p[2]);
+            }
+            return row + rows.Length;
+        }
+
+        static IXLWorksheet OptSheet(XLWorkbook wb)
+        {
+            var ws = wb.AddWorksheet("出力設定");
+            ws.Cell(1, 1).SetValue("区分");
+            ws.Cell(1, 3).SetValue("設定項目");
+            ws.Cell(1, 4).SetValue("設定値");
+            Opt(ws, 3, "共通設定", "|タイトル|帳票テスト", "シート設定|用紙サイズ|A4");
+            return ws;
+        }
+
+        [Fact]
+        public void FillTemplateAndSave()
+        {
+            var dir = NewDir();
+            string tplFile = Path.Combine(dir, "tpl.xlsx"), outFile = Path.Combine(dir, "out.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.AddWorksheet("Sheet1");
+                ws.Cell("A1").SetValue("{name}様");
+                ws.Cell("A2").SetValue("{code|txt}");
+                ws.Cell("A3").SetValue("{code}");
+                ws.Cell("A4").SetValue("{price}");
+                ws.Cell("A5").RichText.AddText("宛先: ").SetBold();
+                ws.Cell("A5").RichText.AddText("{name}");
+                ws.Cell("A6").FormulaA1 = "LEN(\"{name}\")";
+                ws.PageSetup.Header.Center.AddText("{title}");
+                ws.PageSetup.Footer.Left.AddText("{name}");
+                wb.SaveAs(tplFile);
+            }
+
+            var tpl = new XlTemplate();
+            tpl.Load(tplFile);
+            var data = new XlOutputData();
+            data["name"] = "Taro";
+            data["code"] = "007";
+            data["price"] = "1,234";
+            data["title"] = "A&B";
+            tpl.ApplyDataToBook(data);
+            Assert.True(tpl.TryToSave(ex => false));
+            tpl.SaveTo(outFile);
+            tpl.Close();
+            Assert.Null(tpl.Workbook);
+
+            foreach (var file in new[] { outFile, tplFile })
+            {
+                using (var wb = new XLWorkbook(file))
+                {
+                    var ws = wb.Worksheet("Sheet1");
+                    Assert.Equal("Taro様", ws.Cell("A1").GetString());
+                    Assert.Equal(XLDataType.Text, ws.Cell("A2").DataType);
+                    Assert.Equal("007", ws.Cell("A2").GetString());
+                    Assert.Equal(7.0, ws.Cell("A3").GetDouble());
+                    Assert.Equal(1234.0, ws.Cell("A4").GetDouble());
+                    Assert.True(ws.Cell("A5").HasRichText);
+                    Assert.Equal("宛先: Taro", ws.Cell("A5").RichText.Text);
+                    Assert.True(ws.Cell("A5").RichText.First().Bold);
+                    Assert.Equal("LEN(\"{name}\")", ws.Cell("A6").FormulaA1);
+                    Assert.Equal("A&&B", ws.PageSetup.Header.Center.GetText(XLHFOccurrence.OddPages));
+                    Assert.Equal("Taro", ws.PageSetup.Footer.Left.GetText(XLHFOccurrence.OddPages));
+                }
+            }
+        }
+
+        [Theory]
+        [InlineData("{v|ConvertIf(a,甲)}", "a", "甲")]
+        [InlineData("{v|ConvertIf(a,甲)}", "b", "b")]
+        [InlineData("{v|ConvertNum(0,なし)}", "0.0", "なし")]
+        [InlineData("{v|ConvertNum(0,なし)}", "3", "3")]
+        [InlineData("{v|BoolTo(有,無)}", "True", "有")]
+        [InlineData("{v|BoolTo(有,無)}", "no", "無")]
+        [InlineData("[{v|BoolToCS}]", "false", "[]")]
+        [InlineData("{v|BoolToCS}", "1", "1")]
+        [InlineData("{v|BoolToCH}", "TRUE", "○")]
+        [InlineData("{v|BoolToCH}", "False", "-")]
+        [InlineData("{v|ZeroToHyphen}", "0.00", "-")]
+        [InlineData("{v|ZeroToHyphen}", "12", "12")]
+        [InlineData("{v|SameToHyphen(abc)}", "abc", "-")]
+        [InlineData("{v|SameToHyphen(abc)}", "abd", "abd")]
+        [InlineData("{v|Upper}-{v}", "ab", "AB-ab")]
+        [InlineData("{v|Nothing}{w}", "ab", "ab{w}")]
+        public void ModifiersConvertValues(string txt, string value, string expected)
+        {
+            var tpl = new XlTemplate();
+            tpl.RegistModifier(new UpperModifier(tpl));
+            var msgs = new List<ProcessMsgKind>();
+            tpl.MsgUpdated += (s, e) => msgs.Add(e.Kind);
+            var data = new XlOutputData();
+            data["v"] = value;
+            Assert.Equal(expected, tpl.ConvertVarAsString(data, txt));
+            // An unknown modifier keeps the value and is reported as an error.
+            Assert.Equal(txt.Contains("Nothing") ? 1 : 0, msgs.Count(k => k == ProcessMsgKind.Error));
+        }
+
+        [Fact]
+        public void ModifierWithoutItsArgumentsThrows()
+        {
+            var tpl = new XlTemplate();
+            var data = new XlOutputData();
+            data["v"] = "a";
+            Assert.Throws<Exception>(() => tpl.ConvertVarAsString(data, "{v|ConvertIf(a)}"));
+        }
+
+        // 帳票: title row, table (header + odd/even rows), total row and a memo row repeated per record.
+        static string ReportTemplate(string dir)
+        {
+            var file = Path.Combine(dir, "report.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.AddWorksheet("帳票");
+                ws.Cell("A1").SetValue("帳票: {title}");
+                ws.Cell("A2").SetValue("No"); ws.Cell("B2").SetValue("品名"); ws.Cell("C2").SetValue("数量");
+                for (int r = 3; r <= 4; r++)
+                {
+                    ws.Cell(r, 1).SetValue("{no}"); ws.Cell(r, 2).SetValue("{item}"); ws.Cell(r, 3).SetValue("{qty}");
+                }
+                ws.Cell("A4").Style.Fill.BackgroundColor = XLColor.LightGray;
+                ws.Range("A4:C4").Style.Border.BottomBorder = XLBorderStyleValues.Thick;
+                ws.Cell("A5").SetValue("合計"); ws.Cell("C5").SetValue("{total}");
+                ws.Cell("A6").SetValue("{memo}");
+                ws.Cell("A7").SetValue("{pic}"); ws.Cell("C9").SetValue("end");
+                var opt = OptSheet(wb);
+                int row = Opt(opt, 5, "ヘッダ", "|シート|帳票", "|出力範囲|A1:C1");
+                row = Opt(opt, row, "明細", "|シート|帳票", "|出力範囲|A2:C4", "|ヘッダー|A2:C2", "|データ行|A3:C4");
+                row = Opt(opt, row, "合計", "|シート|帳票", "|出力範囲|A5:C5");
+                row = Opt(opt, row, "メモ", "|シート|帳票", "|出力範囲|A6:C6");
+                Opt(opt, row, "図", "|シート|帳票", "|出力範囲|A7:C9", "Img*3|出力範囲|A8:B9", "|余白|2,3,4,5", "|枠幅|1");
+                wb.SaveAs(file);
+            }
+            return file;
+        }
+
+        static XlOutputData Data(params string[] kv)
+        {
+            var d = new XlOutputData();
+            for (int i = 0; i < kv.Length; i += 2) d[kv[i]] = kv[i + 1];
+            return d;
+        }
+
+        [Fact]
+        public void BlocksAndTablesRepeatPerRecord()
+        {
+            var dir = NewDir();
+            var tpl = new ReportTpl();
+            tpl.Load(ReportTemplate(dir), "出力設定");
+            Assert.Equal("帳票テスト", tpl.Workbook.Properties.Title);
+            Assert.Equal("A4", tpl.OutputOption.FindBlockOption("共通設定").GetSubBlockOption("シート設定").GetString("", "用紙サイズ"));
+            Assert.Equal("Img", tpl.OutputOption.FindBlockOption("図").GetSubBlockOption("Img").GetPath().Split('/')[1]);
+
+            var header = tpl.Block("ヘッダ");
+            var table = tpl.Table("明細");
+            var total = tpl.Block("合計");
+            var memo = tpl.Block("メモ");
+            Assert.Same(table, header.Next);
+            Assert.Same(memo, total.Next);
+
+            header.ApplyData(Data("title", "4月"));
+            var items = new[] { "りんご", "みかん", "ぶどう" };
+            var rows = tpl.CreateTableRowData(table, items.Select((it, i) => Data("no", (i + 1).ToString(), "item", it, "qty", (i * 2 + 3).ToString())).ToList());
+            Assert.Equal(3, rows.Count);
+            Assert.Equal(new[] { 3, 4, 5 }, rows.Select(b => b.TopRowIdx));
+            Assert.Equal(6, total.TopRowIdx);
+            total.ApplyData(Data("total", "15"));
+
+            var accel = new XlAccelerator(tpl, "帳票", memo);
+            foreach (var m in new[] { "M1", "M2" })
+            {
+                accel.DoInsertAbove(tmp => tmp.ApplyData(Data("memo", m)));
+            }
+            memo.Delete();
+            Assert.Equal(8, total.Next.Next.TopRowIdx);
+
+            var ws = tpl.GetSheet("帳票");
+            Assert.Equal("帳票: 4月", ws.Cell("A1").GetString());
+            Assert.Equal(new[] { "1りんご3", "2みかん5", "3ぶどう7" }, new[] { 3, 4, 5 }.Select(r => ws.Cell(r, 1).GetString() + ws.Cell(r, 2).GetString() + ws.Cell(r, 3).GetString()));
+            // The odd rows keep the odd template's fill, the even row the even one's, and the last row the table's bottom border.
+            Assert.Equal(ws.Cell("A3").Style.Fill.BackgroundColor, ws.Cell("A5").Style.Fill.BackgroundColor);
+            Assert.Equal(XLColor.LightGray, ws.Cell("A4").Style.Fill.BackgroundColor);
+            Assert.Equal(XLBorderStyleValues.Thick, ws.Cell("B5").Style.Border.BottomBorder);
+            Assert.Equal(15.0, ws.Cell("C6").GetDouble());
+            Assert.Equal("M1", ws.Cell("A7").GetString());
+            Assert.Equal("M2", ws.Cell("A8").GetString());
+            Assert.Equal("{pic}", ws.Cell("A9").GetString());
+            tpl.Close();
+        }
+
+        [Fact]
+        public void MissingOptionSheetIsReported()
+        {
+            var dir = NewDir();
+            var tpl = new ReportTpl();
+            var msgs = new List<string>();
+            tpl.MsgUpdated += (s, e) => { if (e.Kind == ProcessMsgKind.Error) msgs.Add(e.Message); };
+            tpl.Load(ReportTemplate(dir), "設定なし");
+            Assert.Single(msgs);
+            Assert.Null(tpl.OutputOption.FindBlockOption("明細"));
+            tpl.Close();
+        }
+
+        [Fact]
+        public void PictureIsInsertedIntoItsBlock()
+        {
+            var dir = NewDir();
+            var tpl = new ReportTpl();
+            tpl.Load(ReportTemplate(dir), "出力設定");
+            var block = tpl.Block("図");
+            var pic = tpl.InsertPicture(block, "Img", new Bitmap(40, 30), false);
+            Assert.Equal("A8", pic.TopLeftCell.Address.ToString());
+            Assert.Equal("C10", pic.BottomRightCell.Address.ToString());
+            Assert.Equal(new Point(2, 3), pic.GetOffset(XLMarkerPosition.TopLeft));
+            Assert.Null(tpl.InsertPicture(block, "NoImg", new Bitmap(4, 3), false));
+
+            var imgBlock = block.FindInnerByDataKind<XlBlock>("Img");
+            tpl.AdjustHeightToFitImage(imgBlock, new Bitmap(40, 30));
+            Assert.Equal((30 + 3 + 5) * 0.75, tpl.GetSheet("帳票").Row(8).Height, 3);
+
+            var outFile = Path.Combine(dir, "pic.xlsx");
+            tpl.SaveTo(outFile);
+            tpl.Close();
+            using (var wb = new XLWorkbook(outFile))
+            {
+                Assert.Single(wb.Worksheet("帳票").Pictures);
+            }
+        }
+    }
+}
