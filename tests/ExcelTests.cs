@@ -283,5 +283,123 @@ namespace Tests
                 Assert.Single(wb.Worksheet("帳票").Pictures);
             }
         }
+            [Fact]
+        public void PageBreaksFollowEachBlockType()
+        {
+            var dir = NewDir();
+            var file = Path.Combine(dir, "pages.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.AddWorksheet("改頁");
+                for (int r = 1; r <= 21; r++) { ws.Cell(r, 1).SetValue("行" + r); ws.Row(r).Height = 100; }
+                var opt = OptSheet(wb);
+                int row = 5;
+                foreach (var b in new[] { "先頭|1|", "強制|2|強制挿入", "無視|3:9|無視", "自動|10|", "一番目|11|1番目強制挿入",
+                    "二番目|12|2番目以降強制挿入", "収まり|13:18|現在のページに収まれない場合挿入", "溢れ|19|現在のページに収まれない場合挿入" })
+                {
+                    var p = b.Split('|');
+                    var rows = p[1].Split(':');
+                    row = Opt(opt, row, p[0], "|シート|改頁", "|出力範囲|A" + rows[0] + ":A" + rows[rows.Length - 1], "|改ページ|" + p[2]);
+                }
+                Opt(opt, row, "末尾", "|シート|改頁", "|出力範囲|A20:A21", "PageGlue*2|出力範囲|A20:A21", "|調整行|2");
+                wb.SaveAs(file);
+            }
+
+            var tpl = new ReportTpl();
+            tpl.Load(file, "出力設定");
+            var head = tpl.Block("先頭");
+            foreach (var name in new[] { "強制", "無視", "自動", "一番目", "二番目", "収まり", "溢れ", "末尾" }) tpl.Block(name);
+            // One more record of each of the two blocks that break by their order.
+            tpl.BlockManager.FindTplBlocks("一番目")[0].InsertBelow();
+            tpl.BlockManager.FindTplBlocks("二番目")[0].InsertBelow();
+
+            Assert.True(tpl.SetPageBreak(head));
+            var ws2 = tpl.GetSheet("改頁");
+            Assert.Equal(new[] { 1, 9, 10, 13, 20 }, ws2.PageSetup.RowBreaks);
+            Assert.Equal(XLPaperSize.A4Paper, ws2.PageSetup.PaperSize);
+            // The glue row stretches to fill the rest of the last page.
+            var glue = tpl.BlockManager.FindTplBlocks("末尾")[0].FindInner<XlPageGlueBlock>(b => b is XlPageGlueBlock);
+            Assert.Equal(new[] { 23 }, glue.GetAdjustRowIndexes());
+            Assert.InRange(ws2.Row(23).Height, 400, 700);
+            tpl.Close();
+        }
+
+        [Fact]
+        public void FullSheetIsSavedOutAndSplit()
+        {
+            var dir = NewDir();
+            var tpl = new ReportTpl();
+            tpl.Load(ReportTemplate(dir), "出力設定");
+            var table = tpl.Table("明細");
+            var old = tpl.GetSheet("帳票");
+
+            int idx;
+            var name = tpl.NewSplitSheetName(old.Name, out idx);
+            Assert.Equal("帳票(2)", name);
+            Assert.Equal(2, idx);
+            Assert.Equal("帳票(3)", tpl.NewSplitSheetName(name, out idx));
+            Assert.Equal(3, idx);
+
+            var newSheet = tpl.Workbook.AddWorksheet(name);
+            tpl.SplitOutTplSheet(old, newSheet);
+            Assert.Same(newSheet, tpl.CurrentOutTplSheet);
+            Assert.Equal(name, table.SheetName);
+            Assert.Same(table, tpl.BlockManager.GetHeader(newSheet));
+
+            tpl.SaveOutTplSheet(old, "帳票(1)");
+            Assert.Null(tpl.GetSheet("帳票(1)"));
+            using (var wb = new XLWorkbook(Path.Combine(dir, "帳票(1).xlsx")))
+            {
+                Assert.Equal("帳票: {title}", wb.Worksheet("帳票(1)").Cell("A1").GetString());
+            }
+
+            tpl.MaxRowCountPerXlSheet = 0;
+            Assert.Equal(16383, tpl.MaxRowCountPerXlSheet);
+            tpl.MaxRowCountPerXlSheet = 20000;
+            Assert.Equal(16383, tpl.MaxRowCountPerXlSheet);
+            tpl.MaxRowCountPerXlSheet = 100;
+            Assert.Equal(100, tpl.MaxRowCountPerXlSheet);
+            tpl.Close();
+        }
+
+        [Fact]
+        public void WorkbooksAreComparedCellByCell()
+        {
+            var dir = NewDir();
+            string f1 = Path.Combine(dir, "a.xlsx"), f2 = Path.Combine(dir, "b.xlsx");
+            foreach (var f in new[] { f1, f2 })
+            {
+                using (var wb = new XLWorkbook())
+                {
+                    var ws = wb.AddWorksheet("S");
+                    ws.Cell("A1").SetValue(1);
+                    ws.Cell("A2").SetValue(f == f1 ? "x" : "y");
+                    ws.Cell("B1").SetValue("b").Style.Font.Bold = f == f1;
+                    if (f == f2) wb.AddWorksheet("T").Cell("A1").SetValue(1);
+                    wb.SaveAs(f);
+                }
+            }
+
+            var cmp = new XlComparer();
+            var found = new List<string>();
+            cmp.DifferenceFound += (s, msg) => found.Add(msg);
+            cmp.Comapre(f1, true, f2, false);
+            Assert.Equal(2, cmp.DiffCount);
+            Assert.Equal(new[] { "S", "T" }, cmp.SheetDiffList.Select(p => p.Key));
+            Assert.Equal(2, found.Count);
+
+            cmp.AllowCheckStyle = true;
+            cmp.Comapre(f1, true, f2, false);
+            Assert.Equal(3, cmp.DiffCount);
+            Assert.Equal(2, cmp.SheetDiffList[0].Value.Count);
+
+            using (var wb1 = new XLWorkbook(f1))
+            using (var wb2 = new XLWorkbook(f2))
+            {
+                Assert.Equal(XLColor.Red, wb1.Worksheet("S").Cell("A2").Style.Fill.BackgroundColor);
+                Assert.NotEqual(XLColor.Red, wb1.Worksheet("S").Cell("A1").Style.Fill.BackgroundColor);
+                Assert.NotEqual(XLColor.Red, wb2.Worksheet("S").Cell("A2").Style.Fill.BackgroundColor);
+            }
+        }
     }
 }
