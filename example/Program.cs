@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using DXFLib;
 using DXFLib.Table;
+using Melmevan.Excel;
 using SfcLib.Model;
 
 namespace Example
@@ -8,7 +10,8 @@ namespace Example
     /// <summary>
     /// A caller of the libraries: reads the DXF file named by the first argument, prints each layer with
     /// the number of its entities, and writes the drawing to the file named by the second argument.
-    /// Given an SFC file (.sfc), it prints each layer with the number of its features.
+    /// Given an SFC file (.sfc), it prints each layer with the number of its features; given an Excel
+    /// template (.xlsx), an output file and name=value pairs, it fills the template and saves the output.
     /// </summary>
     internal static class Program
     {
@@ -16,11 +19,13 @@ namespace Example
         {
             if (args.Length < 1)
             {
-                Console.Error.WriteLine("usage: Example.exe <in.dxf> [out.dxf] | <in.sfc>");
+                Console.Error.WriteLine("usage: Example.exe <in.dxf> [out.dxf] | <in.sfc> | <template.xlsx> <out.xlsx> [name=value ...]");
                 return 1;
             }
             if (args[0].EndsWith(".sfc", StringComparison.OrdinalIgnoreCase))
                 return PrintSfc(args[0]);
+            if (args[0].EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase) && args.Length > 1)
+                return FillTemplate(args[0], args[1], args.Skip(2));
             var doc = new DxfReader().Load(args[0]);
             foreach (var layer in doc.LayerDict.Values)
                 Console.WriteLine($"{layer.Name}\t{layer.Entities.Count}");
@@ -36,6 +41,22 @@ namespace Example
             var code = 0;
             foreach (SfcLayer layer in sfc.Data.LayerList())
                 Console.WriteLine($"{layer.LayerName}\t{sfc.Data.EntitiesList<SfcFeature>(++code).Count}");
+            return 0;
+        }
+
+        private static int FillTemplate(string template, string output, System.Collections.Generic.IEnumerable<string> pairs)
+        {
+            var tpl = new XlTemplate();
+            tpl.Load(template);
+            var data = new XlOutputData();
+            foreach (var pair in pairs)
+            {
+                var p = pair.Split(new[] { '=' }, 2);
+                data[p[0]] = p[1];
+            }
+            tpl.ApplyDataToBook(data);
+            tpl.SaveTo(output);
+            tpl.Close();
             return 0;
         }
 
