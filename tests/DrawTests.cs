@@ -322,5 +322,66 @@ namespace Tests
             Assert.Equal(new[] { "AB", "CD", "100" }, texts.Select(t => t.Str));
             Assert.All(texts, t => Assert.Equal(1, t.FontId));
         }
+
+        [Fact]
+        public void LayerListOwnersSelectionCopyAndRemoval()
+        {
+            var opt = new LineDrawOption(Color.Black, 1, LineStyle.Solid);
+            var layers = new AbstractDrawLayerList<Kind>(Calc);
+            layers.AddLine(null, Kind.CoordLine, 0, 0, 10, 0, opt, true, true);
+            layers.AddLine("a", Kind.CoordLine, 0, 5, 10, 5, opt, true, true);
+            layers.AddLine("a", Kind.ChartLine, 0, 8, 10, 8, opt);
+            Assert.Null(layers.AddText("a", Kind.CoordText, "", new PointD(), TextOpt(Color.Black)));
+            Assert.Equal(3, layers.GetShapeCount());
+
+            // A shape without an owner, or one that is not selectable, selects nothing.
+            Assert.Empty(layers.SelectObjects(new PointD(5, 0), 1, Calc));
+            Assert.Empty(layers.SelectObjects(new PointD(5, 8), 1, Calc));
+            Assert.Equal("a", layers.SelectObjects(new PointD(5, 5), 1, Calc).Single());
+            Assert.Single(layers.SelectDrawShapes(new RectangleD(-1, 4, 12, 5), true, new List<Kind> { Kind.ChartLine }, Calc));
+
+            var copy = new AbstractDrawLayerList<Kind>(Calc);
+            layers.CopyTo(copy);
+            Assert.Equal(2, copy.GetShapeCount());
+            layers.RemoveShapeOf("a");
+            Assert.Equal(1, layers.GetShapeCount());
+            Assert.Empty(layers.GetObjectDrawShapes("a"));
+
+            var pos = layers.CalcTextPos(0, 100, 0, 20, new TextDrawOption { LineAligment = StringAlignment.Far, Alignment = StringAlignment.Center },
+                new System.Windows.Forms.Padding(1));
+            Assert.Equal((99d, 10d), (pos.X, pos.Y));
+        }
+
+        [Fact]
+        public void PenScaleAxisStepAndExportCodeRules()
+        {
+            // Widths and dash lengths are divided by the scale; widths under 1 count as 1.
+            var pens = new PenManager();
+            var dash = pens.Make(2, Color.Red, LineStyle.Dash, 4);
+            Assert.Equal(2f, dash.Width);
+            Assert.Equal(new[] { 6f, 2.5f }, pens.GetDashPattern(2, LineStyle.Dash, 2));
+            Assert.Equal(0.5f, pens.Make(2, Color.Red, LineStyle.Dot, 0.3f).Width);
+            Assert.Equal(0f, pens.Make(2, Color.Red, LineStyle.Solid, 0).Width);
+
+            // The step is rounded up to a multiple of minStep and the ends snap to it.
+            var x = new XCoordOption();
+            x.Update(3, 1, 0, 7);
+            Assert.Equal((0d, 9d, 3d, 3), (x.MinCoord, x.MaxCoord, x.Step, x.SplitCount));
+            x.Update(10, 5, 0, 12);
+            Assert.Equal(new[] { "0", "5", "10", "15" }, x.GenerateCoords().Select(c => c.XDescription));
+
+            // Fonts are numbered from 1 in order of first use; no name gives -1.
+            var info = new SfcWriterInfo(Calc, null);
+            Assert.Equal(new[] { 1, 2, 1, -1 }, new[] { "A", "B", "A", "" }.Select(info.GetTextFontCode));
+            Assert.Equal(new[] { 1, 17, 18, 17 }, new[] { Color.Black, Color.Olive, Color.Navy, Color.Olive }.Select(info.GetColorCode));
+            Assert.Equal(new[] { 5, 11, 5 }, new[] { 2.5, 3, 2.5 }.Select(info.GetLineWidthCode));
+
+            // A shape with a negative export layer kind is left out of the statistics.
+            var stat = DrawInfoStatistics.Instance;
+            stat.Reset();
+            new LineDrawShape(new LineShape(new Line(0, 0, 5, 5), new LineDrawOption(Color.Red, 1, LineStyle.Dot))) { ExportLayerKind = -1 }.SaveDrawInfo(stat);
+            Assert.Empty(stat.LineStyleSet);
+            Assert.True(stat.ExtLeft > stat.ExtRight);
+        }
 }
 }
