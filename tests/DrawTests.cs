@@ -116,7 +116,7 @@ namespace Tests
             Assert.Same(a.DrawOption, b.DrawOption);
             Assert.Equal(new long[] { 1, 1, 2 }, new[] { a.DrawOptionId, b.DrawOptionId, c2.DrawOptionId });
         }
-    
+
         [Fact]
         public void TableOfTextCellsLaysOutAndDraws()
         {
