@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using ClosedXML.Excel;
 using Melmevan;
 using Melmevan.Events;
-using Melmevan.Controls;
 using Melmevan.Excel.Modifiers;
 using ClosedXML.Excel.Drawings;
 
@@ -39,7 +38,7 @@ namespace Melmevan.Excel
         public XLWorkbook Workbook { get; protected set; }
 
         /// <summary> 分割されたシートへの保存オリジナル </summary>
-        public XLWorkbook.SplitSheetSaver SplitSheetSaver { get; protected set; }
+        public SplitSheetSaver SplitSheetSaver { get; protected set; }
 
         /// <summary> 出力オプションのエクセルワークシート取得 </summary>
         public IXLWorksheet OutputOptionSheet { get; protected set; }
@@ -213,6 +212,10 @@ namespace Melmevan.Excel
                     ForceFullCalculation = false,               // 再計算強制フラグＯＦＦ
                     FullCalculationOnLoad = false,              // 開いたときに再計算しない
                 };
+
+                // 分割されたシートはテンプレートと同じフォルダへ１シートずつ保存する
+                SplitSheetSaver = new SplitSheetSaver(Path.GetDirectoryName(Path.GetFullPath(fullFilename)),
+                    (sheetName) => SplitSheetFileNameGenerator(sheetName));
 
                 ParseOutputOption(outputOptSheetName);          // 出力オプションを解析する
 
@@ -426,7 +429,7 @@ namespace Melmevan.Excel
         /// <param name="rightColIdx">セル範囲指定の右端列インデックス</param>
         public virtual void SetRangeAsString(IXLWorksheet sheet, int topRowIdx, int leftColIdx, int bottomRowIdx, int rightColIdx)
         {
-            sheet.Range(topRowIdx, leftColIdx, bottomRowIdx, rightColIdx).DataType = XLCellValues.Text;
+            sheet.Range(topRowIdx, leftColIdx, bottomRowIdx, rightColIdx).DataType = XLDataType.Text;
         }
 
         /// <summary> 
@@ -722,8 +725,8 @@ namespace Melmevan.Excel
             IXLPicture pic = sheet.AddPicture(tmpFile);
 
             pic.MoveTo(
-                sheet.Cell(topRowIdx, leftColIdx).Address, fromOffset,      // 左上
-                sheet.Cell(botRowIdx, rightColIdx).Address, toOffset        // 右下
+                sheet.Cell(topRowIdx, leftColIdx), fromOffset,      // 左上
+                sheet.Cell(botRowIdx, rightColIdx), toOffset        // 右下
             );
             // AddPicture has already read the file, so it is deleted right after insertion.
             File.Delete(tmpFile);
@@ -798,7 +801,7 @@ namespace Melmevan.Excel
             IXLPicture pic = sheet.AddPicture(tmpFile);
 
             // 指定した行、指定した列で指定したオフセットを設定
-            pic.MoveTo(sheet.Cell(topRowIdx, leftColIdx).Address, fromOffset);  // 左上
+            pic.MoveTo(sheet.Cell(topRowIdx, leftColIdx), fromOffset);  // 左上
             File.Delete(tmpFile);
 
             return pic;
@@ -990,7 +993,7 @@ namespace Melmevan.Excel
         {
             CopyBorder(src, dst);
 
-            dst.Font.CopyFont(src.Font);
+            dst.Font = src.Font;
 
             // FillからPattern～系をコピーしないと背景色が変わらないセルが残る
             CopyFill(src.Fill, dst.Fill);
@@ -1019,7 +1022,6 @@ namespace Melmevan.Excel
         public virtual void CopyFill(IXLFill src, IXLFill dst)
         {
             dst.SetBackgroundColor(src.BackgroundColor);
-            dst.SetPatternBackgroundColor(src.PatternBackgroundColor);
             dst.SetPatternColor(src.PatternColor);
             dst.SetPatternType(src.PatternType);
         }
@@ -1054,8 +1056,8 @@ namespace Melmevan.Excel
                     if (pic.Placement == XLPicturePlacement.MoveAndSize)        // 「AddPictureMoveAndSizeMode」メソッドにより追加された図面の配置方法指定を取得
                     {
                         // 変更されるレンジ中に存在するオブジェクトのミニサイズを取得
-                        var topLeftAdr = pic.TopLeftCellAddress;
-                        var botRightAdr = pic.BottomRightCellAddress;
+                        var topLeftAdr = pic.TopLeftCell.Address;
+                        var botRightAdr = pic.BottomRightCell.Address;
                         var fromOffset = pic.GetOffset(XLMarkerPosition.TopLeft);       // 左上からのオフセットを保存
                         var toOffset = pic.GetOffset(XLMarkerPosition.BottomRight);     // 右下からのオフセットを保存
 
@@ -1070,7 +1072,7 @@ namespace Melmevan.Excel
                     else if (pic.Placement == XLPicturePlacement.Move)     // 「AddPictureMoveMode」メソッドにより追加された図面の配置方法指定を取得
                     {
                         // 変更されるレンジ中に存在するオブジェクトのミニサイズを取得
-                        var topLeftAdr = pic.TopLeftCellAddress;
+                        var topLeftAdr = pic.TopLeftCell.Address;
                         var fromOffset = pic.GetOffset(XLMarkerPosition.TopLeft);       // 左上からのオフセットを保存
 
                         AddPicByMoveMode(
@@ -1246,7 +1248,7 @@ namespace Melmevan.Excel
                 var dstRng = sheet.Range(dstBlock.TopRowIdx, leftColIdx, dstBlock.BottomRowIdx, rightColIdx);
                 // The target is cleared of contents and formats first, so nothing from earlier
                 // output mixes with the copy.
-                dstRng.Clear(XLClearOptions.ContentsAndFormats);
+                dstRng.Clear(XLClearOptions.Contents | XLClearOptions.AllFormats);
                 srcRng.CopyTo(dstRng);
             }
         }
@@ -1260,12 +1262,12 @@ namespace Melmevan.Excel
         /// <returns>重なっている場合はトルー</returns>
         protected virtual bool IsInRange(IXLRange srcRng, IXLPicture pic)
         {
-            if (pic.TopLeftCellAddress.RowNumber > srcRng.LastRow().RowNumber()) { return false; }
-            if (pic.TopLeftCellAddress.ColumnNumber > srcRng.LastColumn().ColumnNumber()) { return false; }
+            if (pic.TopLeftCell.Address.RowNumber > srcRng.LastRow().RowNumber()) { return false; }
+            if (pic.TopLeftCell.Address.ColumnNumber > srcRng.LastColumn().ColumnNumber()) { return false; }
             // The bottom-right anchor cell is treated as exclusive (the "-1"), so a picture ending
             // exactly on the range's first row or column does not count as overlapping.
-            if (pic.BottomRightCellAddress.RowNumber - 1 < srcRng.FirstRow().RowNumber()) { return false; }
-            if (pic.BottomRightCellAddress.ColumnNumber - 1 < srcRng.FirstColumn().ColumnNumber()) { return false; }
+            if (pic.BottomRightCell.Address.RowNumber - 1 < srcRng.FirstRow().RowNumber()) { return false; }
+            if (pic.BottomRightCell.Address.ColumnNumber - 1 < srcRng.FirstColumn().ColumnNumber()) { return false; }
             return true;
         }
 
@@ -1277,7 +1279,7 @@ namespace Melmevan.Excel
         /// <returns>図面の下端の行インデックス</returns>
         public virtual int CalcPicBotRowIdx(IXLPicture pic)
         {
-            int rowIdx = pic.TopLeftCellAddress.RowNumber;
+            int rowIdx = pic.TopLeftCell.Address.RowNumber;
             double totalHeight = 0d;
             // Adds rows until their total height reaches the picture height. With zero-height rows
             // the loop keeps advancing until the height is reached.
@@ -1298,7 +1300,7 @@ namespace Melmevan.Excel
         /// <returns>図面の右端の列インデックス</returns>
         public virtual int CalcPicRightColIdx(IXLPicture pic)
         {
-            int colIdx = pic.TopLeftCellAddress.ColumnNumber;
+            int colIdx = pic.TopLeftCell.Address.ColumnNumber;
             double totalWidth = 0d;
             while (true)
             {
@@ -2171,6 +2173,7 @@ namespace Melmevan.Excel
             // Keyed by a fresh int[] per cell, so lookup by value never matches. The dictionary is
             // only ever enumerated, so each key is used once.
             Dictionary<int[], string> fList = new Dictionary<int[], string>();  // 出力範囲中の数式を保存しておく用
+            Dictionary<int[], IXLRichText> rtList = new Dictionary<int[], IXLRichText>();  // 出力範囲中のリッチテキストを保存しておく用
             for (int i = 0, rowIdx = sRowIdx; i < rowCount; i++, rowIdx++)
             {
                 object[] rows = new object[colCount];  // 行データ（一時用）
@@ -2195,6 +2198,13 @@ namespace Melmevan.Excel
                         // 数式以外の場合はクリアする
                         ConvertCellValueToSpecified(cell, specified, out orgValue, out newValue);
                     }
+                    // InsertData (ClosedXML 0.95.4) cannot write rich text, so it is pasted as text and
+                    // put back afterwards
+                    if (newValue is IXLRichText)
+                    {
+                        rtList[new int[] { rowIdx, colIdx }] = (IXLRichText)newValue;
+                        newValue = newValue.ToString();
+                    }
 
                     rows[j] = newValue;
                     orgRows[j] = orgValue;
@@ -2215,6 +2225,12 @@ namespace Melmevan.Excel
             foreach (int[] k in fList.Keys)
             {
                 sheet.Cell(k[0], k[1]).FormulaA1 = fList[k];
+            }
+
+            // rtListに退避されたリッチテキストを書き戻す
+            foreach (int[] k in rtList.Keys)
+            {
+                sheet.Cell(k[0], k[1]).Value = rtList[k];
             }
         }
 
@@ -2393,6 +2409,7 @@ namespace Melmevan.Excel
             // Keyed by a fresh int[] per cell, so lookup by value never matches. The dictionary is
             // only ever enumerated, which is enough to restore the formulas.
             Dictionary<int[], string> fList = new Dictionary<int[], string>();  // 出力範囲中の数式を保存しておく用
+            Dictionary<int[], IXLRichText> rtList = new Dictionary<int[], IXLRichText>();  // 出力範囲中のリッチテキストを保存しておく用
             for (int i = 0, rowIdx = sRowIdx; i < rowCount; i++, rowIdx++)
             {
                 object[] rows = new object[colCount];  // 行データ（一時用）
@@ -2415,6 +2432,13 @@ namespace Melmevan.Excel
                     {
                         ConvertCellValue(cell, data, out orgValue, out newValue);
                     }
+                    // InsertData (ClosedXML 0.95.4) cannot write rich text, so it is pasted as text and
+                    // put back afterwards
+                    if (newValue is IXLRichText)
+                    {
+                        rtList[new int[] { rowIdx, colIdx }] = (IXLRichText)newValue;
+                        newValue = newValue.ToString();
+                    }
 
                     rows[j] = newValue;
                     orgRows[j] = orgValue;
@@ -2434,6 +2458,12 @@ namespace Melmevan.Excel
             foreach (int[] k in fList.Keys)
             {
                 sheet.Cell(k[0], k[1]).FormulaA1 = fList[k];
+            }
+
+            // rtListに退避されたリッチテキストを書き戻す
+            foreach (int[] k in rtList.Keys)
+            {
+                sheet.Cell(k[0], k[1]).Value = rtList[k];
             }
 
             data.FireApplied(rng, orgValues, newValues);
@@ -2857,11 +2887,9 @@ namespace Melmevan.Excel
             StepMng?.UpdateDetail(string.Format("{0}を保存します...", saveSheetName));
 
             sheet.Name = saveSheetName;
-            // The sheet is saved before it is deleted and disposed. SplitSheetSaver must have been
-            // set before this is called.
+            // The sheet is saved before it is deleted. SplitSheetSaver is created by Load.
             this.SplitSheetSaver.Save(sheet);
             sheet.Delete();
-            sheet.Dispose();
 
             Util.CleanMemoryIfOver(this.GCLimition);
         }
@@ -2983,9 +3011,7 @@ namespace Melmevan.Excel
                 return null;
             }
 
-            // Worksheet(name) throws for a missing sheet rather than returning null, so this null
-            // check does not catch that case.
-            IXLWorksheet nominalSheet = Workbook.Worksheet(sheetName);
+            IXLWorksheet nominalSheet = GetSheet(sheetName);
             if (nominalSheet == null)
             {
                 this.FireMsg(
