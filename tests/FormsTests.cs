@@ -193,6 +193,7 @@ namespace Tests
 
             // F1 reaches the help file through FormEx.HelpHandler and ChmHelper (Mono starts MONO_HELP_VIEWER)
             var chm = Path.Combine(Path.GetTempPath(), "FormsTests-" + Guid.NewGuid().ToString("N") + ".chm");
+            var viewer = Environment.GetEnvironmentVariable("MONO_HELP_VIEWER");
             Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", "/usr/bin/touch");
             FormEx.HelpHandler = () => new ChmHelper(chm).Show(h);
             try
@@ -205,6 +206,7 @@ namespace Tests
             finally
             {
                 FormEx.HelpHandler = null;
+                Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", viewer);
                 File.Delete(chm);
                 h.HideOnUserClose = false;
                 h.Close();
