@@ -502,13 +502,16 @@ namespace Tests
                 Assert.Equal(data, File.ReadAllBytes(dst));
 
                 // Cancel while it runs, and answer OK to the question
+                var asked = false;
                 Later(400, () =>
                 {
-                    var dlg = Application.OpenForms.OfType<XhrDownloadFileForm>().Single();
-                    Later(200, () => Application.OpenForms.Cast<Form>().Last().DialogResult = DialogResult.OK);
+                    var dlg = Application.OpenForms.OfType<XhrDownloadFileForm>().FirstOrDefault();
+                    if (dlg == null) return;
+                    Later(200, () => { asked = true; Application.OpenForms.Cast<Form>().Last().DialogResult = DialogResult.OK; });
                     Find<Button>(dlg, "btnCancel").PerformClick();
                 });
                 Assert.False(new Xhr().DownloadByGet($"http://127.0.0.1:{port}/slow", dst));
+                Assert.True(asked);
                 Assert.True(new FileInfo(dst).Length < data.Length);
                 server.Wait(10000);
             }
