@@ -503,13 +503,15 @@ namespace Tests
 
                 // Cancel while it runs, and answer OK to the question
                 var asked = false;
-                Later(400, () =>
+                Action cancel = null;
+                cancel = () =>
                 {
                     var dlg = Application.OpenForms.OfType<XhrDownloadFileForm>().FirstOrDefault();
-                    if (dlg == null) return;
+                    if (dlg == null) { Later(100, cancel); return; }
                     Later(200, () => { asked = true; Application.OpenForms.Cast<Form>().Last().DialogResult = DialogResult.OK; });
                     Find<Button>(dlg, "btnCancel").PerformClick();
-                });
+                };
+                Later(400, cancel);
                 Assert.False(new Xhr().DownloadByGet($"http://127.0.0.1:{port}/slow", dst));
                 Assert.True(asked);
                 Assert.True(new FileInfo(dst).Length < data.Length);
