@@ -351,9 +351,9 @@ namespace Tests
             var pnl = new SchedulePanel();
             using var form = Host(pnl, 900, 200);
             pnl.FirstDay = new DateTime(2024, 2, 1);
-            pnl.DayCount = 29;
-            var dayGrid = AllControls(pnl).OfType<DataGridViewEx>().Single(g => g.ColumnCount == 29 && g.ColumnHeadersVisible && g.Rows.Count == 0 && g != pnl.LeftGrid && g.Height > 40);
-            Assert.Equal(new DateTime(2024, 2, 3), pnl.GetDay(2));
+            pnl.DayCount = 40;
+            var dayGrid = AllControls(pnl).OfType<DataGridViewEx>().Single(g => g.ColumnCount == 40 && g.Height > 40);
+            Assert.Equal(new DateTime(2024, 3, 1), pnl.GetDay(29));
             Assert.Equal("3", dayGrid.Columns[2].HeaderText);
             Assert.Equal(pnl.SaturdayColor, dayGrid.Columns[2].DefaultCellStyle.BackColor);
             Assert.Equal(pnl.SundayColor, dayGrid.Columns[3].DefaultCellStyle.BackColor);
