@@ -24,9 +24,9 @@ namespace Tests
         /// <summary>Raises the grid's protected mouse events as a user's click or hover would.</summary>
         private class TestGrid : DataGridViewEx
         {
-            private static MouseEventArgs Left => new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
-            public void ClickHeader(int col) => OnColumnHeaderMouseClick(new DataGridViewCellMouseEventArgs(col, -1, 5, 5, Left));
-            public void ClickCell(int col, int row) => OnCellMouseClick(new DataGridViewCellMouseEventArgs(col, row, 5, 5, Left));
+            private static MouseEventArgs LeftClick => new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
+            public void ClickHeader(int col) => OnColumnHeaderMouseClick(new DataGridViewCellMouseEventArgs(col, -1, 5, 5, LeftClick));
+            public void ClickCell(int col, int row) => OnCellMouseClick(new DataGridViewCellMouseEventArgs(col, row, 5, 5, LeftClick));
             public void Hover(int col, int row) => OnCellMouseEnter(new DataGridViewCellEventArgs(col, row));
         }
 
@@ -60,6 +60,7 @@ namespace Tests
 
         private static Form Host(Control c, int w = 700, int h = 400)
         {
+            UiErrors.Clear();
             var f = new HostForm { ClientSize = new Size(w, h), ShowInTaskbar = false };
             c.Dock = DockStyle.Fill;
             f.Controls.Add(c);
@@ -374,7 +375,7 @@ namespace Tests
             var surface = new SurfaceDrawOption
             {
                 LineDrawOption = new LineDrawOption(Color.Blue, 3, LineStyle.Dot),
-                FillOption = new HatchFillOption { Argb = new Argb(Color.Red), BgArgb = new Argb(Color.FromArgb(128, 0, 255, 0)), Style = System.Drawing.Drawing2D.HatchStyle.Cross, EnableBackGround = false },
+                FillOption = new HatchFillOption { Argb = new Argb(Color.FromArgb(255, 0, 0)), BgArgb = new Argb(Color.FromArgb(128, 0, 255, 0)), Style = System.Drawing.Drawing2D.HatchStyle.Cross, EnableBackGround = false },
             };
             var text = new TextDrawOption { FontAttrib = new FontAttrib { FontFamily = FontFamily.GenericSansSerif.Name, Size = 12, Style = FontStyle.Italic | FontStyle.Underline, Color = Color.Purple } };
             full.SetDataValueToForm(new FullDrawOption(surface, text));
@@ -382,8 +383,8 @@ namespace Tests
 
             var back = new FullDrawOption(new SurfaceDrawOption(), new TextDrawOption());
             full.SetFormValueToData(back);
-            Assert.True(back.SurfaceDrawOpt.LineDrawOption.IsSameValues(surface.LineDrawOption));
-            Assert.True(back.SurfaceDrawOpt.FillOption.IsSameValues(surface.FillOption));
+            Assert.True(back.SurfaceDrawOpt.LineDrawOption.IsSameValues(surface.LineDrawOption), "line");
+            Assert.True(back.SurfaceDrawOpt.FillOption.IsSameValues(surface.FillOption), "fill");
             Assert.Equal(128, back.SurfaceDrawOpt.FillOption.Transparency);
             Assert.Equal(FontStyle.Italic | FontStyle.Underline, back.TextDrawOpt.FontAttrib.Style);
             Assert.Equal(12, back.TextDrawOpt.FontAttrib.DisplaySize);
