@@ -29,7 +29,7 @@ namespace Melmevan.Forms
             _req = req;
             _dstFile = dstFile;
 
-            Load += OnLoadEx;
+            Shown += OnLoadEx;
             btnCancel.Click += btnCancel_Click;
         }
 
