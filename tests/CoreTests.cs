@@ -5,12 +5,15 @@ using System.Data.Common;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Melmevan;
 using Melmevan.Db;
+using Melmevan.Net;
 using Melmevan.Service;
+using Melmevan.Undo;
 using MySqlConnector;
 using Xunit;
 
@@ -163,6 +166,141 @@ namespace Tests
                 var ver = db.GetLastDbVersion();
                 Assert.Equal((2, 1), (ver.Major, ver.Minor));
                 Assert.Equal(0, ver.Compare(2, 1));
+            }
+        }
+
+        #endregion
+
+        #region Undo
+
+        public class Part
+        {
+            public string Title { get; set; }
+            public int Size { get; set; }
+            [NotMememto]
+            public string Cache { get; set; }
+            public Part Child { get; set; }
+        }
+
+        [Fact]
+        public void UndoBuffer_UndoesAndRedoesListDictPropertyShotAndBatchMememtoes()
+        {
+            var list = new List<string> { "a", "b" };
+            var dict = new Dictionary<string, int> { ["x"] = 1 };
+            var part = new Part { Title = "t1", Size = 1, Cache = "c1", Child = new Part { Title = "child1" } };
+            var buf = new UndoBuffer(10);
+            var restored = new List<string>();
+
+            list.Add("c");
+            buf.Push(new ListAddedMememto<string>("add", "c", list));
+            list.RemoveAt(0);
+            buf.Push(new ListRemovedMememto<string>("del", "a", list, 0));
+            var dictAdd = new DictAddDelMememto<string, int>(dict, false, "dict");
+            dict["y"] = 2;
+            dictAdd.Add("y", 2);
+            buf.Push(dictAdd);
+            var propMem = new PropertyMememto(part, "Size", "size");
+            propMem.Restored += (s, e) => restored.Add(e.Tag.Name);
+            part.Size = 5;
+            buf.Push(propMem);
+
+            var shot = MememtoUtil.TakeShot(part, "shot");
+            var batch = new MememtoBatch("batch");
+            batch.Add(shot);
+            batch.Add(new ListInsertedMememto<string>("ins", "z", list, 0));
+            part.Title = "t2";
+            part.Cache = "c2";
+            part.Child.Title = "child2";
+            list.Insert(0, "z");
+            buf.Push(batch);
+            Assert.Equal(new[] { "batch", "size", "dict", "del", "add" }, buf.UndoNames);
+
+            buf.Undo();
+            Assert.Equal(("t1", "child1", "c2"), (part.Title, part.Child.Title, part.Cache));
+            Assert.Equal(new[] { "b", "c" }, list);
+            buf.Undo(4);
+            Assert.Equal(1, part.Size);
+            Assert.Equal(new[] { "x" }, dict.Keys);
+            Assert.Equal(new[] { "a", "b" }, list);
+            Assert.False(buf.Undoable);
+            Assert.Equal(new[] { "size" }, restored);
+
+            buf.Redo(4);
+            Assert.Equal(5, part.Size);
+            Assert.Equal(2, dict["y"]);
+            Assert.Equal(new[] { "b", "c" }, list);
+            Assert.Equal(new[] { "size", "size" }, restored);
+            buf.Redo();
+            Assert.Equal(("t2", "child2"), (part.Title, part.Child.Title));
+            Assert.Equal(new[] { "z", "b", "c" }, list);
+            Assert.False(buf.Redoable);
+
+            buf.Push(new ListAddedMememto<string>("again", "z", list));
+            buf.Undo();
+            buf.Push(new ListAddedMememto<string>("new", "q", list));
+            Assert.False(buf.Redoable);
+        }
+
+        #endregion
+
+        #region HTTP
+
+        [Fact]
+        public void Xhr_GetPostUploadAndDownloadAgainstLocalListener()
+        {
+            var listener = new HttpListener();
+            int port = 0;
+            for (int tries = 0; ; tries++)
+            {
+                port = new Random().Next(20000, 60000);
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                try { listener.Start(); break; }
+                catch (HttpListenerException) when (tries < 5) { listener = new HttpListener(); }
+            }
+            var server = new Thread(() => {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext ctx;
+                    try { ctx = listener.GetContext(); } catch { return; }
+                    string body;
+                    using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) body = r.ReadToEnd();
+                    ctx.Response.StatusCode = ctx.Request.Url.AbsolutePath == "/missing" ? 404 : 200;
+                    var bytes = Encoding.UTF8.GetBytes(ctx.Request.HttpMethod + " " + ctx.Request.Url.PathAndQuery + " " + body);
+                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    ctx.Response.Close();
+                }
+            }) { IsBackground = true };
+            server.Start();
+            var url = "http://127.0.0.1:" + port + "/";
+            var bak = Xhr.DefaultNetworkValiableHost;
+            try
+            {
+                var xhr = new Xhr(Encoding.UTF8);
+                Assert.Equal("GET /get?q=1 ", xhr.DoGet(url + "get?q=1"));
+                Assert.Equal("POST /post a=x%20y&b=1&b=2&", xhr.DoPost(url + "post", new Dictionary<string, object> { ["a"] = "x y", ["b"] = new List<int> { 1, 2 } }));
+
+                File.WriteAllText(P("up.txt"), "FILEBODY");
+                var up = xhr.DoUpload(url + "up", new Dictionary<string, string> { ["f"] = P("up.txt") }, new Dictionary<string, object> { ["k"] = "v" });
+                Assert.StartsWith("POST /up ", up);
+                Assert.Contains("name=\"k\"\r\n\r\nv", up);
+                Assert.Contains("filename=\"up.txt\"", up);
+                Assert.Contains("FILEBODY", up);
+
+                Assert.True(xhr.DownloadByGet(url + "dl", P("dl", "get.txt"), silent: true));
+                Assert.Equal("GET /dl ", File.ReadAllText(P("dl", "get.txt")));
+                Assert.True(xhr.DownloadByPost(url + "dl", new Dictionary<string, object> { ["n"] = 1 }, P("dl", "post.txt"), silent: true));
+                Assert.Equal("POST /dl n=1&", File.ReadAllText(P("dl", "post.txt")));
+
+                Assert.True(Xhr.IsUrlAvailable(url + "ok"));
+                Assert.False(Xhr.IsUrlAvailable(url + "missing"));
+                Xhr.DefaultNetworkValiableHost = url;
+                Assert.True(Xhr.IsNetworkAvailable());
+                Assert.False(Xhr.IsNetworkAvailable(url + "missing"));
+            }
+            finally
+            {
+                Xhr.DefaultNetworkValiableHost = bak;
+                listener.Close();
             }
         }
 
@@ -340,6 +478,20 @@ namespace Tests
             Assert.Equal("error fail", log.Last());
         }
 
+        [Fact]
+        public void ProgressStepMng_RaisesUpdatesAndClose()
+        {
+            var mng = new ProgressStepMng { StepCount = 3 };
+            var seen = new ManualResetEvent(false);
+            var closed = new List<string>();
+            mng.ProgressUpdated += (s, e) => { if (e.Tag.Value == 1 && e.Tag.Message == "load : f") seen.Set(); };
+            mng.ProgressClosed += (s, e) => closed.Add(e.Tag.Message + (e.Tag.IsDone ? " done" : ""));
+            mng.MoveToNextStep("load", "f");
+            Assert.True(seen.WaitOne(5000));
+            mng.MoveToNextStep(5);
+            mng.Finish("end");
+            Assert.Equal(new[] { "end done" }, closed);
+        }
         [Fact]
         public void StatusStore_RestoresFormPlaceAndSplitterAfterXmlRoundTrip()
         {
