@@ -17,6 +17,28 @@ namespace Tests
     /// <summary>Melmevan.Forms: dialogs, input boxes, combo boxes, input history and menus, in real windows.</summary>
     public class FormsTests
     {
+        [Fact]
+        public void GuiValueChangedListener_HearsEveryInputButTheSkippedOnes()
+        {
+            var text = new TextBox();
+            var check = new CheckBox();
+            var combo = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+            combo.Items.AddRange(new object[] { "a", "b" });
+            var skipped = new TextBox();
+            var inner = new Panel();
+            inner.Controls.Add(combo);
+            inner.Controls.Add(skipped);
+            var f = Host(text, check, inner);
+            var heard = new List<object>();
+            GuiValueChangedListener.Listen(new List<Control>(f.Controls.Cast<Control>()), (s, e) => heard.Add(s), c => c == skipped);
+            text.Text = "x";
+            check.Checked = true;
+            combo.SelectedIndex = 1;
+            skipped.Text = "y";
+            f.Close();
+            Assert.Equal(new object[] { text, check, combo }, heard);
+        }
+
         static Form Host(params Control[] ctrls)
         {
             var f = new Form { Width = 700, Height = 500 };
