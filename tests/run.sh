@@ -1,7 +1,10 @@
 #!/usr/bin/env bash
-# Builds every project, then runs the xunit tests under Mono on a virtual X display.
+# Starts MariaDB and the default printer the tests need, builds every project, then runs the xunit
+# tests under Mono on a virtual X display.
 set -e
 cd "$(dirname "$0")/.."
+bash tests/db-setup.sh
+bash tests/printer-setup.sh >/dev/null
 dotnet build ProofsAndAlgorithms.sln -nologo -v q
 export MONO_IOMAP=all
 export PATH="$PWD/stubs:$PATH"
