@@ -83,7 +83,7 @@ namespace Example
                     entity.Hdl = ids.NextId;
                     entity.Write(writer);
                 }
-            writer.WriteSectionEnd().WriteLine(0, "EOF", false);
+            writer.WriteSectionEnd();
             writer.Close();
         }
     }

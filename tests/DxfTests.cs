@@ -141,6 +141,24 @@ namespace Tests
         }
 
         [Fact]
+        public void HeaderVariablesAndStyleFontReadBackUnderTheirOwnNames()
+        {
+            var path = TempDxf();
+            File.WriteAllText(path, string.Join("\n", "0", "SECTION", "2", "HEADER", "9", "$ACADVER", "1", "AC1015", "9", "$ANGDIR", "70", "1",
+                "9", "$MENU", "1", ".", "9", "$TEXTSIZE", "40", "2.5", "9", "$TEXTSTYLE", "7", "Standard", "9", "$DIMTXT", "40", "100",
+                "9", "$DIMTXSTY", "7", "DIMTXT", "9", "$ATTMODE", "70", "0", "0", "ENDSEC", "0", "EOF"));
+            var h = new DxfReader().Load(path).Header;
+            Assert.Equal(("AC1015", 2.5, "Standard", DxfAngDir.Clockwise), (h.ACADVer, h.TextSize, h.TextStyle, h.AngDir));
+
+            var tables = new DxfTables();
+            tables.Styles.Add(new DxfStyle { Name = "ST", FontName = "romans.shx", Hdl = "1" });
+            var writer = new DxfWriter(path);
+            tables.Write(writer);
+            writer.Close();
+            Assert.Equal("romans.shx", new DxfReader().Load(path).StyleDict["ST"].FontName);
+        }
+
+        [Fact]
         public void PaletteFollowsTheColorIndex()
         {
             Assert.Equal(new[] { 0xFF0000, 0xFFFF00, 0x00FFFF, 0x810000, 0x333333, 0xFFFFFF },

@@ -167,6 +167,25 @@ END-ISO-10303-21;
         }
 
         [Fact]
+        public void SymbolBuiltInCodePlacesTextAndPointMarkerLikeItsLines()
+        {
+            var org = new SfcSfigOrg { Name = "sym" };
+            org.Features.Add(new SfcLine { End_x = 1 });
+            org.Features.Add(new SfcText { Str = "t", TextX = 1, Height = 1 });
+            org.Features.Add(new SfcPointMarker { Start_x = 1, scale = 1 });
+            var loc = new SfcSfigLocate { SfigName = "sym", Pos_X = 10, Pos_Y = 10, Angle = 90, Ratio_X = 2, Ratio_Y = 2 };
+
+            var placed = loc.Config(org);
+
+            var line = placed.OfType<SfcLine>().Single();
+            Assert.Equal(new[] { 10.0, 12 }, new[] { line.End_x, line.End_y }.Select(v => Math.Round(v, 4)));
+            var text = placed.OfType<SfcText>().Single();
+            Assert.Equal(new[] { 10.0, 12, 90, 2 }, new[] { text.TextX, text.TextY, text.Angle, text.Height }.Select(v => Math.Round(v, 4)));
+            var marker = placed.OfType<SfcPointMarker>().Single();
+            Assert.Equal(new[] { 10.0, 12, 90, 2 }, new[] { marker.Start_x, marker.Start_y, marker.rotate_angle, marker.scale }.Select(v => Math.Round(v, 4)));
+        }
+
+        [Fact]
         public void RecordWithWrongParameterCountIsRejected()
         {
             var ex = Assert.Throws<Exception>(() => new SfcReader().Parse(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(

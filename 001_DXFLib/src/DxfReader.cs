@@ -485,8 +485,7 @@ namespace DXFLib
             #region SEC_HEADER
             /// <summary>
             /// A header variable name (code 9) sets the context for the value pairs that follow it.
-            /// Codes 1/70/40/7 are applied whatever variable is current, so the last such pair in
-            /// the section wins.
+            /// Codes 1/70/40/7 are applied only under their own variable.
             /// </summary>
             protected virtual void LoadHeader()
             {
@@ -501,10 +500,10 @@ namespace DXFLib
                     {"$PLIMMIN", () => header.PLimMin = lastPoint3D },
                };
                 var dict = new Dictionary<int, Action>{
-                    {1, () => header.ACADVer = lastString },
-                    {70, () => header.AngDir = (DxfAngDir)lastInt },
-                    {40, () => header.TextSize = lastDouble },
-                    {7, () => header.TextStyle = lastString },
+                    {1, () => { if ("$ACADVER" == varName) header.ACADVer = lastString; } },
+                    {70, () => { if ("$ANGDIR" == varName) header.AngDir = (DxfAngDir)lastInt; } },
+                    {40, () => { if ("$TEXTSIZE" == varName) header.TextSize = lastDouble; } },
+                    {7, () => { if ("$TEXTSTYLE" == varName) header.TextStyle = lastString; } },
                     {10, () => { if (xSetterDict.ContainsKey(varName)) xSetterDict[varName](); } },
                 };
 

@@ -80,9 +80,9 @@ namespace SfcLib.Model
         public virtual object Clone()
         {
             var o = MemberwiseClone() as SfcObject;
-            // Data is copied so the clone's raw parameters are independent. Other reference fields
-            // are shared unless a subclass copies them.
-            o.Data = new List<string>(Data);
+            // Data is copied so the clone's raw parameters are independent; a feature built in code
+            // has none. Other reference fields are shared unless a subclass copies them.
+            if (Data != null) o.Data = new List<string>(Data);
             return o;
         }
     }

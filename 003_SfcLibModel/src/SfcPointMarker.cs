@@ -1,4 +1,5 @@
 using SfcLib.Parser;
+using System.Drawing.Drawing2D;
 
 namespace SfcLib.Model
 {
@@ -19,8 +20,7 @@ namespace SfcLib.Model
 
         public override int ParamCount()
         {
-            // Five fields: x,y, marker kind, angle and scale. This class has no Transform, so
-            // placement leaves it unmoved.
+            // Five fields: x,y, marker kind, angle and scale.
             return base.ParamCount() + 5;
         }
 
@@ -33,6 +33,17 @@ namespace SfcLib.Model
             Marker_code = ParseHelper.Parse<int>(Data[i++]);
             rotate_angle = ParseHelper.Parse<double>(Data[i++]);
             scale = ParseHelper.Parse<double>(Data[i++]);
+        }
+
+        public override void Transform(Matrix m, SfcSfigLocate loc)
+        {
+            base.Transform(m, loc);
+            // The point moves through the matrix; the angle turns and the scale grows with the placement.
+            var point = Transform(m, Start_x, Start_y);
+            Start_x = point.X;
+            Start_y = point.Y;
+            rotate_angle += loc.Angle;
+            scale = Transform(m, loc, scale);
         }
     }
 }

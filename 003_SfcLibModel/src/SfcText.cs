@@ -220,12 +220,13 @@ namespace SfcLib.Model
             base.Transform(m, loc);
 
 
-            // Only the anchor point goes through the matrix. Angle and slant are left unrotated
-            // even when the placement rotates.
+            // The anchor point goes through the matrix and the angle turns with the placement;
+            // the slant is relative to the text and stays.
             var p = new[] { (double)TextX, (double)TextY };
             Transform(m, p);
             TextX = p[0];
             TextY = p[1];
+            Angle += loc.Angle;
             // Size values are scaled by loc.Ratio_X alone, so Ratio_Y has no effect on text size.
             Width = Transform(m, loc, Width);
             Height = Transform(m, loc, Height);

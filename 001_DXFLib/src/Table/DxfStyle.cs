@@ -39,7 +39,7 @@ namespace DXFLib.Table
                 .WriteLine(40, FixHeight)
                 .WriteLine(41, WidthFactor)
                 .WriteLine(50, Angle)
-                .WriteLine(3, "txt", false)
+                .WriteLine(3, FontName, false)
                 .WriteLine(4, "bigfont.shx", false);
         }
     }
