@@ -419,7 +419,7 @@ namespace Tests
             Assert.Equal(1.23456, new Round(RoundKind.None, 1).Calc(1.23456));
             Assert.Equal(99, new Round(RoundKind.Round, 0).CalcByPersent(1234L, 0.08f));
 
-            var font = FontAttrib.Parse("Arial,12,Bold,Italic,RGB(1,2,3)");
+            var font = FontAttrib.Parse("Arial,12,太字,斜体,RGB(1,2,3)");
             Assert.Equal(("Arial", 12f, FontStyle.Bold | FontStyle.Italic), (font.FontFamily, font.Size, font.Style));
             Assert.Equal(Color.FromArgb(1, 2, 3).ToArgb(), font.Rgb);
             Assert.Equal(FontStyle.Regular, FontAttrib.Parse("Arial,9").Style);

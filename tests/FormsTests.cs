@@ -553,5 +553,19 @@ namespace Tests
             l.Stop();
             return port;
         }
+
+        [Fact]
+        public void ResourceStrings_ReadAsTheCodesOwnJapanese()
+        {
+            var w = new WizardForm(new List<WizardStep> { new WizardStep("一", new Panel(), () => true), new WizardStep("二", new Panel(), () => true) });
+            w.Show();
+            Application.DoEvents();
+            Click(w, "btnNext");
+            Assert.Equal("&OK", Find<Button>(w, "btnNext").Text);
+            Click(w, "btnReturn");
+            Assert.Equal("次へ(&N)", Find<Button>(w, "btnNext").Text);
+            w.Close();
+            Assert.Equal(("確認", "エラー"), (Resource.TitleConfirm, Resource.TitleError));
+        }
     }
 }

@@ -56,7 +56,7 @@ namespace DXFLib {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Binary DXF is not supported: {0}.
+        ///   Looks up a localized string similar to バイナリDXFには対応していません。{0}.
         /// </summary>
         internal static string ErrorBinnaryDxfNotSupported {
             get {
