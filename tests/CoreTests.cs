@@ -552,5 +552,125 @@ namespace Tests
         }
 
         #endregion
+
+        #region Issue 16
+
+        [Fact]
+        public void FormUndoBuffer_UndoBringsBackTheValueBeforeEachChange()
+        {
+            using (var frm = new Form())
+            {
+                var tb = new TextBox();
+                var cb = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+                cb.Items.AddRange(new object[] { "x", "y" });
+                frm.Controls.AddRange(new Control[] { tb, cb });
+                var buf = new FormUndoBuffer(frm);
+                tb.Text = "a";
+                tb.Text = "ab";
+                buf.Undo();
+                Assert.Equal("a", tb.Text);
+                buf.Undo();
+                Assert.Equal("", tb.Text);
+                buf.Redo();
+                Assert.Equal("a", tb.Text);
+                cb.SelectedIndex = 0;
+                cb.SelectedIndex = 1;
+                buf.Undo();
+                Assert.Equal("x", cb.Text);
+                buf.Undo();
+                Assert.Equal(-1, cb.SelectedIndex);
+            }
+        }
+
+        [Fact]
+        public void Round_KindAndDecimalPlacesChangesApplyToCachedValues()
+        {
+            var round = new Round(RoundKind.Round, 2);
+            Assert.Equal(2.35, round.Calc(2.345));
+            round.Kind = RoundKind.RoundDown;
+            Assert.Equal(2.34, round.Calc(2.345));
+            round.DecimalPlaces = 1;
+            Assert.Equal(2.3, round.Calc(2.345));
+        }
+
+        [Fact]
+        public void ProgressStepMng_KeepsAStepMovedWhileAHandlerRuns()
+        {
+            var mng = new ProgressStepMng { StepCount = 3 };
+            ManualResetEvent inHandler = new ManualResetEvent(false), release = new ManualResetEvent(false), second = new ManualResetEvent(false);
+            mng.ProgressUpdated += (s, e) => {
+                if (e.Tag.Value == 2) { second.Set(); return; }
+                mng.UpdateDetail("from handler");   // a handler calling back is still ignored
+                inHandler.Set();
+                release.WaitOne(5000);
+            };
+            mng.MoveToNextStep("load");
+            Assert.True(inHandler.WaitOne(5000));
+            Assert.Equal("", mng.CurrentStepDetail);
+            mng.MoveToNextStep("save");
+            Assert.Equal((2, "save"), (mng.ProgressInfo.Value, mng.CurrentStepTitle));
+            release.Set();
+            Assert.True(second.WaitOne(5000));
+            mng.Finish("end");
+        }
+
+        [Fact]
+        public void FixSizeStack_MaxSizeOneKeepsOnlyTheLastItem()
+        {
+            var stack = new FixSizeStack<int>(1);
+            stack.Push(1);
+            stack.Push(2);
+            Assert.Equal((1, 2), (stack.Count, stack.Peek()));
+            var buf = new UndoBuffer(1);
+            var list = new List<string>();
+            buf.Push(new ListAddedMememto<string>("a", "a", list));
+            buf.Push(new ListAddedMememto<string>("b", "b", list));
+            Assert.Equal(new[] { "b" }, buf.UndoNames);
+        }
+
+        [DbTable("core_flag")]
+        public class DbFlag
+        {
+            [DbField(DbValueType.Int, "id", true)]
+            public int Id { get; set; }
+            [DbField(DbValueType.String, "name")]
+            public string Name { get; set; }
+            [DbField(DbValueType.Boolean, "flag")]
+            public bool Flag { get; set; }
+        }
+
+        private static MariaDbAdapter FlagTable()
+        {
+            var db = new MariaDbAdapter();
+            db.DropTable("core_flag");
+            db.ExecuteNonQuery("create table core_flag (id int auto_increment primary key, name varchar(20), flag boolean null)");
+            db.Insert(new DbFlag { Name = "a" }, new List<string> { "Name" });
+            db.Insert(new DbFlag { Name = "b", Flag = true });
+            db.Insert(new DbFlag { Name = "c" });
+            return db;
+        }
+
+        [Fact]
+        public void DbAdapter_ReadsNullBooleanAsFalse()
+        {
+            using (var db = FlagTable())
+            {
+                Assert.Equal(new[] { false, true, false }, db.ReadAll<DbFlag>().Select(i => i.Flag));
+                Assert.False(db.ReadOne<DbFlag>(new FixSqlSelectCondition("id = 1")).Flag);
+            }
+        }
+
+        [Fact]
+        public void DbAdapter_PostHandlerRunsOncePerRowAfterItIsFilled()
+        {
+            using (var db = FlagTable())
+            {
+                var seen = new List<string>();
+                db.ReadAll(new SearchOption<DbFlag> { Cond = new FixSqlSelectCondition("flag is not null"), Order = "id", PostHandler = i => seen.Add(i.Id + i.Name + i.Flag) });
+                Assert.Equal(new[] { "2bTrue", "3cFalse" }, seen);
+            }
+        }
+
+        #endregion
     }
 }

@@ -117,7 +117,7 @@ namespace Melmevan
 
         private void TrimSize(int size)
         {
-            if (size <= 0 || this.Buffer.Count < size) {
+            if (this.MaxSize <= 0 || this.Buffer.Count < size) {
                 return;
             }
             for (int i = this.Buffer.Count - 1; i >= size; i--) {

@@ -63,9 +63,9 @@ namespace Melmevan
 
         public virtual void UpdateProgress()
         {
-            // While the loop thread is inside a handler, updates from any thread are dropped, so a
+            // Only calls from the loop thread while it is inside a handler are dropped, so a
             // handler that calls back here cannot recurse.
-            if (_firingEvt) return;
+            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
 
             FireProgressUpdated();
         }
@@ -91,7 +91,7 @@ namespace Melmevan
 
         public virtual void UpdateDetail(string detail)
         {
-            if (_firingEvt) return;
+            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
 
             this.ProgressInfo.Detail = detail;
             FireProgressUpdated();
@@ -99,21 +99,21 @@ namespace Melmevan
 
         public virtual void UpdateDetail(string fmt, object obj)
         {
-            if (_firingEvt) return;
+            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
 
             UpdateDetail(string.Format(fmt, obj));
         }
 
         public virtual void UpdateDetail(string fmt, object obj1, object obj2)
         {
-            if (_firingEvt) return;
+            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
 
             UpdateDetail(string.Format(fmt, obj1, obj2));
         }
 
         public virtual void UpdateDetail(string fmt, params object[] objs)
         {
-            if (_firingEvt) return;
+            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
 
             UpdateDetail(string.Format(fmt, objs));
         }
@@ -121,7 +121,7 @@ namespace Melmevan
 
         public virtual void UpdateStep(string stepTitle, string detail = "")
         {
-            if (_firingEvt) return;
+            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
 
             this.ProgressInfo.Title = stepTitle;
             this.ProgressInfo.Detail = detail;
@@ -130,7 +130,7 @@ namespace Melmevan
 
         public virtual void MoveToNextStep(int moveCnt, bool fireUpdated = false)
         {
-            if (_firingEvt) return;
+            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
 
             // Clamps to the last step: with StepCount 5, CurrentStep 3 and moveCnt 4 the result is
             // 4. With StepCount 0 the step stays 0.
@@ -141,7 +141,7 @@ namespace Melmevan
 
         public virtual void MoveToNextStep(string title, string detail = "")
         {
-            if (_firingEvt) return;
+            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
 
             CurrentStepTitle = title;
             CurrentStepDetail = detail;
@@ -153,21 +153,21 @@ namespace Melmevan
 
         public virtual void MoveToNextStep(string fmt, object obj)
         {
-            if (_firingEvt) return;
+            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
 
             MoveToNextStep(string.Format(fmt, obj), "");
         }
 
         public virtual void MoveToNextStep(string fmt, object obj1, object obj2)
         {
-            if (_firingEvt) return;
+            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
 
             MoveToNextStep(string.Format(fmt, obj1, obj2), "");
         }
 
         public virtual void MoveToNextStep(string fmt, params object[] objs)
         {
-            if (_firingEvt) return;
+            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
 
             MoveToNextStep(string.Format(fmt, objs), "");
         }
@@ -224,13 +224,13 @@ namespace Melmevan
                     else
                     {
                         _firingEvt = true;
+                        // The flag is cleared before the handler runs, so a change made during
+                        // the handler is fired again on the next pass.
+                        _evtUpdated = false;
 
                         ProgressUpdated?.Invoke(this, _updatedEvent);
 
                         _firingEvt = false;
-                        // The flag is cleared after the handler returns, so a change made during
-                        // the handler is lost rather than fired again.
-                        _evtUpdated = false;
                     }
                 }
             }

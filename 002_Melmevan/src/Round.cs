@@ -12,10 +12,14 @@ namespace Melmevan {
         private Dictionary<double, double> ConvertResultCache { get; set; } = new();
 
         [XmlAttribute(nameof(Kind))]
-        public RoundKind Kind { get; set; }
+        public RoundKind Kind { get => _kind; set { _kind = value; ResetCache(); } }
 
         [XmlAttribute(nameof(DecimalPlaces))]
-        public int DecimalPlaces { get; set; }
+        public int DecimalPlaces { get => _decimalPlaces; set { _decimalPlaces = value; ResetCache(); } }
+
+        private RoundKind _kind;
+
+        private int _decimalPlaces;
 
         [XmlAttribute(nameof(TryAsInt))]
         public bool TryAsInt { get; set; }
@@ -60,8 +64,8 @@ namespace Melmevan {
         }
 
         /// <summary>
-        /// The cache key is only the input value, so a cached result assumes Kind and DecimalPlaces
-        /// are the same as when it was stored.
+        /// The cache key is only the input value; the Kind and DecimalPlaces setters clear the
+        /// cache.
         /// </summary>
         public double Calc(double value) {
             if (ConvertResultCache.ContainsKey(value)) return ConvertResultCache[value];

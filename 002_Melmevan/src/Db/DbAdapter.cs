@@ -396,10 +396,10 @@ namespace Melmevan.Db
                     // GetOrdinal throws. A narrowed SelectColNames must therefore still include
                     // all mapped columns.
                     prop.SetValue(ret, pickup(r, dbField));
-                    if (opt!=null) {
-                        opt.PostHandler?.Invoke(ret);
-                    }
                 }
+            }
+            if (opt!=null) {
+                opt.PostHandler?.Invoke(ret);
             }
             return ret;
         }
@@ -481,8 +481,7 @@ namespace Melmevan.Db
 
         protected virtual void InitFetcherDict() {
             // Currency shares the decimal reader, TinyInt and Byte share the byte reader, and
-            // Date, Time and TimeStamp all read DateTime. Boolean is read without a NULL check, so
-            // a NULL column throws.
+            // Date, Time and TimeStamp all read DateTime. A NULL Boolean reads as false.
             FetcherDict = new Dictionary<DbValueType, Func<DbDataReader, string, object>>
             {
                 {DbValueType.Decimal, (r, name) => FetchDecimal(r, name)},
@@ -494,7 +493,7 @@ namespace Melmevan.Db
                 {DbValueType.Binary, (r, name) => FetchValue(r, name)},
                 {DbValueType.Byte, (r, name) => FetchByte(r, name)},
                 {DbValueType.Currency, (r, name) => FetchDecimal(r, name)},
-                {DbValueType.Boolean, (r, name) => r.GetBoolean(r.GetOrdinal(name))},
+                {DbValueType.Boolean, (r, name) => !r.IsDBNull(r.GetOrdinal(name)) && r.GetBoolean(r.GetOrdinal(name))},
                 {DbValueType.Date, (r, name) => FetchDateTime(r, name)},
                 {DbValueType.Time, (r, name) => FetchDateTime(r, name)},
                 {DbValueType.TimeStamp, (r, name) => FetchDateTime(r, name)},

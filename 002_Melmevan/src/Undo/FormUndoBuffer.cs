@@ -1,5 +1,6 @@
 using Melmevan.Events;
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 
 namespace Melmevan.Undo
@@ -14,6 +15,12 @@ namespace Melmevan.Undo
         /// edits.
         /// </summary>
         private bool Restoring { get; set; }
+
+        /// <summary>
+        /// Each control's memento of its value before the next change, as the change events fire
+        /// after the value has changed.
+        /// </summary>
+        private Dictionary<Control, IMememto> Before { get; } = new Dictionary<Control, IMememto>();
 
         protected FormUndoBuffer() : base() { }
 
@@ -36,11 +43,13 @@ namespace Melmevan.Undo
             }
             else if (ctrl is TextBox)
             {
+                Before[ctrl] = new TextBoxMememto((TextBox)ctrl);
                 ((TextBox)ctrl).TextChanged +=
                     new EventHandler(OnTextBoxChanged);
             }
             else if (ctrl is ComboBox)
             {
+                Before[ctrl] = new ComboBoxMememto((ComboBox)ctrl);
                 ((ComboBox)ctrl).SelectedIndexChanged +=
                     new EventHandler(FormUndoBuffer_SelectedIndexChanged);
             }
@@ -48,19 +57,19 @@ namespace Melmevan.Undo
 
         void FormUndoBuffer_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (Restoring)
-                return;
-            // Saves the value after the change, as the event has already fired.
+            // Pushes the value before the change and keeps the new value for the next change.
             var mm = new ComboBoxMememto((ComboBox)sender);
-            this.Push(mm);
+            if (!Restoring)
+                this.Push(Before[(Control)sender]);
+            Before[(Control)sender] = mm;
         }
 
         private void OnTextBoxChanged(object sender, EventArgs e)
         {
-            if (Restoring)
-                return;
             var mm = new TextBoxMememto((TextBox)sender);
-            this.Push(mm);
+            if (!Restoring)
+                this.Push(Before[(Control)sender]);
+            Before[(Control)sender] = mm;
         }
 
         public override void Redo()
