@@ -323,7 +323,7 @@ namespace Tests
         [Fact]
         public void InputHistory_PopupsFillTheBox_AndHistoriesOutliveARestart()
         {
-            var htb = new EnterHistoryTextBox { RestoreKey = "FormsTests.City", LoadingHistory = true };
+            var htb = new EnterHistoryTextBox { RestoreKey = "FormsTests.City" };
             var hnum = new HistoryNumComboBox { DecimalPlaces = 2 };
             var hcol = new HistoryColorComboBox();
             var tb = new TextBox();
@@ -552,6 +552,115 @@ namespace Tests
             var port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             return port;
+        }
+
+        [Fact]
+        public void FixTypeComboBox_ARefusedPickGoesBackToTheFirstItem()
+        {
+            var cmb = new FixTypeComboBox<string>();
+            var f = Host(cmb);
+            cmb.SetItems(new List<string> { "一", "二", "三" });
+            var olds = new List<int>();
+            cmb.BeforeSelectedIndexChanged += (s, e) => { olds.Add(e.CurrentIndex); e.Cancel = true; };
+            cmb.ComboBox.SelectedIndex = 2;         // as the user picks it
+            Assert.Equal(0, cmb.SelectedIndex);
+            Assert.Equal(new[] { 0 }, olds);
+            f.Close();
+        }
+
+        [Fact]
+        public void RoundPanel_UpdateDataHandsBackThePlacesItShows()
+        {
+            var round = new RoundPanel();
+            var f = Host(round);
+            round.SetDataValueToForm(new Round(RoundKind.Round, 2));
+            Assert.Equal("0.56", Find<Label>(round, "lblResult2").Text);
+            Assert.Equal(2, round.UpdateData(null).DecimalPlaces);
+            f.Close();
+        }
+
+        [Fact]
+        public void HistoryTextBox_ReportsTheEntriesTheUserTypes_NotThoseLoaded()
+        {
+            var htb = new EnterHistoryTextBox { LoadingHistory = true };
+            var f = Host(htb);
+            var updates = 0;
+            htb.HistoryUpdated += (s, e) => updates++;
+            htb.ComboBox.Text = "札幌";               // put back from the store: not reported
+            htb.PressEnter();
+            htb.LoadingHistory = false;
+            foreach (var city in new[] { "東京", "大阪", "東京" })
+            {
+                htb.ComboBox.Text = city;
+                htb.PressEnter();
+            }
+            Assert.Equal(2, updates);
+            f.Close();
+        }
+
+        [Fact]
+        public void TextInputHistory_LeavingAnEmptyBoxAddsNoEntry()
+        {
+            var tb = new TextBox();
+            var other = new TextBox();
+            var f = Host(tb, other);
+            var pop = new TextInputHistoryForm(tb) { MaxCount = 3 };
+            foreach (var s in new[] { "alpha", "gamma", "delta" }) pop.SaveItem(s);
+            other.Focus();
+            tb.Focus();
+            Application.DoEvents();
+            Assert.True(pop.Visible);
+            other.Focus();
+            Application.DoEvents();
+            Assert.False(pop.Visible);
+            Assert.Equal(new[] { "delta", "gamma", "alpha" }, pop.Items.Cast<string>());
+            pop.Dispose();
+            f.Close();
+        }
+
+        [Fact]
+        public void HistoryColorComboBox_ShowsTheStoredColours_AndAPickStoresNoCopy()
+        {
+            var teal = Color.FromArgb(255, 0, 128, 128);
+            var orange = Color.FromArgb(255, 255, 128, 0);
+            InputHistories.Instance.Set("SelectedColor", new List<Argb> { new(teal), new(orange) });
+            HistoryColorComboBox.HistoryLoader = k => InputHistories.Instance.Get<Argb>(k);
+            HistoryColorComboBox.HistorySaver = (k, v) => InputHistories.Instance.Set(k, v);
+            var hcol = new HistoryColorComboBox();
+            var f = Host(hcol);
+            try
+            {
+                Assert.Equal(new[] { teal.ToArgb(), orange.ToArgb() }, hcol.GetItems().Select(c => c.ToArgb()));
+                hcol.ComboBox.DroppedDown = true;       // the list is read again: transparent, teal, orange, new colour…
+                hcol.ComboBox.SelectedIndex = 2;
+                hcol.ComboBox.DroppedDown = false;
+                // "new colour…": the dialog opens on orange and the user presses OK
+                var asked = false;
+                Later(200, () => { asked = true; Application.OpenForms.Cast<Form>().Last().DialogResult = DialogResult.OK; });
+                hcol.ComboBox.SelectedIndex = 3;
+                Assert.True(asked);
+                Assert.Equal(orange.ToArgb(), hcol.SelectedItem.ToArgb());
+                Assert.Equal(new[] { teal.ToArgb(), orange.ToArgb() }, InputHistories.Instance.Get<Argb>("SelectedColor").Select(a => a.Value));
+            }
+            finally
+            {
+                HistoryColorComboBox.HistoryLoader = null;
+                HistoryColorComboBox.HistorySaver = null;
+                InputHistories.Instance.AllValues.Remove("SelectedColor");
+                f.Dispose();
+            }
+        }
+
+        [Fact]
+        public void SchedulePanel_DayCountCanBeLowered()
+        {
+            var pnl = new SchedulePanel();
+            var f = Host(pnl);
+            pnl.DayCount = 40;
+            pnl.DayCount = 10;
+            Assert.Equal(10, pnl.DayCount);
+            Assert.Equal(10, Find<DataGridView>(pnl, "monGrid").ColumnCount);
+            f.Close();
         }
     }
 }

@@ -449,5 +449,16 @@ namespace Tests
             Assert.Equal(Color.Blue.ToArgb(), copy[0].Value.LineDrawOption.Color.ToArgb());
             using (Paint(grid)) { }
         }
+
+        [Fact]
+        public void Grid_HistoryColorCellPaintsItsColour()
+        {
+            var grid = new DataGridViewEx { AllowUserToAddRows = false };
+            using var form = Host(grid);
+            grid.Columns.Add(new DataGridViewHistoryColorColumn());
+            grid.Rows.Add(Color.Purple);
+            using var bmp = Paint(grid);
+            Assert.True(CountPixels(bmp, grid.GetCellDisplayRectangle(0, 0, false), p => p.ToArgb() == Color.Purple.ToArgb()) > 0);
+        }
     }
 }

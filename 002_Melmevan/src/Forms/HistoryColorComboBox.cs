@@ -131,7 +131,7 @@ namespace Melmevan.Forms {
 
         protected override List<Color> GetDefaultItems() {
             List<Color> rlt = null;
-            if (LoadingHistory && string.IsNullOrEmpty(RestoreKey)) {
+            if (LoadingHistory && !string.IsNullOrEmpty(RestoreKey)) {
                 rlt = new List<Color>();
                 InputHistories.Instance.Get<Argb>(RestoreKey).ForEach(i => {
                     rlt.Add(i.Color);
@@ -268,9 +268,8 @@ namespace Melmevan.Forms {
                 if(c == NewColorItem || c == Color.Transparent) {
                     continue;
                 }
-                // Combo items are matched by Color.Name while stored entries are matched by
-                // Argb.ToString, so the two keys may differ for the same color.
-                string name = c.Name;
+                // Combo items are matched by Argb.ToString, the same key as the stored entries.
+                string name = new Argb(c).ToString();
                 if (!dic.ContainsKey(name)) {
                     dic[name] = true;
                     argbs.Add(new Argb(c));

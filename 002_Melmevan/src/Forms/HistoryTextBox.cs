@@ -54,8 +54,8 @@ namespace Melmevan.Forms {
             FireHistoryUpdated();
         }
         protected void FireHistoryUpdated() {
-            // The event is raised only while LoadingHistory is true.
-            if (!LoadingHistory) {
+            // The event is not raised while LoadingHistory is true.
+            if (LoadingHistory) {
                 return;
             }
             if (HistoryUpdated == null) {

@@ -66,7 +66,7 @@ namespace Melmevan.Forms
         {
             if (round == null)
                 round = new Round();
-            round.DecimalPlaces = DecimalPlaces;
+            round.DecimalPlaces = DecimalPlaces - 1;
             round.Kind = cmbKind.SelectedItem;
             return round;
         }

@@ -110,6 +110,12 @@ namespace Melmevan.Forms {
 						dayGrid.Columns.Add(new DayColumn(this));
 					}
 				}
+				else {
+					for (var cnt = dayGrid.Columns.Count - 1; cnt >= value; cnt--) {
+						monGrid.Columns.RemoveAt(cnt);
+						dayGrid.Columns.RemoveAt(cnt);
+					}
+				}
 				ResetDayColumns();
 				if (this.DayChanged != null) DayChanged?.Invoke(null, EventArgs.Empty);
 			}

@@ -10,7 +10,7 @@ namespace Melmevan.Forms {
         }
 
         protected override string GetInputingValue() {
-            return InputCtrl.Text;
+            return string.IsNullOrEmpty(InputCtrl.Text) ? null : InputCtrl.Text;
         }
         protected override void InitEventHandlers() {
             base.InitEventHandlers();
