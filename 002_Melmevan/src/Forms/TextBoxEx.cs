@@ -222,6 +222,10 @@ namespace Melmevan.Forms
               base.Paint( graphics, clipBounds, cellBounds, rowIndex,
                   elementState, value, "", errorText,
                   cellStyle, advancedBorderStyle, DataGridViewPaintParts.All );
+
+              // The colour is filled 2 pixels inside the cell, as DataGridViewColorColumn's cell does.
+              cellBounds.Inflate( -2, -2 );
+              graphics.FillRectangle( new SolidBrush( (Color)value ), cellBounds );
            }
         }
         #endregion
