@@ -121,8 +121,7 @@ namespace Melmevan.Forms {
 				arg[i] = items[i];
 			}
 			ComboBoxEx.Items.AddRange(arg);
-			// A non-empty list always starts with its first item selected, without raising events;
-			// that item is also the baseline for cancellation.
+			// A non-empty list always starts with its first item selected, without raising events.
 			ComboBoxEx.SelectedIndex = items.Count > 0 ? 0 : -1;
 			_preSelectedIndex = ComboBoxEx.SelectedIndex;
 			_suspendEvent = false;
