@@ -123,6 +123,7 @@ namespace Melmevan.Forms {
 			ComboBoxEx.Items.AddRange(arg);
 			// A non-empty list always starts with its first item selected, without raising events.
 			ComboBoxEx.SelectedIndex = items.Count > 0 ? 0 : -1;
+			_preSelectedIndex = ComboBoxEx.SelectedIndex;
 			_suspendEvent = false;
 		}
 
