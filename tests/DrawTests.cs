@@ -383,5 +383,77 @@ namespace Tests
             Assert.Empty(stat.LineStyleSet);
             Assert.True(stat.ExtLeft > stat.ExtRight);
         }
+
+        [Fact]
+        public void LineStyleDisabledDrawsDashedLinesSolid()
+        {
+            var dash = new LineDrawOption(Color.Blue, 1, LineStyle.Dash);
+            var layers = new AbstractDrawLayerList<Kind>(Calc) { LineStyleEnabled = false };
+            layers.AddLine("line", Kind.CoordLine, 10, 10, 190, 10, dash);
+            layers.AddPolyline("poly", Kind.ChartLine, new Polyline(new List<PointD> { new PointD(10, 40), new PointD(190, 40) }), dash, false, false);
+            var polygon = new Polygon(new List<PointD> { new PointD(10, 70), new PointD(190, 70), new PointD(190, 90), new PointD(10, 90) });
+            layers.Add("polygon", Kind.ChartLine, new PolygonDrawShape(new PolygonShape(polygon, new SurfaceDrawOption { LineDrawOption = dash })));
+            layers.AddRect("rect", Kind.SymbleSurface, new RectangleD(10, 120, 180, 20), new SurfaceDrawOption { LineDrawOption = dash }, false, false, false, true);
+            var bmp = Paint(g => layers.DrawInClip(g, new RectangleD(0, 0, 200, 200), 1f, Calc));
+            Assert.All(new[] { 10, 40, 70, 120 }, y => Assert.All(Enumerable.Range(20, 160), x => Is(Color.Blue, At(bmp, x, y))));
+        }
+
+        [Fact]
+        public void DashedPolygonAndRectTakeTheShapesColourAndWidth()
+        {
+            var dash = new SurfaceDrawOption { LineDrawOption = new LineDrawOption(Color.Blue, 1, LineStyle.Dash) };
+            var shapes = new AbstractDrawShape[]
+            {
+                new PolygonDrawShape(new PolygonShape(Square(20, 20, 60), dash)),
+                new RectangleDDrawShape(new RectangleDShape { Rect = new RectangleD(110, 20, 60, 60), DrawOption = dash }),
+            };
+            var bmp = Paint(g => shapes.ToList().ForEach(s => { s.LineArgb = new Argb(Color.Red); s.LineWidth = 5; s.DrawInClip(g, null, 1f, Calc); }));
+            // Dashes 1 px inside the bottom edges show the width of 5.
+            foreach (var x0 in new[] { 25, 115 })
+            {
+                var row = Enumerable.Range(x0, 50).Select(x => At(bmp, x, 21)).ToList();
+                Assert.Contains(row, c => Same(Color.Red, c));
+                Assert.DoesNotContain(row, c => Same(Color.Blue, c));
+            }
+        }
+
+        [Fact]
+        public void ChartLabelsAndAxisNamesStayOnThePanel()
+        {
+            using (var form = new System.Windows.Forms.Form { ClientSize = new Size(400, 300) })
+            {
+                var panel = new PolyLineChartPanel { Dock = System.Windows.Forms.DockStyle.Fill };
+                form.Controls.Add(panel);
+                form.Show();
+                // Both ranges start above 0, so the axes are clamped to their minimums.
+                panel.Draw("", 3, 1, 3, 10, new[] { "a" }, new[] { TextOpt(Color.Red) },
+                    new double[,] { { 20 }, { 30 }, { 40 }, { 50 } }, new List<double> { 10, 11, 12, 13 });
+                System.Windows.Forms.Application.DoEvents();
+                var bmp = new Bitmap(400, 300);
+                panel.DrawToBitmap(bmp, new Rectangle(0, 0, 400, 300));
+                bool Dark(Color c) => c.R < 128 && c.G < 128;
+                // No Y label is cut at the left edge.
+                Assert.DoesNotContain(Enumerable.Range(0, 300).Select(y => bmp.GetPixel(0, y)), Dark);
+                // The Y name sits above the top of the Y axis, the X name right of the X axis's end.
+                Assert.Contains(Enumerable.Range(0, 60 * 18).Select(i => bmp.GetPixel(30 + i % 60, i / 60)), Dark);
+                Assert.Contains(Enumerable.Range(0, 80 * 30).Select(i => bmp.GetPixel(305 + i % 80, 262 + i / 80)), Dark);
+            }
+        }
+
+        [Fact]
+        public void FilledCircleExportsItsFillToDxf()
+        {
+            var path = Path.GetTempFileName();
+            var writer = new DxfWriter(path);
+            var info = new DxfWriterInfo(Calc, new DxfIdGenerator(), writer) { DxfLTypeGetter = s => new DxfLType(s.ToString()) };
+            var circle = new CircleDrawShape(new CircleShape(new Arc(new PointD(20, 80), 5), Fill(new ColorFillOption(Color.Yellow), Color.Black)));
+            circle.ToDxf(info, new DxfLayer { Name = "L1" });
+            writer.Close();
+            var lines = File.ReadAllLines(path).Select(l => l.Trim()).ToList();
+            File.Delete(path);
+            Assert.Equal(1, lines.Count(l => l == "CIRCLE"));
+            Assert.Equal(1, lines.Count(l => l == "HATCH"));
+            Assert.Contains(DxfColor.ToTrueColor(Color.Yellow).ToString(), lines.SkipWhile(l => l != "HATCH"));
+        }
 }
 }

@@ -296,7 +296,7 @@ namespace Melmevan.Draw2d {
 		/// </summary>
 		protected virtual void DrawLine(Graphics g, Line l, Color color, float width, LineStyle style, float scale) {
 			var pen = CreatePen(color, width, LineStyle.Solid, scale);
-			if (LineStyle.Solid == style) {
+			if (LineStyle.Solid == style || !LineStyleEnabled) {
 				g.DrawLine(pen, l.P1.ToPointF(), l.P2.ToPointF());
 			} else {
 				var boldTemp = width.CompareTo(1) < 0 ? 1 / scale : width / scale;
@@ -324,7 +324,7 @@ namespace Melmevan.Draw2d {
 			var pen = CreatePen(color, width, LineStyle.Solid, scale);
 
 			PointF[] pts;
-			if (LineStyle.Solid == drawOpt.Style) {
+			if (LineStyle.Solid == drawOpt.Style || !LineStyleEnabled) {
 				pts = ToPointFs(vertexes);
 				g.DrawLines(pen, pts);
 			} else {
@@ -414,14 +414,14 @@ namespace Melmevan.Draw2d {
 		}
 
 		protected virtual void DrawPolygon(Graphics g, Polygon polygon, LineDrawOption drawOpt, float scale) {
-			if (LineStyle.Solid == drawOpt.Style) {
+			if (LineStyle.Solid == drawOpt.Style || !LineStyleEnabled) {
 				var pts = ToPointFs(polygon.Vertexes);
 				g.DrawPolygon(CreatePen(drawOpt, scale), pts);
 			} else { 
-				// The dashed branch uses the draw option's colour and width directly, so LineArgb
-				// and LineWidth on the shape are not applied here, unlike the solid branch.
-				var pen = CreatePen(drawOpt.Color, drawOpt.Width, LineStyle.Solid, scale);
-				var boldTemp = drawOpt.Width.CompareTo(1) < 0 ? 1 / scale : drawOpt.Width / scale;
+				Color color = LineColorSpecified ? LineArgb.Color : drawOpt.Color;
+				float width = LineWidthSpecified ? LineWidth : drawOpt.Width;
+				var pen = CreatePen(color, width, LineStyle.Solid, scale);
+				var boldTemp = width.CompareTo(1) < 0 ? 1 / scale : width / scale;
 				var pattern =
 					(PenManager == null ? DefaultPenManager : PenManager).GetDashPattern(scale, drawOpt.Style, boldTemp);
 				RectangleF rectFClip = g.ClipBounds;
@@ -512,13 +512,13 @@ namespace Melmevan.Draw2d {
 		protected virtual void DrawRect(Graphics g, RectangleD rect, LineDrawOption drawOpt, float scale) {
 			RectangleF rectF = rect.ToRectangleF();
 
-			if (LineStyle.Solid == drawOpt.Style) {
+			if (LineStyle.Solid == drawOpt.Style || !LineStyleEnabled) {
 				g.DrawRectangle(CreatePen(drawOpt, scale), rectF.X, rectF.Y, rectF.Width, rectF.Height);
 			} else {
-				// As with polygons, the dashed rectangle ignores LineArgb and LineWidth on the
-				// shape.
-				var pen = CreatePen(drawOpt.Color, drawOpt.Width, LineStyle.Solid, scale);
-				var boldTemp = drawOpt.Width.CompareTo(1) < 0 ? 1 / scale : drawOpt.Width / scale;
+				Color color = LineColorSpecified ? LineArgb.Color : drawOpt.Color;
+				float width = LineWidthSpecified ? LineWidth : drawOpt.Width;
+				var pen = CreatePen(color, width, LineStyle.Solid, scale);
+				var boldTemp = width.CompareTo(1) < 0 ? 1 / scale : width / scale;
 				var pattern =
 					(PenManager == null ? DefaultPenManager : PenManager).GetDashPattern(scale, drawOpt.Style, boldTemp);
 				RectangleF rectFClip = g.ClipBounds;
@@ -643,6 +643,14 @@ namespace Melmevan.Draw2d {
 			if (!drawOpt.Fill) {
 				return;
 			}
+			var boundary = new DxfHatchBoundaryEdgeArc() {
+				PathTypeFlag = DxfHatchBoundary.PathTypeFlagType.Outer,
+				Center = arc.Center.ToDxfPoint2D(),
+				Radius = arc.Radius,
+				EndAngle = 360,
+				AntiClockwise = true,
+			};
+			ToDxfHatch(writerInfo, dxfLayer, new List<DxfHatchBoundary> { boundary }, drawOpt.FillOption);
 		}
 
 		/// <summary>

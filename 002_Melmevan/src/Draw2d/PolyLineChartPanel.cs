@@ -110,7 +110,7 @@ namespace Melmevan.Draw2d {
 
 		/// <summary>
 		/// Reserves room left of the plot for the wider of the formatted Y max and min labels, plus
-		/// 3 px. For example, labels "1000" and "0" size the gap by "1000".
+		/// 3 px and SymblePadding. For example, labels "1000" and "0" size the gap by "1000".
 		/// </summary>
 		protected virtual Rectangle CalcChartRect() {
 			var maxAdjusted = this.YCoordOpt.CoordFormatter( this.YCoordOpt.MaxCoord );
@@ -119,7 +119,7 @@ namespace Melmevan.Draw2d {
 			var textAdjusted = maxAdjusted.Length > minAdjusted.Length ? maxAdjusted : minAdjusted;
 
 			var textSize = Util.GetTextSize( this.YCoordOpt.TextDrawOpt.Font , textAdjusted );
-			var adjustedTextLen = (int)Math.Ceiling( textSize.Width ) + 3;
+			var adjustedTextLen = (int)Math.Ceiling( textSize.Width ) + 3 + this.SymblePadding;
 
 			var chartRect = new Rectangle {
                 X = this.ChartPadding.Left + adjustedTextLen,
@@ -401,7 +401,7 @@ namespace Melmevan.Draw2d {
                 textOpt.LineAligment = StringAlignment.Near;
                 // The axis name is placed SymblePadding px right of the X maximum and then moved
                 // down a further SymblePadding px in drawing space.
-                var p = this.ToDrawnCoord( XCoordOpt.MaxCoord + SymblePadding / DrawXScale, XCoordOpt.YLocation);
+                var p = this.ToDrawnCoord( XCoordOpt.MaxCoord + SymblePadding / DrawXScale, coordY);
                 p.Y -= SymblePadding;
 
                 this.DrawLayerList.AddText(this, PolylineChartLayerKind.CoordText, this.XCoordOpt.Name, p, textOpt);
@@ -427,7 +427,7 @@ namespace Melmevan.Draw2d {
 				var textOpt = this.YCoordOpt.TextDrawOpt.Clone() as TextDrawOption;
 				textOpt.Alignment = StringAlignment.Near;
 				textOpt.LineAligment = StringAlignment.Near;
-                var p = this.ToDrawnCoord(YCoordOpt.XLocation, YCoordOpt.MaxCoord + SymblePadding / DrawYScale);
+                var p = this.ToDrawnCoord(coordX, YCoordOpt.MaxCoord + SymblePadding / DrawYScale);
                 p.X += SymblePadding;
 
                 this.DrawLayerList.AddText(this, PolylineChartLayerKind.CoordText, this.YCoordOpt.Name, p, textOpt);
