@@ -405,5 +405,85 @@ namespace Tests
                 Assert.Equal(text, cutter.Cut(text, font, width, 100, StringCutter.CutMethod.None));
             }
         }
+
+        [Fact]
+        public void Polygon_SetClockwiseReordersEdgesAndPath()
+        {
+            var square = Rect(0, 0, 10, 10);
+            Assert.Equal("Line:(0,0) - (10,0)", square.Edges[0].ToString());
+            Assert.Equal(new PointF(0, 0), square.GraphicsPath.PathPoints[0]);
+            square.SetClockwise(true);
+            Assert.Equal("Line:(0,10) - (10,10)", square.Edges[0].ToString());
+            Assert.Equal(new PointF(0, 10), square.GraphicsPath.PathPoints[0]);
+        }
+
+        [Fact]
+        public void ConvexQuadSplitter_AnyWinding()
+        {
+            // Each piece has an area and is convex: a quad's diagonals cross.
+            void Check(List<Polygon> pieces, double area)
+            {
+                Assert.Equal(area, Area(pieces));
+                Assert.All(pieces, q => Assert.True(q.CalcArea() != 0 && (q.VertexCount == 3
+                    || Calc.IntersectSeg(new Line(q[0], q[2]), new Line(q[1], q[3])) != null), q.ToString()));
+            }
+
+            var cwL = new Polygon(new List<PointD> { new PointD(0, 0), new PointD(0, 20), new PointD(10, 20),
+                new PointD(10, 10), new PointD(20, 10), new PointD(20, 0) });
+            Check(Calc.SplitSurfaceToRectOrTriangle(cwL), 300);
+            Check(Calc.SplitSurfaceToRectOrTriangle(new PolygonSurface(Rect(0, 0, 30, 30), new List<Polygon> { Rect(10, 10, 20, 20) })), 800);
+            Check(Calc.SplitSurfaceToRectOrTriangle(new PolygonSurface(Rect(0, 0, 50, 30),
+                new List<Polygon> { Rect(10, 10, 20, 20), Rect(30, 10, 40, 20) })), 1300);
+        }
+
+        [Fact]
+        public void BoundarySplitter_CrossingLines()
+        {
+            var pieces = new PolygonBoundarySplitter(Calc, Rect(0, 0, 10, 10),
+                new List<Line> { new Line(4, -5, 4, 15), new Line(-5, 6, 15, 6) }).Exetute();
+            Assert.Equal(new double[] { 16, 24, 24, 36 }, pieces.Select(p => Math.Abs(p.CalcArea())).OrderBy(a => a));
+        }
+
+        [Fact]
+        public void RouteAdjuster_ClampedObstacleBounds()
+        {
+            // The gap of 6 is parted at 13, beside and above the first obstacle.
+            foreach (var (second, bounds) in new[] {
+                (Rect(16, 0, 26, 10), "(L-5,B-5)-(R13,T15):[W18,H20] (L13,B-5)-(R31,T15):[W18,H20]"),
+                (Rect(0, 16, 10, 26), "(L-5,B-5)-(R15,T13):[W20,H18] (L-5,B13)-(R15,T31):[W20,H18]") })
+            {
+                var info = new RouteGenerateShapeInfo { Surface = new PolygonSurface(Rect(-50, -50, 100, 100)) };
+                info.Obstacles.AddRange(new[] { Rect(0, 0, 10, 10), second });
+                info.AdjustedInflatedObstacles.AddRange(info.Obstacles.Select(o => new PolygonInflector(Calc, o, -5).Calculate()));
+                new RouteGenerateShapeInfoAdjuster(Calc, info, 2).Execute();
+                Assert.Equal(bounds, string.Join(" ", info.AdjustedInflatedObstacles.Select(o => o.Bound)));
+            }
+        }
+
+        [Fact]
+        public void Arc_BoundAfterUndoAndSet()
+        {
+            var arc = new Arc(new PointD(0, 0), 2, 0, 90);
+            var m = new Matrix();
+            m.Rotate(90);
+            var undo = arc.Transform(m);
+            Near(-2, arc.Bound.Left);
+            undo.Restore();
+            Assert.Equal("(L0,B0)-(R2,T2):[W2,H2]", arc.Bound.ToString());
+            Assert.True(Calc.IsIntersectWith(new RectangleD(1, 1, 2, 2), arc));
+            arc.Radius = 5;
+            Assert.Equal("(L0,B0)-(R5,T5):[W5,H5]", arc.Bound.ToString());
+        }
+
+        [Fact]
+        public void Hatch_RejectsBadSettings()
+        {
+            var square = Rect(0, 0, 10, 10);
+            var surface = new PolygonSurface(square);
+            Assert.Equal("Percent50 unsupported", Assert.Throws<Exception>(() => Calc.CalcHatchLines(square, HatchStyle.Percent50, 3)).Message);
+            Assert.Equal("Percent50 unsupported", Assert.Throws<Exception>(() => Calc.CalcHatchLines(surface, HatchStyle.Percent50, 3)).Message);
+            Assert.Throws<Exception>(() => Calc.CalcHatchLines(square, HatchStyle.Horizontal, 0));
+            Assert.Throws<Exception>(() => Calc.CalcHatchLines(surface, HatchStyle.Horizontal, 0));
+        }
     }
 }

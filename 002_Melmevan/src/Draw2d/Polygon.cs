@@ -189,6 +189,7 @@ namespace Melmevan.Draw2d
         public void ReverseVertex()
         {
             this.Vertexes.Reverse();
+            OnVertexChanged();
         }
 
         /// <summary>
