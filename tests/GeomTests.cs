@@ -428,12 +428,14 @@ namespace Tests
                     || Calc.IntersectSeg(new Line(q[0], q[2]), new Line(q[1], q[3])) != null), q.ToString()));
             }
 
-            var cwL = new Polygon(new List<PointD> { new PointD(0, 0), new PointD(0, 20), new PointD(10, 20),
-                new PointD(10, 10), new PointD(20, 10), new PointD(20, 0) });
+            var cwL = new Polygon(new List<PointD> { new PointD(0, 20), new PointD(10, 20), new PointD(10, 10),
+                new PointD(20, 10), new PointD(20, 0), new PointD(0, 0) });
             Check(Calc.SplitSurfaceToRectOrTriangle(cwL), 300);
             Check(Calc.SplitSurfaceToRectOrTriangle(new PolygonSurface(Rect(0, 0, 30, 30), new List<Polygon> { Rect(10, 10, 20, 20) })), 800);
-            Check(Calc.SplitSurfaceToRectOrTriangle(new PolygonSurface(Rect(0, 0, 50, 30),
-                new List<Polygon> { Rect(10, 10, 20, 20), Rect(30, 10, 40, 20) })), 1300);
+            // Clockwise holes whose lower edges lie on y = 10: no diagonal may run along them.
+            var holes = new List<Polygon> { Rect(10, 10, 20, 20), Rect(30, 10, 40, 20) };
+            holes.ForEach(h => h.ReverseVertex());
+            Check(Calc.SplitSurfaceToRectOrTriangle(new PolygonSurface(Rect(0, 0, 50, 30), holes)), 1300);
         }
 
         [Fact]

@@ -33,7 +33,10 @@ namespace Melmevan.Draw2d
         /// <returns>拆分后的多边形集合.</returns>
         public virtual List<Polygon> Split(Polygon polygon)
         {
-            var splitByReentrant = SplitByReentrant(polygon);
+            // 工作副本为逆时针.
+            var wkPolygon = (Polygon)polygon.Clone();
+            wkPolygon.SetClockwise(false);
+            var splitByReentrant = SplitByReentrant(wkPolygon);
 
             return Split(splitByReentrant);
         }
@@ -85,6 +88,9 @@ namespace Melmevan.Draw2d
         {
             var rlt = new List<Polygon>();
             var wkSurface = surface.Clone() as PolygonSurface;
+            // 轮廓为逆时针, 孔为顺时针.
+            wkSurface.OutFrame.SetClockwise(false);
+            wkSurface.InnerHoles.ForEach(i => i.SetClockwise(true));
 
             Func<List<PointD>, List<int>, Polygon, bool> containsBySubPolygon = (vertexes, exIndexes, subPolygon) =>
             {
@@ -140,12 +146,19 @@ namespace Melmevan.Draw2d
                     if (containsBySubPolygon(frame.Vertexes, new List<int> { frame_Idx1, frame_Idx2 }, wkPolygon))
                         continue;
 
+                    var hasVertexContained = false;
                     for (int j = 0; j < wkSurface.InnerHoles.Count; j++)
                     {
                         if (j == holeIdx) continue;
 
-                        containsBySubPolygon(wkSurface.InnerHoles[j].Vertexes, new List<int> { }, wkPolygon);
+                        if (containsBySubPolygon(wkSurface.InnerHoles[j].Vertexes, new List<int> { }, wkPolygon))
+                        {
+                            hasVertexContained = true;
+                            break;
+                        }
                     }
+
+                    if (hasVertexContained) continue;
 
                     var frameEdges = new List<Line>(frame.Edges);
                     frameEdges.RemoveAt(nearestEdgeIdx);
@@ -321,7 +334,8 @@ namespace Melmevan.Draw2d
             {
                 var idx = (reentrantIdx + i + 2) % vertexes.Count;
                 var diagonalLine = new Line(vertexes[idx], vertexes[reentrantIdx]);
-                if (GeomCalc.IsContainedBy(polygon, diagonalLine, true))
+                // 对角线不能经过其他顶点.
+                if (GeomCalc.IsContainedBy(polygon, diagonalLine, true) && !vertexes.Exists(v => GeomCalc.IsOnEdge(diagonalLine, v, false)))
                 {
                     return idx;
                 }
