@@ -117,7 +117,8 @@ namespace Melmevan.Draw2d
             foreach (var splitLine in SplitLines)
             {
                 var cutSplitLines = GeomCalc.CutSegOutOf(WkPolygon, isCut2Inner: false, splitLine);
-                CutSplitLines.AddRange(cutSplitLines);
+                // 分割线在彼此相交处切断
+                cutSplitLines.ForEach(l => CutSplitLines.AddRange(GeomCalc.CutSegBySplitSegs(l, SplitLines)));
             }
         }
 
@@ -155,23 +156,23 @@ namespace Melmevan.Draw2d
         /// <returns></returns>
         protected virtual Line FindFirstSegByCounterClockWise(Line lastSeg, List<Line> cnnLines)
         {
-            // A single candidate is returned without measuring angles. Otherwise the candidate
-            // with the smallest angle from the previous segment's direction wins, and on a tie the
-            // earlier one is kept.
+            // A single candidate is returned without measuring angles. Otherwise the leftmost turn
+            // wins: the candidate with the largest counter-clockwise angle from the way back along
+            // the previous segment. On a tie the earlier one is kept.
             if (cnnLines.Count == 1)
             {
                 return cnnLines[0];
             }
             //连续找相交，必有交点的线
-            PointD pStart = lastSeg.P1P2;
+            PointD pStart = lastSeg.P2P1;
             //求向量坐标
             Line firstSeg = cnnLines[0];
             double angle = GeomCalc.CalcVectorRadium2PI(pStart, cnnLines[0].P1P2);
             for (int i = 1; i < cnnLines.Count; i++)
             {
-                //其它线都和第一根线相交，可能有二个以上交点。方向角最小的，就是第一根往回夹角最小的
+                //其它线都和第一根线相交，可能有二个以上交点。从往回方向起逆时针角最大的，就是最左转的
                 double curAngle = GeomCalc.CalcVectorRadium2PI(pStart, cnnLines[i].P1P2);
-                if (curAngle.CompareTo(angle) < 0)
+                if (curAngle.CompareTo(angle) > 0)
                 {
                     angle = curAngle;
                     firstSeg = cnnLines[i];

@@ -141,8 +141,8 @@ namespace Melmevan.Draw2d
                         ptB
                     });
 
-                    // A bridge is rejected when it encloses other frame vertices or crosses other
-                    // frame or hole edges. Then the next hole edge is tried.
+                    // A bridge is rejected when it encloses other frame or hole vertices or crosses
+                    // other frame or hole edges. Then the next hole edge is tried.
                     if (containsBySubPolygon(frame.Vertexes, new List<int> { frame_Idx1, frame_Idx2 }, wkPolygon))
                         continue;
 
