@@ -147,7 +147,7 @@ namespace Melmevan.Draw2d
             {
                 if (_geomCalc.Compare(poly.Vertexes[i].X, cx) > 0)
                 {
-                    poly.Vertexes[i].X = cx;
+                    poly.Vertexes[i] = new PointD(cx, poly.Vertexes[i].Y);
                     isAdjusted = true;
                 }
             }
@@ -169,7 +169,7 @@ namespace Melmevan.Draw2d
             {
                 if (_geomCalc.Compare(poly.Vertexes[i].X, cx) < 0)
                 {
-                    poly.Vertexes[i].X = cx;
+                    poly.Vertexes[i] = new PointD(cx, poly.Vertexes[i].Y);
                     isAdjusted = true;
                 }
             }
@@ -218,7 +218,7 @@ namespace Melmevan.Draw2d
             {
                 if (_geomCalc.Compare(poly.Vertexes[i].Y, cy) > 0)
                 {
-                    poly.Vertexes[i].Y = cy;
+                    poly.Vertexes[i] = new PointD(poly.Vertexes[i].X, cy);
                     isAdjusted = true;
                 }
             }
@@ -240,7 +240,7 @@ namespace Melmevan.Draw2d
             {
                 if (_geomCalc.Compare(poly.Vertexes[i].Y, cy) < 0)
                 {
-                    poly.Vertexes[i].Y = cy;
+                    poly.Vertexes[i] = new PointD(poly.Vertexes[i].X, cy);
                     isAdjusted = true;
                 }
             }
