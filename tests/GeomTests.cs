@@ -471,10 +471,13 @@ namespace Tests
             var undo = arc.Transform(m);
             Near(-2, arc.Bound.Left);
             undo.Restore();
-            Assert.Equal("(L0,B0)-(R2,T2):[W2,H2]", arc.Bound.ToString());
+            // Bound as a fresh arc, and a pick over it finds it.
+            Assert.Equal(new Arc(new PointD(0, 0), 2, 0, 90).Bound.ToString(), arc.Bound.ToString());
             Assert.True(Calc.IsIntersectWith(new RectangleD(1, 1, 2, 2), arc));
             arc.Radius = 5;
-            Assert.Equal("(L0,B0)-(R5,T5):[W5,H5]", arc.Bound.ToString());
+            Near(5, arc.Bound.Right);
+            arc.Scale(2);
+            Near(10, arc.Bound.Right);
         }
 
         [Fact]

@@ -18,12 +18,15 @@ namespace Melmevan.Draw2d {
 			}
 		}
 		[XmlAttribute("Radius")]
-		public double Radius { get; set; }
+		public double Radius { get { return radius; } set { radius = value; BoundCache = null; } }
+		private double radius;
 		[XmlAttribute("StartDegree")]
-		public double StartDegree { get; set; }
+		public double StartDegree { get { return startDegree; } set { startDegree = value; BoundCache = null; } }
+		private double startDegree;
 		public double StartRadiam { get { return Math.PI * StartDegree / 180; } }
 		[XmlAttribute("SweepDegree")]
-		public double SweepDegree { get; set; }
+		public double SweepDegree { get { return sweepDegree; } set { sweepDegree = value; BoundCache = null; } }
+		private double sweepDegree;
 		public double SweepRadiam { get { return Math.PI * SweepDegree / 180; } }
 		/// <summary>
 		/// Folds the end angle back by at most one turn. For example, 300 + 90 = 390 gives 30, but
@@ -43,7 +46,8 @@ namespace Melmevan.Draw2d {
 		}
 		public double EndRadiam { get { return Math.PI * EndDegree / 180; } }
 		[XmlElement("Center")]
-		public PointD Center { get; set; } = new PointD();
+		public PointD Center { get { return center; } set { center = value; BoundCache = null; } }
+		private PointD center = new PointD();
 		/// <summary>
 		/// Any sweep of 360 degrees or more counts as a full circle.
 		/// </summary>
@@ -60,7 +64,8 @@ namespace Melmevan.Draw2d {
 		public RectangleD CircleBound { get { return CalcCircleBound(); } }
 		protected RectangleD BoundCache { get; set; }
 		/// <summary>
-		/// The bound is computed on first use and cached. Transform clears the cache.
+		/// The bound is computed on first use and cached. Setting Center, Radius, StartDegree or
+		/// SweepDegree clears the cache, so Transform, Scale and undo do too.
 		/// </summary>
 		public RectangleD Bound { get {
 				if(BoundCache == null) {
