@@ -102,16 +102,18 @@ namespace Melmevan.Draw2d
         /// <returns></returns>
         public virtual List<Line> Calc(Polygon polygon, HatchStyle style, double period)
         {
+            CheckHatchSettings(style, period);
             Polygon = polygon;
             Period = period;
             LineCreator = CreatePolygonLines;
-            // Indexing throws KeyNotFoundException for a style not in StyleCalcDict; the ??
-            // fallback only covers a null delegate.
+            // CheckHatchSettings has turned away a style not in StyleCalcDict; the ?? fallback only
+            // covers a null delegate.
             return StyleCalcDict[style]?.Invoke() ?? new List<Line>();
         }
 
         public virtual List<Line> Calc(PolygonSurface surface, HatchStyle style, double period)
         {
+            CheckHatchSettings(style, period);
             Surface = surface;
             Period = period;
             LineCreator = CreateSurfaceLines;
@@ -119,9 +121,8 @@ namespace Melmevan.Draw2d
         }
 
         /// <summary>
-        /// Calls to this method are removed from builds that do not define DEBUG.
+        /// Both Calc overloads call this in every build, before the style is looked up.
         /// </summary>
-        [Conditional("DEBUG")]
         protected virtual void CheckHatchSettings(HatchStyle style, double period)
         {
             if (!SupportedStyles.Contains(style))
@@ -129,7 +130,7 @@ namespace Melmevan.Draw2d
                 throw new Exception(string.Format("{0} unsupported", style));
             }
 
-            if (period.CompareTo(0) < 0)
+            if (period.CompareTo(0) <= 0)
             {
                 throw new Exception("Hatch line period must bigger than 0");
             }
@@ -149,7 +150,7 @@ namespace Melmevan.Draw2d
             var isClockwise = rotatedPolygon.IsClockwise;
             // The first line lies one Period above Bottom, and a line at or past Top ends the
             // loop, so no line lies on the bounding edges. Bottom 0, Top 10, Period 3 gives y = 3,
-            // 6, 9. Period must be above zero or the loop never ends.
+            // 6, 9. Calc has checked that Period is above zero, so the loop ends.
             while (true)
             {
                 curY += Period;
