@@ -401,5 +401,24 @@ namespace Tests
                 Assert.NotEqual(XLColor.Red, wb2.Worksheet("S").Cell("A2").Style.Fill.BackgroundColor);
             }
         }
+
+        [Fact]
+        public void EqualWorkbooksWithAnEmptySheetHaveNoDifference()
+        {
+            var dir = NewDir();
+            var files = new[] { Path.Combine(dir, "a.xlsx"), Path.Combine(dir, "b.xlsx") };
+            foreach (var f in files)
+            {
+                using (var wb = new XLWorkbook())
+                {
+                    wb.AddWorksheet("S").Cell("A1").SetValue(1);
+                    wb.AddWorksheet("空");
+                    wb.SaveAs(f);
+                }
+            }
+            var cmp = new XlComparer();
+            cmp.Comapre(files[0], false, files[1], false);
+            Assert.Equal(0, cmp.DiffCount);
+        }
     }
 }

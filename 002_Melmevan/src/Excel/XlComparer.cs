@@ -91,13 +91,12 @@ namespace Melmevan.Excel {
                 SaveDiff(sheet1.Name,string.Format(Resource.XlCmpDiffSheetFound, sheetIdx));
                 return ;
             }
-            // LastColumnUsed and LastRowUsed can return null on an empty sheet, and this code does
-            // not check for that.
-            int maxColIdx1 = sheet1.LastColumnUsed(true).ColumnNumber();
-            int maxColIdx2 = sheet2.LastColumnUsed(true).ColumnNumber();
+            // LastColumnUsed and LastRowUsed return null on an empty sheet, which counts as 0.
+            int maxColIdx1 = sheet1.LastColumnUsed(true)?.ColumnNumber() ?? 0;
+            int maxColIdx2 = sheet2.LastColumnUsed(true)?.ColumnNumber() ?? 0;
             int maxColIdx = Math.Max(maxColIdx1, maxColIdx2);
-            int maxRowIdx1 = sheet1.LastRowUsed(true).RowNumber();
-            int maxRowIdx2 = sheet2.LastRowUsed(true).RowNumber();
+            int maxRowIdx1 = sheet1.LastRowUsed(true)?.RowNumber() ?? 0;
+            int maxRowIdx2 = sheet2.LastRowUsed(true)?.RowNumber() ?? 0;
             int maxRowIdx = Math.Max(maxRowIdx1, maxRowIdx2);
             // The scan covers the larger used area of the two sheets, so extra cells in either
             // sheet are reported.
