@@ -420,5 +420,44 @@ namespace Tests
             cmp.Comapre(files[0], false, files[1], false);
             Assert.Equal(0, cmp.DiffCount);
         }
+
+        [Fact]
+        public void AcceleratorInsertsAboveTheFirstRootBlock()
+        {
+            var tpl = new ReportTpl();
+            tpl.Load(ReportTemplate(NewDir()), "出力設定");
+            var header = tpl.Block("ヘッダ");
+            var added = new XlAccelerator(tpl, "帳票", header).DoInsertAbove(b => b.ApplyData(Data("title", "4月")));
+            Assert.Equal(2, header.TopRowIdx);
+            Assert.Same(added[0], tpl.BlockManager.GetHeader("帳票"));
+            Assert.Equal("帳票: 4月", tpl.GetSheet("帳票").Cell("A1").GetString());
+            Assert.Equal("帳票: {title}", tpl.GetSheet("帳票").Cell("A2").GetString());
+            tpl.Close();
+        }
+
+        [Fact]
+        public void MovedPictureKeepsItsTransparency()
+        {
+            var tpl = new XlTemplate();
+            tpl.Load(ReportTemplate(NewDir()), "出力設定");
+            var bmp = new Bitmap(8, 8);
+            using (var g = Graphics.FromImage(bmp)) { g.Clear(Color.Red); }
+            bmp.SetPixel(0, 0, Color.Transparent);
+            var pic = tpl.AddPicByMoveMode(bmp, tpl.GetSheet("帳票"), 8, 1, new Point(0, 0));
+            Assert.Equal(0, new Bitmap(pic.ImageStream).GetPixel(0, 0).A);
+            tpl.Close();
+        }
+
+        [Fact]
+        public void LoadReadsTheOptionSheetNamedLikeTheFile()
+        {
+            var file = ReportTemplate(NewDir());
+            using (var wb = new XLWorkbook(file)) { wb.Worksheet("出力設定").Name = "report"; wb.Save(); }
+            var tpl = new XlTemplate();
+            tpl.Load(file);
+            Assert.Equal("帳票テスト", tpl.Workbook.Properties.Title);
+            Assert.NotNull(tpl.OutputOption.FindBlockOption("明細"));
+            tpl.Close();
+        }
     }
 }

@@ -320,8 +320,7 @@ namespace Melmevan.Excel {
             if (SrcBlock.Prev != null) {
                 _newFirstBlock.Prev = SrcBlock.Prev;
                 SrcBlock.Prev.Next = _newFirstBlock;
-            } else {//元のSrcBlockが先頭ブロックだった場合は、親ブロックの子ブロックを更新
-                // Requires SrcBlock to have a parent when it is the first child.
+            } else if (SrcBlock.PBlock != null) {//元のSrcBlockが先頭ブロックだった場合は、親ブロックの子ブロックを更新
                 SrcBlock.PBlock.InnerBlock = _newFirstBlock;
             }
             _newLastBlock.Next = SrcBlock;
