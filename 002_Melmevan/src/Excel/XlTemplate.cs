@@ -185,7 +185,7 @@ namespace Melmevan.Excel
         /// </summary>
         public virtual void Load(string filename)
         {
-            Load(filename, "");
+            Load(filename, Path.GetFileNameWithoutExtension(filename));
         }
 
         /// <summary>
@@ -795,9 +795,7 @@ namespace Melmevan.Excel
             if (img == null) { return null; }  // 図面オブジェクトがない場合
 
             string tmpFile = Path.Combine(Path.GetTempPath(), "__xlInsertImg__.png");
-            // Writes JPEG data to a ".png" path, so the saved picture is JPEG even though the name
-            // says PNG.
-            img.Save(tmpFile, System.Drawing.Imaging.ImageFormat.Jpeg);
+            img.Save(tmpFile, System.Drawing.Imaging.ImageFormat.Png);
             IXLPicture pic = sheet.AddPicture(tmpFile);
 
             // 指定した行、指定した列で指定したオフセットを設定
