@@ -459,5 +459,27 @@ namespace Tests
             Assert.NotNull(tpl.OutputOption.FindBlockOption("明細"));
             tpl.Close();
         }
+
+        [Fact]
+        public void InsertedTableRowsKeepFormulasAndTheCellsBeside()
+        {
+            var file = Path.Combine(NewDir(), "tbl.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.AddWorksheet("表");
+                ws.Cell("B2").SetValue("品名"); ws.Cell("C2").SetValue("数量"); ws.Cell("D2").SetValue("金額");
+                for (int r = 3; r <= 4; r++) { ws.Cell(r, 2).SetValue("{item}"); ws.Cell(r, 3).SetValue("{qty}"); ws.Cell(r, 4).FormulaA1 = "C" + r + "*10"; }
+                ws.Cell("E4").SetValue("メモ");
+                Opt(OptSheet(wb), 5, "明細", "|シート|表", "|出力範囲|B2:D4", "|ヘッダー|B2:D2", "|データ行|B3:D4");
+                wb.SaveAs(file);
+            }
+            var tpl = new ReportTpl();
+            tpl.Load(file, "出力設定");
+            tpl.CreateTableRowData(tpl.Table("明細"), new[] { "1", "2", "3" }.Select(q => Data("item", "品" + q, "qty", q)).ToList());
+            var sheet = tpl.GetSheet("表");
+            Assert.Equal(new[] { "C3*10", "C4*10", "C5*10" }, new[] { 3, 4, 5 }.Select(r => sheet.Cell(r, 4).FormulaA1));
+            Assert.Equal("メモ", sheet.Cell("E4").GetString());
+            tpl.Close();
+        }
     }
 }

@@ -965,17 +965,16 @@ namespace Melmevan.Excel
                 // スタイルをコピー
                 var srcRangeFirstRow = srcRng.Row(1);
                 var dstRangeFirstRow = dstRng.Row(1);
-                // Runs from column 1 to rightColIdx relative to the range's first column, not from
-                // leftColIdx. When the range does not start at column 1, this loop reaches cells
-                // past its right edge.
-                for (int j = 1; j <= rightColIdx; j++)
+                // Cell(j) is relative to the range's first column, so the loop runs over the
+                // range's own column count.
+                for (int j = 1; j <= rightColIdx - leftColIdx + 1; j++)
                 {
                     var srcCell = srcRangeFirstRow.Cell(j);
                     var dstCell = dstRangeFirstRow.Cell(j);
                     CopyStyle(srcCell.Style, dstCell.Style);
 
-                    // 値もコピー
-                    dstCell.Value = srcCell.Value;
+                    // 値もコピー（数式はCopyToで複写済みのため上書きしない）
+                    if (!srcCell.HasFormula) { dstCell.Value = srcCell.Value; }
                 }
 
                 dstRowIdx2 += srcRowCnt;
