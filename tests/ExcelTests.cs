@@ -481,5 +481,44 @@ namespace Tests
             Assert.Equal("メモ", sheet.Cell("E4").GetString());
             tpl.Close();
         }
+
+        [Fact]
+        public void RowHeightsMoveWithInsertedAndDeletedBlocks()
+        {
+            var file = Path.Combine(NewDir(), "heights.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.AddWorksheet("高さ");
+                for (int r = 1; r <= 4; r++) { ws.Cell(r, 1).SetValue("行" + r); ws.Row(r).Height = r < 4 ? 100 : 30; }
+                var part = wb.AddWorksheet("部品");
+                part.Cell("A1").SetValue("部品"); part.Row(1).Height = 50;
+                var opt = OptSheet(wb);
+                int row = 5;
+                foreach (var b in new[] { "明細|1|", "強制|2|強制挿入", "残り|3|", "末尾|4|" })
+                {
+                    var p = b.Split('|');
+                    row = Opt(opt, row, p[0], "|シート|高さ", "|出力範囲|A" + p[1] + ":A" + p[1], "|改ページ|" + p[2]);
+                }
+                Opt(opt, row, "部品", "|シート|部品", "|出力範囲|A1:A1");
+                wb.SaveAs(file);
+            }
+            var tpl = new ReportTpl();
+            tpl.Load(file, "出力設定");
+            var head = tpl.Block("明細");
+            foreach (var name in new[] { "強制", "残り", "末尾", "部品" }) tpl.Block(name);
+            var copies = head.InsertBelow(8);
+            tpl.BlockManager.FindTplBlocks("残り")[0].InsertBelow(9);
+            Assert.True(tpl.SetPageBreak(head));
+            var sheet = tpl.GetSheet("高さ");
+            Assert.Equal(new[] { 7, 9, 16 }, sheet.PageSetup.RowBreaks);
+
+            // Deleting a row, inserting through the accelerator and appending rows of another sheet.
+            copies[0].Delete();
+            var footer = tpl.BlockManager.FindTplBlocks("末尾")[0];
+            new XlAccelerator(tpl, "高さ", footer).DoInsertAbove(b => { });
+            head.AppendNewInnerBlock(tpl.BlockManager.FindTplBlocks("部品")[0]);
+            Assert.Equal(new[] { 100.0, 50 }.Concat(Enumerable.Repeat(100.0, 18)).Concat(new[] { 30.0, 30 }), Enumerable.Range(1, 22).Select(r => sheet.Row(r).Height));
+            tpl.Close();
+        }
     }
 }

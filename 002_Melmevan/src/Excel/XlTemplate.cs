@@ -852,6 +852,7 @@ namespace Melmevan.Excel
             // コピー先の行を挿入
             var insRng = sheet.Range(dstRowIdx, 1, dstRowIdx + insCnt - 1, sheetMaxColIdx);
             insRng.InsertRowsAbove(insCnt, false);      // コピー先の数だけ行を挿入
+            XlUtils.CorrectRowHeightAfterRngInserted(sheet, dstRowIdx, dstRowIdx + insCnt - 1);     // 挿入で下がった行の高さを補正
 
             IXLRange srcRng = null;
             // InsertRowsAbove shifts everything at or below dstRowIdx, so a source at or below the
@@ -902,6 +903,7 @@ namespace Melmevan.Excel
                 // コピー先の行を挿入
                 var insRng = dstSheet.Range(dstRowIdx, 1, dstBotRowIdx, dstSheetMaxColIdx);
                 insRng.InsertRowsAbove(insCnt, false);      // コピー先の数だけ行を挿入
+                XlUtils.CorrectRowHeightAfterRngInserted(dstSheet, dstRowIdx, dstBotRowIdx);     // 挿入で下がった行の高さを補正
             }
 
             // Reads the source columns up to dstSheetMaxColIdx, the target's width, and not up to
@@ -1328,6 +1330,7 @@ namespace Melmevan.Excel
             }
 
             sheet.Range(delRngTopRowIdx, 1, delRngBotRowIdx, sheetUsedColIdx).Delete(XLShiftDeletedCells.ShiftCellsUp);
+            XlUtils.CorrectRowHeightAfterRngDeleted(sheet, delRngTopRowIdx, delRngBotRowIdx);      // 削除で上がった行の高さを補正
         }
 
 
@@ -2841,6 +2844,7 @@ namespace Melmevan.Excel
             if (insert)
             {
                 dstRng.InsertRowsAbove(rowCount, false);
+                XlUtils.CorrectRowHeightAfterRngInserted(dstSheet, dstRowIdx, dstRowIdx + rowCount - 1);     // 挿入で下がった行の高さを補正
                 // After InsertRowsAbove the old range reference has moved down, so the target
                 // range is built again at dstRowIdx.
                 dstRng = dstSheet.Range(dstRowIdx, leftColIdx, dstRowIdx + rowCount - 1, usedMaxColCount);
