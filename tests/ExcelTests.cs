@@ -520,5 +520,41 @@ namespace Tests
             Assert.Equal(new[] { 100.0, 50 }.Concat(Enumerable.Repeat(100.0, 18)).Concat(new[] { 30.0, 30 }), Enumerable.Range(1, 22).Select(r => sheet.Row(r).Height));
             tpl.Close();
         }
+
+        [Fact]
+        public void OutputSheetSplitsOnceItPassesTheRowLimit()
+        {
+            var dir = NewDir();
+            var file = Path.Combine(dir, "split.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.AddWorksheet("帳票");
+                ws.Cell("A1").SetValue("見出し"); ws.Cell("A2").SetValue("品名"); ws.Cell("A3").SetValue("{item}"); ws.Cell("A4").SetValue("合計");
+                Opt(OptSheet(wb), 5, "明細", "|シート|帳票", "|出力範囲|A1:A4", "行|出力範囲|A3:A3");
+                wb.SaveAs(file);
+            }
+            var tpl = new ReportTpl { MaxRowCountPerXlSheet = 10 };
+            tpl.Load(file, "出力設定");
+            var row = tpl.Block("明細").InnerBlock;
+            var accel = new XlAccelerator(tpl, "帳票", row);
+            for (int i = 0; i < 25; i++) accel.DoInsertAbove(25, i, b => b.ApplyData(Data("item", "品" + i)));
+            row.Delete();
+
+            // The full sheets are saved as 帳票(1), 帳票(2), ... and the last one stays in the workbook.
+            var sheets = new List<List<string>>();
+            for (int n = 1; File.Exists(Path.Combine(dir, "帳票(" + n + ").xlsx")); n++)
+            {
+                using (var wb = new XLWorkbook(Path.Combine(dir, "帳票(" + n + ").xlsx")))
+                    sheets.Add(wb.Worksheet(1).CellsUsed().Select(c => c.GetString()).ToList());
+            }
+            Assert.Equal("帳票(" + (sheets.Count + 1) + ")", accel.OrgSheetName);
+            sheets.Add(tpl.GetSheet(accel.OrgSheetName).CellsUsed().Select(c => c.GetString()).ToList());
+            Assert.True(sheets.Count > 2);
+            Assert.All(sheets, s => Assert.InRange(s.Count, 1, 10));
+            Assert.Equal(Enumerable.Range(0, 25).Select(i => "品" + i), sheets.SelectMany(s => s).Where(v => v.StartsWith("品") && v != "品名"));
+            Assert.Equal(new[] { "見出し", "品名" }, sheets[0].Take(2));
+            Assert.Equal("合計", sheets.Last().Last());
+            tpl.Close();
+        }
     }
 }

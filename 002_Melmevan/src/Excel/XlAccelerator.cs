@@ -101,7 +101,8 @@ namespace Melmevan.Excel {
 
         /// <summary>
         /// Batch mode: blocks build up on one temporary sheet and are flushed at the last item, or
-        /// once TmpBlock moves past the row limit, which is capped at 2500.
+        /// once the output sheet's rows plus TmpBlock's row reach the row limit (at most 2500 rows
+        /// a batch). Past the limit, the rest moves to a new sheet and the full one is saved out.
         /// </summary>
         public void DoInsertAbove(int totalCount, int currentIdx, Action<XlBlock> action) {
             if (totalCount < 1) {
@@ -116,7 +117,8 @@ namespace Melmevan.Excel {
             var accel = new XlAccelerator(XlTpl, OrgSheetName, TmpBlock);
             accel.DoInsertAbove(action);
 
-            int idxMax = Math.Min(XlTpl.MaxRowCountPerXlSheet, 2500);
+            // 出力シートの使用行数と一時シートの行数の合計が上限に達すると貼り付ける
+            int idxMax = Math.Min(XlTpl.MaxRowCountPerXlSheet - CalcTotalRowCountWithSrcSheet(), 2500);
 
             if (currentIdx != totalCount-1 && TmpBlock.TopRowIdx <= idxMax) {
                 return;
@@ -127,7 +129,11 @@ namespace Melmevan.Excel {
             CopyResultToContainerSheet();
 
             DeleteTmpSheet();
-            
+
+            // 上限を超えたら、残りを新しいシートへ移し、満杯のシートを保存する
+            if (currentIdx != totalCount - 1 && CalcTotalRowCountWithSrcSheet() > XlTpl.MaxRowCountPerXlSheet) {
+                SplitContainerSheet();
+            }
         }
 
         /// <summary>
