@@ -401,5 +401,160 @@ namespace Tests
                 Assert.NotEqual(XLColor.Red, wb2.Worksheet("S").Cell("A2").Style.Fill.BackgroundColor);
             }
         }
+
+        [Fact]
+        public void EqualWorkbooksWithAnEmptySheetHaveNoDifference()
+        {
+            var dir = NewDir();
+            var files = new[] { Path.Combine(dir, "a.xlsx"), Path.Combine(dir, "b.xlsx") };
+            foreach (var f in files)
+            {
+                using (var wb = new XLWorkbook())
+                {
+                    wb.AddWorksheet("S").Cell("A1").SetValue(1);
+                    wb.AddWorksheet("空");
+                    wb.SaveAs(f);
+                }
+            }
+            var cmp = new XlComparer();
+            cmp.Comapre(files[0], false, files[1], false);
+            Assert.Equal(0, cmp.DiffCount);
+        }
+
+        [Fact]
+        public void AcceleratorInsertsAboveTheFirstRootBlock()
+        {
+            var tpl = new ReportTpl();
+            tpl.Load(ReportTemplate(NewDir()), "出力設定");
+            var header = tpl.Block("ヘッダ");
+            var added = new XlAccelerator(tpl, "帳票", header).DoInsertAbove(b => b.ApplyData(Data("title", "4月")));
+            Assert.Equal(2, header.TopRowIdx);
+            Assert.Same(added[0], tpl.BlockManager.GetHeader("帳票"));
+            Assert.Equal("帳票: 4月", tpl.GetSheet("帳票").Cell("A1").GetString());
+            Assert.Equal("帳票: {title}", tpl.GetSheet("帳票").Cell("A2").GetString());
+            tpl.Close();
+        }
+
+        [Fact]
+        public void MovedPictureKeepsItsTransparency()
+        {
+            var tpl = new XlTemplate();
+            tpl.Load(ReportTemplate(NewDir()), "出力設定");
+            var bmp = new Bitmap(8, 8);
+            using (var g = Graphics.FromImage(bmp)) { g.Clear(Color.Red); }
+            bmp.SetPixel(0, 0, Color.Transparent);
+            var pic = tpl.AddPicByMoveMode(bmp, tpl.GetSheet("帳票"), 8, 1, new Point(0, 0));
+            Assert.Equal(0, new Bitmap(pic.ImageStream).GetPixel(0, 0).A);
+            tpl.Close();
+        }
+
+        [Fact]
+        public void LoadReadsTheOptionSheetNamedLikeTheFile()
+        {
+            var file = ReportTemplate(NewDir());
+            using (var wb = new XLWorkbook(file)) { wb.Worksheet("出力設定").Name = "report"; wb.Save(); }
+            var tpl = new XlTemplate();
+            tpl.Load(file);
+            Assert.Equal("帳票テスト", tpl.Workbook.Properties.Title);
+            Assert.NotNull(tpl.OutputOption.FindBlockOption("明細"));
+            tpl.Close();
+        }
+
+        [Fact]
+        public void InsertedTableRowsKeepFormulasAndTheCellsBeside()
+        {
+            var file = Path.Combine(NewDir(), "tbl.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.AddWorksheet("表");
+                ws.Cell("B2").SetValue("品名"); ws.Cell("C2").SetValue("数量"); ws.Cell("D2").SetValue("金額");
+                for (int r = 3; r <= 4; r++) { ws.Cell(r, 2).SetValue("{item}"); ws.Cell(r, 3).SetValue("{qty}"); ws.Cell(r, 4).FormulaA1 = "C" + r + "*10"; }
+                ws.Cell("E4").SetValue("メモ");
+                Opt(OptSheet(wb), 5, "明細", "|シート|表", "|出力範囲|B2:D4", "|ヘッダー|B2:D2", "|データ行|B3:D4");
+                wb.SaveAs(file);
+            }
+            var tpl = new ReportTpl();
+            tpl.Load(file, "出力設定");
+            tpl.CreateTableRowData(tpl.Table("明細"), new[] { "1", "2", "3" }.Select(q => Data("item", "品" + q, "qty", q)).ToList());
+            var sheet = tpl.GetSheet("表");
+            Assert.Equal(new[] { "C3*10", "C4*10", "C5*10" }, new[] { 3, 4, 5 }.Select(r => sheet.Cell(r, 4).FormulaA1));
+            Assert.Equal("メモ", sheet.Cell("E4").GetString());
+            tpl.Close();
+        }
+
+        [Fact]
+        public void RowHeightsMoveWithInsertedAndDeletedBlocks()
+        {
+            var file = Path.Combine(NewDir(), "heights.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.AddWorksheet("高さ");
+                for (int r = 1; r <= 4; r++) { ws.Cell(r, 1).SetValue("行" + r); ws.Row(r).Height = r < 4 ? 100 : 30; }
+                var part = wb.AddWorksheet("部品");
+                part.Cell("A1").SetValue("部品"); part.Row(1).Height = 50;
+                var opt = OptSheet(wb);
+                int row = 5;
+                foreach (var b in new[] { "明細|1|", "強制|2|強制挿入", "残り|3|", "末尾|4|" })
+                {
+                    var p = b.Split('|');
+                    row = Opt(opt, row, p[0], "|シート|高さ", "|出力範囲|A" + p[1] + ":A" + p[1], "|改ページ|" + p[2]);
+                }
+                Opt(opt, row, "部品", "|シート|部品", "|出力範囲|A1:A1");
+                wb.SaveAs(file);
+            }
+            var tpl = new ReportTpl();
+            tpl.Load(file, "出力設定");
+            var head = tpl.Block("明細");
+            foreach (var name in new[] { "強制", "残り", "末尾", "部品" }) tpl.Block(name);
+            var copies = head.InsertBelow(8);
+            tpl.BlockManager.FindTplBlocks("残り")[0].InsertBelow(9);
+            Assert.True(tpl.SetPageBreak(head));
+            var sheet = tpl.GetSheet("高さ");
+            Assert.Equal(new[] { 7, 9, 16 }, sheet.PageSetup.RowBreaks);
+
+            // Deleting a row, inserting through the accelerator and appending rows of another sheet.
+            copies[0].Delete();
+            var footer = tpl.BlockManager.FindTplBlocks("末尾")[0];
+            new XlAccelerator(tpl, "高さ", footer).DoInsertAbove(b => { });
+            head.AppendNewInnerBlock(tpl.BlockManager.FindTplBlocks("部品")[0]);
+            Assert.Equal(new[] { 100.0, 50 }.Concat(Enumerable.Repeat(100.0, 18)).Concat(new[] { 30.0, 30 }), Enumerable.Range(1, 22).Select(r => sheet.Row(r).Height));
+            tpl.Close();
+        }
+
+        [Fact]
+        public void OutputSheetSplitsOnceItPassesTheRowLimit()
+        {
+            var dir = NewDir();
+            var file = Path.Combine(dir, "split.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.AddWorksheet("帳票");
+                ws.Cell("A1").SetValue("見出し"); ws.Cell("A2").SetValue("品名"); ws.Cell("A3").SetValue("{item}"); ws.Cell("A4").SetValue("合計");
+                Opt(OptSheet(wb), 5, "明細", "|シート|帳票", "|出力範囲|A1:A4", "行|出力範囲|A3:A3");
+                wb.SaveAs(file);
+            }
+            var tpl = new ReportTpl { MaxRowCountPerXlSheet = 10 };
+            tpl.Load(file, "出力設定");
+            var row = tpl.Block("明細").InnerBlock;
+            var accel = new XlAccelerator(tpl, "帳票", row);
+            for (int i = 0; i < 25; i++) accel.DoInsertAbove(25, i, b => b.ApplyData(Data("item", "品" + i)));
+            row.Delete();
+
+            // The full sheets are saved as 帳票(1), 帳票(2), ... and the last one stays in the workbook.
+            var sheets = new List<List<string>>();
+            for (int n = 1; File.Exists(Path.Combine(dir, "帳票(" + n + ").xlsx")); n++)
+            {
+                using (var wb = new XLWorkbook(Path.Combine(dir, "帳票(" + n + ").xlsx")))
+                    sheets.Add(wb.Worksheet(1).CellsUsed().Select(c => c.GetString()).ToList());
+            }
+            Assert.Equal("帳票(" + (sheets.Count + 1) + ")", accel.OrgSheetName);
+            sheets.Add(tpl.GetSheet(accel.OrgSheetName).CellsUsed().Select(c => c.GetString()).ToList());
+            Assert.True(sheets.Count > 2);
+            Assert.All(sheets, s => Assert.InRange(s.Count, 1, 10));
+            Assert.Equal(Enumerable.Range(0, 25).Select(i => "品" + i), sheets.SelectMany(s => s).Where(v => v.StartsWith("品") && v != "品名"));
+            Assert.Equal(new[] { "見出し", "品名" }, sheets[0].Take(2));
+            Assert.Equal("合計", sheets.Last().Last());
+            tpl.Close();
+        }
     }
 }

@@ -185,7 +185,7 @@ namespace Melmevan.Excel
         /// </summary>
         public virtual void Load(string filename)
         {
-            Load(filename, "");
+            Load(filename, Path.GetFileNameWithoutExtension(filename));
         }
 
         /// <summary>
@@ -795,9 +795,7 @@ namespace Melmevan.Excel
             if (img == null) { return null; }  // 図面オブジェクトがない場合
 
             string tmpFile = Path.Combine(Path.GetTempPath(), "__xlInsertImg__.png");
-            // Writes JPEG data to a ".png" path, so the saved picture is JPEG even though the name
-            // says PNG.
-            img.Save(tmpFile, System.Drawing.Imaging.ImageFormat.Jpeg);
+            img.Save(tmpFile, System.Drawing.Imaging.ImageFormat.Png);
             IXLPicture pic = sheet.AddPicture(tmpFile);
 
             // 指定した行、指定した列で指定したオフセットを設定
@@ -854,6 +852,7 @@ namespace Melmevan.Excel
             // コピー先の行を挿入
             var insRng = sheet.Range(dstRowIdx, 1, dstRowIdx + insCnt - 1, sheetMaxColIdx);
             insRng.InsertRowsAbove(insCnt, false);      // コピー先の数だけ行を挿入
+            XlUtils.CorrectRowHeightAfterRngInserted(sheet, dstRowIdx, dstRowIdx + insCnt - 1);     // 挿入で下がった行の高さを補正
 
             IXLRange srcRng = null;
             // InsertRowsAbove shifts everything at or below dstRowIdx, so a source at or below the
@@ -904,6 +903,7 @@ namespace Melmevan.Excel
                 // コピー先の行を挿入
                 var insRng = dstSheet.Range(dstRowIdx, 1, dstBotRowIdx, dstSheetMaxColIdx);
                 insRng.InsertRowsAbove(insCnt, false);      // コピー先の数だけ行を挿入
+                XlUtils.CorrectRowHeightAfterRngInserted(dstSheet, dstRowIdx, dstBotRowIdx);     // 挿入で下がった行の高さを補正
             }
 
             // Reads the source columns up to dstSheetMaxColIdx, the target's width, and not up to
@@ -967,17 +967,16 @@ namespace Melmevan.Excel
                 // スタイルをコピー
                 var srcRangeFirstRow = srcRng.Row(1);
                 var dstRangeFirstRow = dstRng.Row(1);
-                // Runs from column 1 to rightColIdx relative to the range's first column, not from
-                // leftColIdx. When the range does not start at column 1, this loop reaches cells
-                // past its right edge.
-                for (int j = 1; j <= rightColIdx; j++)
+                // Cell(j) is relative to the range's first column, so the loop runs over the
+                // range's own column count.
+                for (int j = 1; j <= rightColIdx - leftColIdx + 1; j++)
                 {
                     var srcCell = srcRangeFirstRow.Cell(j);
                     var dstCell = dstRangeFirstRow.Cell(j);
                     CopyStyle(srcCell.Style, dstCell.Style);
 
-                    // 値もコピー
-                    dstCell.Value = srcCell.Value;
+                    // 値もコピー（数式はCopyToで複写済みのため上書きしない）
+                    if (!srcCell.HasFormula) { dstCell.Value = srcCell.Value; }
                 }
 
                 dstRowIdx2 += srcRowCnt;
@@ -1331,6 +1330,7 @@ namespace Melmevan.Excel
             }
 
             sheet.Range(delRngTopRowIdx, 1, delRngBotRowIdx, sheetUsedColIdx).Delete(XLShiftDeletedCells.ShiftCellsUp);
+            XlUtils.CorrectRowHeightAfterRngDeleted(sheet, delRngTopRowIdx, delRngBotRowIdx);      // 削除で上がった行の高さを補正
         }
 
 
@@ -2844,6 +2844,7 @@ namespace Melmevan.Excel
             if (insert)
             {
                 dstRng.InsertRowsAbove(rowCount, false);
+                XlUtils.CorrectRowHeightAfterRngInserted(dstSheet, dstRowIdx, dstRowIdx + rowCount - 1);     // 挿入で下がった行の高さを補正
                 // After InsertRowsAbove the old range reference has moved down, so the target
                 // range is built again at dstRowIdx.
                 dstRng = dstSheet.Range(dstRowIdx, leftColIdx, dstRowIdx + rowCount - 1, usedMaxColCount);
