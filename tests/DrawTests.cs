@@ -394,8 +394,12 @@ namespace Tests
             var polygon = new Polygon(new List<PointD> { new PointD(10, 70), new PointD(190, 70), new PointD(190, 90), new PointD(10, 90) });
             layers.Add("polygon", Kind.ChartLine, new PolygonDrawShape(new PolygonShape(polygon, new SurfaceDrawOption { LineDrawOption = dash })));
             layers.AddRect("rect", Kind.SymbleSurface, new RectangleD(10, 120, 180, 20), new SurfaceDrawOption { LineDrawOption = dash }, false, false, false, true);
-            var bmp = Paint(g => layers.DrawInClip(g, new RectangleD(0, 0, 200, 200), 1f, Calc));
-            Assert.All(new[] { 10, 40, 70, 120 }, y => Assert.All(Enumerable.Range(20, 160), x => Is(Color.Blue, At(bmp, x, y))));
+            var clip = new RectangleD(0, 0, 200, 200);
+            foreach (var draw in new Action<Graphics>[] { g => layers.Draw(g, clip, 1f, Calc), g => layers.DrawInClip(g, clip, 1f, Calc) })
+            {
+                var bmp = Paint(draw);
+                Assert.All(new[] { 10, 40, 70, 120 }, y => Assert.All(Enumerable.Range(20, 160), x => Is(Color.Blue, At(bmp, x, y))));
+            }
         }
 
         [Fact]
@@ -426,7 +430,8 @@ namespace Tests
                 form.Controls.Add(panel);
                 form.Show();
                 // Both ranges start above 0, so the axes are clamped to their minimums.
-                panel.Draw("", 3, 1, 3, 10, new[] { "a" }, new[] { TextOpt(Color.Red) },
+                panel.ChartNameDrawOpt.Color = Color.Lime;
+                panel.Draw("Title", 3, 1, 3, 10, new[] { "a" }, new[] { TextOpt(Color.Red) },
                     new double[,] { { 20 }, { 30 }, { 40 }, { 50 } }, new List<double> { 10, 11, 12, 13 });
                 System.Windows.Forms.Application.DoEvents();
                 var bmp = new Bitmap(400, 300);
@@ -437,6 +442,8 @@ namespace Tests
                 // The Y name sits above the top of the Y axis, the X name right of the X axis's end.
                 Assert.Contains(Enumerable.Range(0, 60 * 18).Select(i => bmp.GetPixel(30 + i % 60, i / 60)), Dark);
                 Assert.Contains(Enumerable.Range(0, 80 * 30).Select(i => bmp.GetPixel(305 + i % 80, 262 + i / 80)), Dark);
+                // The title sits below the X axis.
+                Assert.Contains(Enumerable.Range(0, 400 * 40).Select(i => bmp.GetPixel(i % 400, 260 + i / 400)), c => c.G > 200 && c.R < 100 && c.B < 100);
             }
         }
 

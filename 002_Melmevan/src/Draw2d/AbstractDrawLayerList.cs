@@ -559,6 +559,7 @@ namespace Melmevan.Draw2d
                     {
                         if (!drawShape.Hidden)
                         {
+                            drawShape.LineStyleEnabled = this.LineStyleEnabled;
                             drawShape.DrawInClip(g, clip, scale, geomCalc);
                         }
                     }

@@ -305,7 +305,8 @@ namespace Melmevan.Draw2d {
 			var x = 0d;
 			switch( this.ChartNameLineAligment ) {
 				case StringAlignment.Near: {
-						x = XCoordOpt.YLocation;
+						// The Y axis is clamped to the X range, as in DrawYCoord.
+						x = Math.Max( XCoordOpt.MinCoord , YCoordOpt.XLocation );
 					break;
 				}
 				case StringAlignment.Center: {
@@ -321,9 +322,9 @@ namespace Melmevan.Draw2d {
 			var y = 0d;
 			switch( this.ChartNameAligment ) {
 				case StringAlignment.Near: {
-						// Near puts the title 30 px below the X axis; pixels are turned into world
-						// units through DrawYScale.
-						y = YCoordOpt.XLocation - 30d / DrawYScale;
+						// Near puts the title 30 px below the X axis, clamped as in DrawXCoord; pixels
+						// are turned into world units through DrawYScale.
+						y = Math.Max( YCoordOpt.MinCoord , XCoordOpt.YLocation ) - 30d / DrawYScale;
 					break;
 				}
 				case StringAlignment.Center: {
