@@ -556,5 +556,32 @@ namespace Tests
             Assert.Equal("合計", sheets.Last().Last());
             tpl.Close();
         }
+
+        [Fact]
+        public void PaddingRowKeepsTheHeightsBelowIt()
+        {
+            var file = Path.Combine(NewDir(), "padding.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.AddWorksheet("余白");
+                ws.Cell("A1").SetValue("見出し"); ws.Cell("A2").SetValue("行"); ws.Cell("A3").SetValue("合計");
+                ws.Row(1).Height = 20; ws.Row(2).Height = 100; ws.Row(3).Height = 30;
+                Opt(OptSheet(wb), 5, "明細", "|シート|余白", "|出力範囲|A1:A3", "|改ページタイトル行|A1:A1", "行*2|出力範囲|A2:A2", "|改ページ余白行高|10");
+                wb.SaveAs(file);
+            }
+            var tpl = new ReportTpl();
+            tpl.Load(file, "出力設定");
+            var head = tpl.Block("明細");
+            head.InitPageTitleBlock();
+            head.InnerBlock.InsertBelow(15);
+            Assert.True(tpl.SetPageBreak(head));
+            var sheet = tpl.GetSheet("余白");
+            Assert.Equal(new[] { 8, 17 }, sheet.PageSetup.RowBreaks);
+            // Pages 2 and 3 start with a padding row and a title copy; the rows below keep their heights.
+            Assert.All(sheet.CellsUsed(c => c.GetString() == "見出し"), c => Assert.Equal(20, c.WorksheetRow().Height));
+            Assert.All(sheet.CellsUsed(c => c.GetString() == "行"), c => Assert.Equal(100, c.WorksheetRow().Height));
+            Assert.Equal(30, sheet.LastRowUsed().Height);
+            tpl.Close();
+        }
     }
 }

@@ -230,6 +230,7 @@ namespace Melmevan.Excel {
             _sheet.Range(titleRowIdx, 1, titleRowIdx, maxColIdx)
               .InsertRowsAbove(1, false)
               .Clear();
+            XlUtils.CorrectRowHeightAfterRngInserted(_sheet, titleRowIdx, titleRowIdx);     // 挿入で下がった行の高さを補正
             _sheet.Row(titleRowIdx).Height = block.PageBreakPaddingRowHeight;
         }
 
