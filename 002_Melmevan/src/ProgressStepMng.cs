@@ -25,6 +25,9 @@ namespace Melmevan
 
         Thread _fireThread = null;
 
+        // True for a call that a handler makes back on the loop thread.
+        bool InHandler => _firingEvt && Thread.CurrentThread == _fireThread;
+
         public event EventHandler<TagEventArgs<ProgressInfo>> ProgressUpdated;
         public event EventHandler<TagEventArgs<ProgressInfo>> ProgressClosed;
 
@@ -65,7 +68,7 @@ namespace Melmevan
         {
             // Only calls from the loop thread while it is inside a handler are dropped, so a
             // handler that calls back here cannot recurse.
-            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
+            if (InHandler) return;
 
             FireProgressUpdated();
         }
@@ -91,7 +94,7 @@ namespace Melmevan
 
         public virtual void UpdateDetail(string detail)
         {
-            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
+            if (InHandler) return;
 
             this.ProgressInfo.Detail = detail;
             FireProgressUpdated();
@@ -99,21 +102,21 @@ namespace Melmevan
 
         public virtual void UpdateDetail(string fmt, object obj)
         {
-            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
+            if (InHandler) return;
 
             UpdateDetail(string.Format(fmt, obj));
         }
 
         public virtual void UpdateDetail(string fmt, object obj1, object obj2)
         {
-            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
+            if (InHandler) return;
 
             UpdateDetail(string.Format(fmt, obj1, obj2));
         }
 
         public virtual void UpdateDetail(string fmt, params object[] objs)
         {
-            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
+            if (InHandler) return;
 
             UpdateDetail(string.Format(fmt, objs));
         }
@@ -121,7 +124,7 @@ namespace Melmevan
 
         public virtual void UpdateStep(string stepTitle, string detail = "")
         {
-            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
+            if (InHandler) return;
 
             this.ProgressInfo.Title = stepTitle;
             this.ProgressInfo.Detail = detail;
@@ -130,7 +133,7 @@ namespace Melmevan
 
         public virtual void MoveToNextStep(int moveCnt, bool fireUpdated = false)
         {
-            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
+            if (InHandler) return;
 
             // Clamps to the last step: with StepCount 5, CurrentStep 3 and moveCnt 4 the result is
             // 4. With StepCount 0 the step stays 0.
@@ -141,7 +144,7 @@ namespace Melmevan
 
         public virtual void MoveToNextStep(string title, string detail = "")
         {
-            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
+            if (InHandler) return;
 
             CurrentStepTitle = title;
             CurrentStepDetail = detail;
@@ -153,21 +156,21 @@ namespace Melmevan
 
         public virtual void MoveToNextStep(string fmt, object obj)
         {
-            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
+            if (InHandler) return;
 
             MoveToNextStep(string.Format(fmt, obj), "");
         }
 
         public virtual void MoveToNextStep(string fmt, object obj1, object obj2)
         {
-            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
+            if (InHandler) return;
 
             MoveToNextStep(string.Format(fmt, obj1, obj2), "");
         }
 
         public virtual void MoveToNextStep(string fmt, params object[] objs)
         {
-            if (_firingEvt && Thread.CurrentThread == _fireThread) return;
+            if (InHandler) return;
 
             MoveToNextStep(string.Format(fmt, objs), "");
         }
