@@ -240,5 +240,14 @@ namespace Tests
                 Assert.Equal(DxfColor.FromIndex(52), btn.SelectedColor);
             }
         }
+
+        [Fact]
+        public void TextLineAligmentFollowsHAlign()
+        {
+            var t = new DxfText { HAlign = 2, VAlign = 1 };
+            Assert.Equal((StringAlignment.Near, StringAlignment.Far), (t.Aligment, t.LineAligment));
+            Assert.Equal(new[] { StringAlignment.Near, StringAlignment.Center, StringAlignment.Far, StringAlignment.Center },
+                new[] { 0, 1, 2, 4 }.Select(h => new DxfText { HAlign = h, VAlign = h == 4 ? 0 : 1 }.LineAligment).ToArray());
+        }
     }
 }

@@ -131,24 +131,24 @@ namespace DXFLib.Entity
         /// <returns></returns>
         private static StringAlignment ConvertToLineStringAligment(AlignmentType alignType)
         {
-            // Bottom and Baseline alignments give Near, a top row gives Far, and a middle row or
-            // Middle gives Center.
+            // This maps the alignment to a horizontal StringAlignment: a right column gives Far,
+            // a center column or Middle gives Center, and a left column gives Near.
             switch (alignType)
             {
-                case AlignmentType.BottomLeft:
-                case AlignmentType.BottomCenter:
-                case AlignmentType.BottomRight:
-                case AlignmentType.BaselineLeft:
-                case AlignmentType.BaselineCenter:
-                case AlignmentType.BaselineRight:
-                    return StringAlignment.Near;
                 case AlignmentType.TopLeft:
-                case AlignmentType.TopCenter:
-                case AlignmentType.TopRight:
-                    return StringAlignment.Far;
                 case AlignmentType.MiddleLeft:
-                case AlignmentType.MiddleCenter:
+                case AlignmentType.BottomLeft:
+                case AlignmentType.BaselineLeft:
+                    return StringAlignment.Near;
+                case AlignmentType.TopRight:
                 case AlignmentType.MiddleRight:
+                case AlignmentType.BottomRight:
+                case AlignmentType.BaselineRight:
+                    return StringAlignment.Far;
+                case AlignmentType.TopCenter:
+                case AlignmentType.MiddleCenter:
+                case AlignmentType.BottomCenter:
+                case AlignmentType.BaselineCenter:
                 case AlignmentType.Middle:
                     return StringAlignment.Center;
                 // Aligned, Fit and any other value fall through to Near.
