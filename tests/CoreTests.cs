@@ -671,6 +671,24 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void FontAttribClone_OwnsItsFontCaches()
+        {
+            var opt = new Melmevan.Draw2d.TextDrawOption(Color.Black, new Font(FontFamily.GenericSansSerif, 10));
+            var sized = opt.FontAttrib.CreateFont(12);
+            Assert.Equal(10, opt.Font.Size);
+            var clone = (Melmevan.Draw2d.TextDrawOption)opt.Clone();
+            clone.Scale(2);
+            using (var bmp = new Bitmap(10, 10))
+            using (var g = Graphics.FromImage(bmp))
+            {
+                g.MeasureString("abc", opt.Font);
+                g.MeasureString("abc", sized);
+            }
+            Assert.Equal((10f, 20f), (opt.Font.Size, clone.Font.Size));
+            Assert.Same(sized, opt.FontAttrib.CreateFont(12));
+        }
+
         #endregion
     }
 }

@@ -305,7 +305,12 @@ namespace Melmevan {
             _dispsizeFontDict?.Clear();
         }
 
-        public virtual object Clone() => this.MemberwiseClone();
+        public virtual object Clone() {
+            FontAttrib rslt = (FontAttrib)this.MemberwiseClone();
+            rslt._font = null;
+            rslt._dispsizeFontDict = new();
+            return rslt;
+        }
 
         public virtual void Scale(double scale) => Size *= (float)scale;
 
