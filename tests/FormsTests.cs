@@ -676,5 +676,17 @@ namespace Tests
             Assert.Equal(10, Find<DataGridView>(pnl, "monGrid").ColumnCount);
             f.Close();
         }
+
+        [Fact]
+        public void NumTextBox_FloatInfinityReadsBack()
+        {
+            var num = new NumTextBox();
+            var f = Host(num);
+            num.FloatValue = float.PositiveInfinity;
+            Assert.Equal((float.PositiveInfinity, double.PositiveInfinity), (num.FloatValue, num.DoubleValue));
+            num.FloatValue = float.NegativeInfinity;
+            Assert.Equal((float.NegativeInfinity, double.NegativeInfinity), (num.FloatValue, num.DoubleValue));
+            f.Close();
+        }
     }
 }

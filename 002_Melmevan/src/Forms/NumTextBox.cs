@@ -111,7 +111,7 @@ namespace Melmevan.Forms {
 			}
 			set {
 				if (Single.IsInfinity(value)) {
-					this.Editor.Text = "∞";
+					this.Editor.Text = Single.IsPositiveInfinity(value) ? PositiveInfinity : NegativeInfinity;
 				}
 				else {
 					Value = (decimal)value;
