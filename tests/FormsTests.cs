@@ -688,5 +688,31 @@ namespace Tests
             Assert.Equal((float.NegativeInfinity, double.NegativeInfinity), (num.FloatValue, num.DoubleValue));
             f.Close();
         }
+
+        class AdjustTextHistory : TextInputHistoryForm
+        {
+            public AdjustTextHistory(TextBox tb) : base(tb) { }
+            public void Adjust() => AdjustPosSize();
+        }
+
+        [Fact]
+        public void InputHistory_OpensRightAboveAnInputAtTheScreenBottom()
+        {
+            var tb = new TextBox { Multiline = true, BorderStyle = BorderStyle.None, Height = 20, Width = 200 };
+            var f = new Form { FormBorderStyle = FormBorderStyle.None, StartPosition = FormStartPosition.Manual, Location = new Point(0, 976), ClientSize = new Size(200, 20) };
+            f.Controls.Add(tb);
+            f.Show();
+            Application.DoEvents();
+            Assert.Equal(976, tb.PointToScreen(Point.Empty).Y);   // the input spans y 976-996
+            var pop = new AdjustTextHistory(tb);
+            pop.SaveItem("a");
+            pop.SaveItem("b");
+            pop.Adjust();
+            Assert.Equal((934, 976), (pop.Top, pop.Bottom));
+            pop.Adjust();
+            Assert.Equal((934, 976), (pop.Top, pop.Bottom));
+            pop.Dispose();
+            f.Close();
+        }
     }
 }

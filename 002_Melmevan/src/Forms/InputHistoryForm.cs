@@ -247,10 +247,9 @@ namespace Melmevan.Forms {
             Point pt = InputCtrl.PointToScreen(new Point(0, 0));
             int h = ListBox.ItemHeight * (1+Math.Min(MaxCount, ListBox.Items.Count));
             int y = pt.Y + InputCtrl.Height;
-            // This check uses the current Height, not the newly computed h.
-            if (y + Height > scrn.Bounds.Bottom) {
-                if (y - Height > 0) {
-                    y -= Height;
+            if (y + h > scrn.Bounds.Bottom) {
+                if (pt.Y - h > 0) {
+                    y = pt.Y - h;
                 } else {
                     h = scrn.Bounds.Bottom - y;
                 }
