@@ -460,5 +460,27 @@ namespace Tests
             using var bmp = Paint(grid);
             Assert.True(CountPixels(bmp, grid.GetCellDisplayRectangle(0, 0, false), p => p.ToArgb() == Color.Purple.ToArgb()) > 0);
         }
+
+        private class KeyGrid : DataGridViewEx
+        {
+            public void Key(Keys k) => OnKeyDown(new KeyEventArgs(k));
+        }
+
+        [Fact]
+        public void Grid_ZeroKeyStartsEditing_AutoStartAsksTheGivenCell_AndAllFrozenGivesTheLastColumn()
+        {
+            var grid = new KeyGrid { AllowUserToAddRows = false, CanEditCell = (r, c) => !(r == 1 && c == 1) };
+            using var form = Host(grid);
+            foreach (var name in new[] { "a", "b", "c" }) grid.Columns.Add(name, name);
+            grid.Rows.Add(2);
+            grid.CurrentCell = grid.Rows[0].Cells[0];
+            Assert.False(grid.IsColumnAutoStartEditable(1, 1));
+            grid.Key(Keys.D0);
+            Assert.True(grid.IsCurrentCellInEditMode);
+            Assert.Equal("0", grid.Rows[0].Cells[0].Value);
+            grid.EndEdit();
+            foreach (DataGridViewColumn col in grid.Columns) col.Frozen = true;
+            Assert.Equal(2, grid.FrozenColumnIndex);
+        }
     }
 }

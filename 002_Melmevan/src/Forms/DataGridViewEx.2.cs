@@ -122,7 +122,7 @@ public class DataGridViewEx : DataGridView
     public int FrozenColumnIndex
     {
         // Returns the index of the last column in the frozen leading block, or -1 when column 0 is
-        // not frozen; a grid whose columns are all frozen also gives -1.
+        // not frozen; a grid whose columns are all frozen gives its last column.
         get
         {
             for (int i = 0; i < Columns.Count; i++)
@@ -132,7 +132,7 @@ public class DataGridViewEx : DataGridView
                     return i - 1;
                 }
             }
-            return -1;
+            return Columns.Count - 1;
         }
     }
 
@@ -252,8 +252,7 @@ public class DataGridViewEx : DataGridView
     {
         if (rowIdx < 0 || colIdx < 0)
             return false;
-        // Editability is checked for the current cell, not for the row and column passed in.
-        if (!IsCellEditable(CurrentCell.RowIndex, CurrentCell.ColumnIndex))
+        if (!IsCellEditable(rowIdx, colIdx))
             return false;
         DataGridViewColumn curCol = Columns[colIdx];
         if (curCol is DataGridViewTextBoxExColumn
@@ -547,9 +546,9 @@ public class DataGridViewEx : DataGridView
                 }
                 break;
             default:
-                // Only keys above D0 start typing into a cell; the first typed character replaces
+                // Only keys from D0 up start typing into a cell; the first typed character replaces
                 // the cell value before the editor opens, and a failed assignment is ignored.
-                if (!e.Control && e.KeyCode > Keys.D0
+                if (!e.Control && e.KeyCode >= Keys.D0
                     && IsColumnAutoStartEditable(CurrentCell.RowIndex, CurrentCell.ColumnIndex))
                 {
                     string chars = Util.GetCharsFromKeys(e.KeyCode, e.Shift);
