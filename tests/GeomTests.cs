@@ -490,5 +490,20 @@ namespace Tests
             Assert.Throws<Exception>(() => Calc.CalcHatchLines(square, HatchStyle.Horizontal, 0));
             Assert.Throws<Exception>(() => Calc.CalcHatchLines(surface, HatchStyle.Horizontal, 0));
         }
+
+        [Fact]
+        public void BoolOp_SquaresSharingPartOfAnEdge()
+        {
+            var op = new PolygonBoolOp(Calc);
+            var inner = op.Add(Rect(0, 0, 10, 10), Rect(0, 0, 5, 5));
+            Assert.Single(inner);
+            Assert.Equal(100, Area(inner));
+            Assert.Equal(200, Area(op.Add(Rect(0, 0, 10, 10), Rect(0, 0, 10, 20))));
+            var diff = op.Subtract(Rect(0, 0, 10, 10), Rect(10, 0, 20, 10));
+            Assert.Single(diff);
+            Assert.Equal(100, Area(diff));
+            // Edge to edge, as before.
+            Assert.Equal(200, Area(op.Add(Rect(0, 0, 10, 10), Rect(10, 0, 20, 10))));
+        }
     }
 }

@@ -207,8 +207,7 @@ namespace Melmevan.Draw2d
 
                 else
                 {
-                    // The second probe uses (-v.Y, -v.X), which is not simply the negation of v.
-                    PointD v2 = new PointD(-v.Y, -v.X);
+                    PointD v2 = new PointD(-v.X, -v.Y);
                     PointD pTest2 = GeomCalc.MovePoint(seg1Center, v2, GeomCalc.Tolerance + 0.5);
                     if (GeomCalc.IsContainedBy(polygon2, pTest2, true, false) && GeomCalc.IsContainedBy(targetPolygon, pTest2, true, false))
                     {
@@ -604,7 +603,7 @@ namespace Melmevan.Draw2d
                 for (int i = segInfoes.Count - 1; i >= 0; i--)
                 {
                     SegInfo segInfo = segInfoes[i];
-                    if (SegType.In == segInfo.SegType || SegType.ShareIn == segInfo.SegType)
+                    if (SegType.In == segInfo.SegType || SegType.ShareOut == segInfo.SegType)
                     {
                         segInfoes.RemoveAt(i);
                     }
