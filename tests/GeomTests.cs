@@ -505,5 +505,23 @@ namespace Tests
             // Edge to edge, as before.
             Assert.Equal(200, Area(op.Add(Rect(0, 0, 10, 10), Rect(10, 0, 20, 10))));
         }
+
+        [Fact]
+        public void Inflectors_ClockwiseShrinkMatchesCounterClockwise()
+        {
+            var tab = new Polygon(new List<PointD> { new PointD(0, 0), new PointD(40, 0), new PointD(40, 20), new PointD(20, 20),
+                new PointD(20, 30), new PointD(15, 30), new PointD(15, 20), new PointD(0, 20) });
+            var cw = new Polygon(tab);
+            cw.ReverseVertex();
+            foreach (Func<Polygon, Polygon> shrink in new Func<Polygon, Polygon>[] {
+                p => new PolygonInflector(Calc, p, 3).Calculate(), p => new PolygonInflector2(Calc, p, 3).Calculate() })
+            {
+                var ccwResult = shrink(tab);
+                var cwResult = shrink(cw);
+                Assert.True(cwResult.IsClockwise);
+                cwResult.ReverseVertex();
+                Assert.Equal(ccwResult.ToString(), cwResult.ToString());
+            }
+        }
     }
 }

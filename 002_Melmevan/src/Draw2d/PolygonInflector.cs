@@ -59,9 +59,9 @@ namespace Melmevan.Draw2d
 
             var offsetEdges = InflectEdges(edges);
 
-            // The adjuster runs only when isClockwise and a positive offset disagree, and only for
-            // more than three edges. A triangle is never adjusted.
-            if ((isClockwise ^ Offset.CompareTo(0d) > 0) && edges.Count > 3)
+            // The adjuster runs only for a positive offset, and only for more than three edges. A
+            // triangle is never adjusted.
+            if (Offset.CompareTo(0d) > 0 && edges.Count > 3)
             {
                 //用顶点是否在膨胀后的边产生的多边形内, 且有重叠部分, 来判断是否继续调整. 
                 var calculator = new Adjuster(this, edges, offsetEdges);

@@ -35,9 +35,9 @@ namespace Melmevan.Draw2d
             }
             var edges = tmpPoly.Edges;
             var offsetEdges = InflectEdges(edges);
-            // Whether the offset turns into concave corners depends on both the sign of Offset and
-            // the original winding. Polygons with three edges or fewer skip correction.
-            bool isInflection = isReverse ^ (Offset.CompareTo(0d) > 0);
+            // The copy is counter-clockwise, so whether the offset turns into concave corners
+            // depends on the sign of Offset only. Polygons with three edges or fewer skip correction.
+            bool isInflection = Offset.CompareTo(0d) > 0;
             if (isInflection && edges.Count > 3)
             {
                 //凹箇所有りの場合の補正計算
