@@ -523,5 +523,16 @@ namespace Tests
                 Assert.Equal(ccwResult.ToString(), cwResult.ToString());
             }
         }
+
+        [Fact]
+        public void Polyline_ScaleRefreshesBoundAndEdges()
+        {
+            var polyline = new Polyline(new List<PointD> { new PointD(0, 0), new PointD(10, 5) });
+            Assert.Equal("Line:(0,0) - (10,5)", polyline.Edges[0].ToString());
+            Assert.Equal(10, polyline.Bound.Width);
+            polyline.Scale(2);
+            Assert.Equal("Line:(0,0) - (20,10)", polyline.Edges[0].ToString());
+            Assert.Equal("(L0,B0)-(R20,T10):[W20,H10]", polyline.Bound.ToString());
+        }
     }
 }

@@ -552,6 +552,7 @@ namespace Melmevan.Draw2d
         public virtual void Scale(double scale)
         {
             this.Vertexes.ForEach(v => v.Scale(scale));
+            OnVertexChanged();
         }
 
         /// <summary>
