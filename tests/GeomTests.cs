@@ -389,7 +389,7 @@ namespace Tests
             dragD.UpdateP2(new PointD(4.2, 0.5));
             Assert.Equal(new Rectangle(1, 0, 3, 2), dragD.Rect);
             Assert.Equal("(L1.7,B0.5)-(R4.2,T2):[W2.5,H1.5]", dragD.RectD.ToString());
-            Assert.Equal(DragDirect.LBRT, dragD.DirectDirect);
+            Assert.Equal(DragDirect.LTBR, dragD.DirectDirect);
 
             var cutter = new StringCutter();
             using (var font = new Font(FontFamily.GenericSansSerif, 10))
@@ -533,6 +533,19 @@ namespace Tests
             polyline.Scale(2);
             Assert.Equal("Line:(0,0) - (20,10)", polyline.Edges[0].ToString());
             Assert.Equal("(L0,B0)-(R20,T10):[W20,H10]", polyline.Bound.ToString());
+        }
+
+        [Fact]
+        public void DragRect_DirectionWithYUpwards()
+        {
+            var drag = new DragRect(false, new Point(0, 10));
+            drag.UpdateP2(new Point(10, 0));
+            Assert.Equal(DragDirect.LTBR, drag.DirectDirect);
+            var dragD = new DragRectD(false, 10, 10);
+            dragD.UpdateP2(new PointD(0, 0));
+            Assert.Equal(DragDirect.RTLB, dragD.DirectDirect);
+            dragD.UpdateP2(new PointD(0, 20));
+            Assert.Equal(DragDirect.RBLT, dragD.DirectDirect);
         }
     }
 }

@@ -22,16 +22,15 @@ namespace Melmevan.Draw2d
         public T MaxY { get { return P1Y.CompareTo(P2Y)>0 ? P1Y : P2Y; } }
 
         /// <summary>
-        /// The vertical test counts as "top first" only when Top0 is set. With Top0 false, every
-        /// drag reports LBRT or RBLT. Equal coordinates fall to the right/bottom cases, so None is
-        /// never returned.
+        /// With Top0 false, y runs upwards, so the larger Y is the top. Equal coordinates fall to
+        /// the right/bottom cases, so None is never returned.
         /// </summary>
         public DragDirect DirectDirect
         {
             get
             {
                 bool c1 = P1X.CompareTo(P2X) < 0;
-                bool c2 = P1Y.CompareTo(P2Y) < 0 && Top0;
+                bool c2 = Top0 ? P1Y.CompareTo(P2Y) < 0 : P1Y.CompareTo(P2Y) > 0;
                 if (c1 && c2) { return DragDirect.LTBR; }
                 if (c1 && !c2) { return DragDirect.LBRT; }
                 if (!c1 && c2) { return DragDirect.RTLB; }
