@@ -547,5 +547,20 @@ namespace Tests
             dragD.UpdateP2(new PointD(0, 20));
             Assert.Equal(DragDirect.RBLT, dragD.DirectDirect);
         }
+
+        [Fact]
+        public void LayerItemList_RemoveRangeAndRemoveAllRenumber()
+        {
+            var opt = new LineDrawOption(Color.Black, 1, LineStyle.Solid);
+            var a = new LineShape(new Line(0, 0, 1, 0), opt);
+            var b = new LineShape(new Line(0, 0, 2, 0), opt);
+            var c = new LineShape(new Line(0, 0, 3, 0), opt);
+            var list = new LayerItemList<AbstractShape> { a, b, c };
+            list.RemoveRange(0, 1);
+            Assert.Equal(new[] { 0, 1 }, new[] { list.IndexOf(b), list.IndexOf(c) });
+            list.Insert(0, a);
+            list.RemoveAll(x => x == a);
+            Assert.Equal(new[] { 0, 1 }, new[] { list.IndexOf(b), list.IndexOf(c) });
+        }
     }
 }

@@ -31,6 +31,21 @@ namespace Melmevan.Draw2d {
 			}
 		}
 		
+		protected override void OnRemoveRange(int index, int count) {
+			base.OnRemoveRange(index, count);
+			if (!SuspendUpdateItemIndex) {
+				UpdateItemIndexFrom(index);
+			}
+		}
+		
+		protected override int OnRemoveAll(Predicate<T> match) {
+			int rlt = base.OnRemoveAll(match);
+			if (!SuspendUpdateItemIndex) {
+				UpdateItemIndexFrom(0);
+			}
+			return rlt;
+		}
+		
 		public virtual void UpdateItemIndexFrom(int index){
 			// A negative start index does nothing.
 			if (index < 0) {
