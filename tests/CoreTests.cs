@@ -672,5 +672,26 @@ namespace Tests
         }
 
         #endregion
+
+        #region Issue 20
+
+        [Fact]
+        public void TagMememtoBatch_UndoesAndRedoesLikeMememtoBatch()
+        {
+            var part = new Part { Size = 1 };
+            var batch = new TagMememtoBatch<string>("size");
+            batch.Add(new PropertyMememto(part, "Size"));
+            part.Size = 2;
+            batch.Add(new PropertyMememto(part, "Size"));
+            part.Size = 3;
+            var buf = new UndoBuffer();
+            buf.Push(batch);
+            buf.Undo();
+            Assert.Equal(1, part.Size);
+            buf.Redo();
+            Assert.Equal(3, part.Size);
+        }
+
+        #endregion
     }
 }

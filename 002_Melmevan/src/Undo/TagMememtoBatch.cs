@@ -38,9 +38,8 @@ namespace Melmevan.Undo {
         /// </summary>
         /// <returns>逆の操作を行う <see cref="IMememto"/> を格納したBatch</returns>
         public override IMememto Restore() {
-            // Unlike the base batch, children are restored in stored order and the inverse keeps
-            // that order, so every other restore runs in reverse; the tag is copied so it survives
-            // each undo and redo.
+            // As in the base batch, children are restored newest first; the tag is copied so it
+            // survives each undo and redo.
             TagMememtoBatch<T> ret = new TagMememtoBatch<T>(this.Name);
             ret.Name = this.Name;
             ret.Tag = this.Tag;
@@ -50,8 +49,8 @@ namespace Melmevan.Undo {
             if (this.Mememtoes == null) {
                 return ret;
             }
-            foreach (IMememto m in this.Mememtoes) {
-                ret.Add(m.Restore());
+            for (int i = this.Mememtoes.Count - 1; i >= 0; i--) {
+                ret.Add(Mememtoes[i].Restore());
             }
 
             FireRestored();
