@@ -389,7 +389,7 @@ namespace Tests
             dragD.UpdateP2(new PointD(4.2, 0.5));
             Assert.Equal(new Rectangle(1, 0, 3, 2), dragD.Rect);
             Assert.Equal("(L1.7,B0.5)-(R4.2,T2):[W2.5,H1.5]", dragD.RectD.ToString());
-            Assert.Equal(DragDirect.LBRT, dragD.DirectDirect);
+            Assert.Equal(DragDirect.LTBR, dragD.DirectDirect);
 
             var cutter = new StringCutter();
             using (var font = new Font(FontFamily.GenericSansSerif, 10))
@@ -489,6 +489,78 @@ namespace Tests
             Assert.Equal("Percent50 unsupported", Assert.Throws<Exception>(() => Calc.CalcHatchLines(surface, HatchStyle.Percent50, 3)).Message);
             Assert.Throws<Exception>(() => Calc.CalcHatchLines(square, HatchStyle.Horizontal, 0));
             Assert.Throws<Exception>(() => Calc.CalcHatchLines(surface, HatchStyle.Horizontal, 0));
+        }
+
+        [Fact]
+        public void BoolOp_SquaresSharingPartOfAnEdge()
+        {
+            var op = new PolygonBoolOp(Calc);
+            var inner = op.Add(Rect(0, 0, 10, 10), Rect(0, 0, 5, 5));
+            Assert.Single(inner);
+            Assert.Equal(100, Area(inner));
+            Assert.Equal(200, Area(op.Add(Rect(0, 0, 10, 10), Rect(0, 0, 10, 20))));
+            var diff = op.Subtract(Rect(0, 0, 10, 10), Rect(10, 0, 20, 10));
+            Assert.Single(diff);
+            Assert.Equal(100, Area(diff));
+            // Edge to edge, as before.
+            Assert.Equal(200, Area(op.Add(Rect(0, 0, 10, 10), Rect(10, 0, 20, 10))));
+        }
+
+        [Fact]
+        public void Inflectors_ClockwiseShrinkMatchesCounterClockwise()
+        {
+            var tab = new Polygon(new List<PointD> { new PointD(0, 0), new PointD(40, 0), new PointD(40, 20), new PointD(20, 20),
+                new PointD(20, 30), new PointD(15, 30), new PointD(15, 20), new PointD(0, 20) });
+            var cw = new Polygon(tab);
+            cw.ReverseVertex();
+            foreach (Func<Polygon, Polygon> shrink in new Func<Polygon, Polygon>[] {
+                p => new PolygonInflector(Calc, p, 3).Calculate(), p => new PolygonInflector2(Calc, p, 3).Calculate() })
+            {
+                var ccwResult = shrink(tab);
+                var cwResult = shrink(cw);
+                Assert.True(cwResult.IsClockwise);
+                cwResult.ReverseVertex();
+                Assert.Equal(ccwResult.ToString(), cwResult.ToString());
+            }
+        }
+
+        [Fact]
+        public void Polyline_ScaleRefreshesBoundAndEdges()
+        {
+            var polyline = new Polyline(new List<PointD> { new PointD(0, 0), new PointD(10, 5) });
+            Assert.Equal("Line:(0,0) - (10,5)", polyline.Edges[0].ToString());
+            Assert.Equal(10, polyline.Bound.Width);
+            polyline.Scale(2);
+            Assert.Equal("Line:(0,0) - (20,10)", polyline.Edges[0].ToString());
+            Assert.Equal("(L0,B0)-(R20,T10):[W20,H10]", polyline.Bound.ToString());
+        }
+
+        [Fact]
+        public void DragRect_DirectionWithYUpwards()
+        {
+            var drag = new DragRect(false, new Point(0, 10));
+            drag.UpdateP2(new Point(10, 0));
+            Assert.Equal(DragDirect.LTBR, drag.DirectDirect);
+            var dragD = new DragRectD(false, 10, 10);
+            dragD.UpdateP2(new PointD(0, 0));
+            Assert.Equal(DragDirect.RTLB, dragD.DirectDirect);
+            dragD.UpdateP2(new PointD(0, 20));
+            Assert.Equal(DragDirect.RBLT, dragD.DirectDirect);
+        }
+
+        [Fact]
+        public void LayerItemList_RemoveRangeAndRemoveAllRenumber()
+        {
+            var opt = new LineDrawOption(Color.Black, 1, LineStyle.Solid);
+            var a = new LineShape(new Line(0, 0, 1, 0), opt);
+            var b = new LineShape(new Line(0, 0, 2, 0), opt);
+            var c = new LineShape(new Line(0, 0, 3, 0), opt);
+            var list = new LayerItemList<AbstractShape> { a, b, c };
+            list.RemoveRange(0, 1);
+            Assert.Equal(new[] { 0, 1 }, new[] { list.IndexOf(b), list.IndexOf(c) });
+            list.Insert(0, a);
+            list.RemoveAll(x => x == a);
+            Assert.Equal(new[] { 0, 1 }, new[] { list.IndexOf(b), list.IndexOf(c) });
         }
     }
 }
