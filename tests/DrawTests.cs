@@ -462,5 +462,80 @@ namespace Tests
             Assert.Equal(1, lines.Count(l => l == "HATCH"));
             Assert.Contains(DxfColor.ToTrueColor(Color.Yellow).ToString(), lines.SkipWhile(l => l != "HATCH"));
         }
+
+        [Fact]
+        public void CloneDistanceCellTextAndOptionDictAsWorkedOut()
+        {
+            var opt = new LineDrawOption(Color.Black, 1, LineStyle.Solid);
+            var comp = new CompositeDrawShape();
+            comp.AddToBody(new LineDrawShape(new LineShape(new Line(0, 0, 10, 0), opt)));
+            comp.AddToDecoration(new LineDrawShape(new LineShape(new Line(0, 5, 10, 5), opt)));
+            var copy = (CompositeDrawShape)comp.Clone();
+            Assert.Equal((1, 1, 1, 1), (comp.Body.Count, comp.Decoration.Count, copy.Body.Count, copy.Decoration.Count));
+
+            // The distance is to the nearest side, not to the side lines taken on each axis apart.
+            var rect = new RectangleDDrawShape(new RectangleDShape(new RectangleD(0, 0, 10, 10), new SurfaceDrawOption()));
+            Assert.Equal(10, rect.CalcDistanceTo(new PointD(4, 20), Calc), 6);
+            Assert.Equal(90, rect.CalcDistanceTo(new PointD(100, 0), Calc), 6);
+
+            // A Rectangle cell places its text as the x1..y2 overload does.
+            var layers = new AbstractDrawLayerList<Kind>(Calc);
+            var cnf = new AbstractDrawLayerList<Kind>.CellTextDrawConfig { TextDrawOpt = TextOpt(Color.Black) };
+            var cell = new Rectangle(0, 0, 100, 20);
+            var near = layers.AddText("a", "a", cell, cnf).TextShape.Pos;
+            var far = layers.AddText("a", "a", cell, cnf.NewTextAlignment(StringAlignment.Far, StringAlignment.Far)).TextShape.Pos;
+            Assert.Equal((1d, 1d, 99d, 19d), (near.X, near.Y, far.X, far.Y));
+
+            var dict = new DrawOptionDict();
+            Assert.False(dict.ExistData);
+            dict.GetTextDrawOption(TextOpt(Color.Black), out _);
+            Assert.True(dict.ExistData);
+        }
+
+        [Fact]
+        public void CachedBoundsHighlightAndSearchIndexFollowChanges()
+        {
+            var text = new TextShape(new PointD(10, 10), "Hello", new TextDrawOption(Color.Black, new Font(FontFamily.GenericSansSerif, 10f)));
+            Assert.Equal(10, text.Bound.Left, 6);
+            text.Scale(2);
+            var fresh = new TextShape(new PointD(20, 20), "Hello", new TextDrawOption(Color.Black, new Font(FontFamily.GenericSansSerif, 20f)));
+            Assert.Equal(fresh.Bound.ToString(), text.Bound.ToString());
+
+            // The keyword highlight moves with the text.
+            var keyBg = Color.FromArgb(255, 0, 255, 255);
+            var shape = new TextDrawShape(new TextShape(new PointD(10, 10), "a key", TextOpt(Color.Black))) { KeywordBgColor = keyBg, Keyword = "key" };
+            Paint(g => shape.DrawInClip(g, null, 1f, Calc));
+            var move = new Matrix();
+            move.Translate(100, 100);
+            shape.Transform(move);
+            var bmp = Paint(g => shape.DrawInClip(g, null, 1f, Calc));
+            int Highlit(int x0, int y0) => Enumerable.Range(0, 100 * 100).Count(i => Same(keyBg, At(bmp, x0 + i % 100, y0 + i / 100)));
+            Assert.Equal(0, Highlit(0, 0));
+            Assert.True(Highlit(100, 100) > 10);
+
+            // Searches after RemoveRange and Clear see the list as it now is.
+            var list = new AbstractDrawShapeList(Calc);
+            list.AddRange(new[] { 0, 5000, 9000 }.Select(x => (AbstractDrawShape)new LineDrawShape(new LineShape(new Line(x, 0, x, 10), null))));
+            RectangleD Around(double x) => new RectangleD(x - 1, -1, 2, 12);
+            Assert.Single(list.GetOverlappedWith(Around(0), true));
+            list.RemoveRange(0, 1);
+            Assert.Equal(5000, ((LineDrawShape)list.GetOverlappedWith(Around(5000), true).Single()).LineShape.Line.P1.X);
+            Assert.Single(list.GetOverlappedWith(Around(9000), true));
+            list.Clear();
+            Assert.Empty(list.GetOverlappedWith(Around(5000), true));
+        }
+
+        [Fact]
+        public void AxisMinimumGoesThroughMinCoordAdjuster()
+        {
+            // The default adjuster takes the minimum down to 0.
+            var x = new XCoordOption();
+            x.Update(2, 1, 5, 10);
+            Assert.Equal((0d, 10d, 5d), (x.MinCoord, x.MaxCoord, x.Step));
+            Assert.Equal(new[] { "0", "5", "10" }, x.GenerateCoords().Select(c => c.XDescription));
+            x.MinCoordAdjuster = c => -100;
+            x.Update(2, 1, 5, 10);
+            Assert.Equal((-100d, 10d, 55d), (x.MinCoord, x.MaxCoord, x.Step));
+        }
 }
 }

@@ -176,11 +176,11 @@ namespace Melmevan.Draw2d {
 			// MemberwiseClone shares the lists, so the copies are put into separate lists that the
 			// clone owns.
 			CompositeDrawShape clone = (CompositeDrawShape)MemberwiseClone();
-			clone.Body.Clear();
+			clone.Body = new List<AbstractDrawShape>();
 			foreach(AbstractDrawShape shape in Body){
 				clone.Body.Add((AbstractDrawShape)shape.Clone());
 			}
-			clone.Decoration.Clear();
+			clone.Decoration = new List<AbstractDrawShape>();
 			foreach(AbstractDrawShape shape in Decoration){
 				clone.Decoration.Add((AbstractDrawShape)shape.Clone());
 			}
