@@ -187,13 +187,7 @@ namespace Melmevan.Draw2d
 
         public override double CalcDistanceTo(PointD p, GeomCalc geomCalc)
         {
-            // This is the distance to the nearest side line, taken on each axis separately, and it
-            // is not zero for a point inside. Example: for the rectangle (0,0)-(10,10) and the
-            // point (4,20), dx is 4 and dy is 10, which gives 4 even though the real distance is
-            // 10.
-            double dx = System.Math.Min(System.Math.Abs(p.X - Rect.Left), System.Math.Abs(p.X - Rect.Right));
-            double dy = System.Math.Min(System.Math.Abs(p.Y - Rect.Top), System.Math.Abs(p.Y - Rect.Bottom));
-            return System.Math.Min(dx, dy);
+            return System.Linq.Enumerable.Min(Rect.Edges, e => geomCalc.CalcDistanceToLine(e, p));
         }
 
         public override System.Collections.Generic.List<PointD> GetVertexes()
