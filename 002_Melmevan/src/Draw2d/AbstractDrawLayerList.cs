@@ -374,9 +374,7 @@ namespace Melmevan.Draw2d
 
         public virtual TextDrawShape AddText(object owner, string txt, System.Drawing.Rectangle rect, CellTextDrawConfig drawCnf)
         {
-            // Bottom and Top are passed as y1 and y2, so for a Rectangle with Top < Bottom the
-            // near alignment pads from the bottom edge.
-            PointD pos = CalcTextPos(rect.X, rect.Right, rect.Bottom, rect.Top, drawCnf.TextDrawOpt, drawCnf.Padding);
+            PointD pos = CalcTextPos(rect.X, rect.Right, rect.Top, rect.Bottom, drawCnf.TextDrawOpt, drawCnf.Padding);
             // The cut size is the cell minus the padding; for example a 100x20 cell with the
             // default padding of 1 leaves 98x18.
             string cuttedText = this.StringCutter.Cut(txt, drawCnf.TextDrawOpt.Font, rect.Width - drawCnf.Padding.Horizontal, 
