@@ -14,7 +14,7 @@ namespace Melmevan.Draw2d
 
         [XmlIgnore]
         public bool ExistData 
-        { get { return LineDrawOptionDict.Count > 0 || SurfaceDrawOptionDict.Count > 0 || FullDrawOptionDict.Count > 0 || DimensionDrawOptionDict.Count>0; } }
+        { get { return LineDrawOptionDict.Count > 0 || TextDrawOptionDict.Count > 0 || SurfaceDrawOptionDict.Count > 0 || FullDrawOptionDict.Count > 0 || DimensionDrawOptionDict.Count>0; } }
 
         #endregion
 
