@@ -559,6 +559,7 @@ namespace Melmevan.Draw2d
             fixHeight *= scale;
             //文字の大きさも倍率に合わせて、大きさ変更
             DrawOption.FontAttrib.Size *= (float)scale;
+            OnChanged();
         }
 
 
