@@ -101,6 +101,16 @@ namespace Melmevan.Draw2d
             ClearSearchIndexCache();
             return cnt;
         }
+        public void RemoveRange(int index, int count)
+        {
+            base.RemoveRange(index, count);
+            ClearSearchIndexCache();
+        }
+        public void Clear()
+        {
+            base.Clear();
+            ClearSearchIndexCache();
+        }
         #endregion
         #endregion
 
