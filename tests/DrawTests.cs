@@ -429,7 +429,8 @@ namespace Tests
                 var panel = new PolyLineChartPanel { Dock = System.Windows.Forms.DockStyle.Fill };
                 form.Controls.Add(panel);
                 form.Show();
-                // Both ranges start above 0, so the axes are clamped to their minimums.
+                // Both ranges start above 0 and keep their minimums, so the axes are clamped to them.
+                panel.XCoordOpt.MinCoordAdjuster = panel.YCoordOpt.MinCoordAdjuster = c => c;
                 panel.ChartNameDrawOpt.Color = Color.Lime;
                 panel.Draw("Title", 3, 1, 3, 10, new[] { "a" }, new[] { TextOpt(Color.Red) },
                     new double[,] { { 20 }, { 30 }, { 40 }, { 50 } }, new List<double> { 10, 11, 12, 13 });

@@ -69,7 +69,7 @@ namespace Melmevan.Draw2d
         /// <param name="maxCoord">最大横坐标</param>
         public virtual void Update(int splitCnt, double minStep, double minCoord, double maxCoord)
         {
-            minCoord = MinCoordAdjuster?.Invoke(minCoord) ?? minCoord;
+            minCoord = MinCoordAdjuster(minCoord);
             // Limits the split count so each step is at least minStep and at least 1. A zero
             // minStep divides by zero.
             int minSplitCnt = (int)Math.Ceiling((maxCoord - minCoord) / minStep);
