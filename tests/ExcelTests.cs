@@ -583,5 +583,17 @@ namespace Tests
             Assert.Equal(30, sheet.LastRowUsed().Height);
             tpl.Close();
         }
+
+        [Fact]
+        public void DeletedColumnsShiftTheCellsLeft()
+        {
+            var tpl = new ReportTpl();
+            tpl.Load(ReportTemplate(NewDir()), "出力設定");
+            var ws = tpl.GetSheet("帳票");
+            tpl.DeleteCols(ws, 2, 2, 9);
+            Assert.Equal(new[] { "No", "数量", "" }, Enumerable.Range(1, 3).Select(c => ws.Cell(2, c).GetString()));
+            Assert.Equal(new[] { "合計", "{total}", "end" }, new[] { "A5", "B5", "B9" }.Select(a => ws.Cell(a).GetString()));
+            tpl.Close();
+        }
     }
 }

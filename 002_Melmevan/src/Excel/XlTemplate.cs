@@ -1348,9 +1348,7 @@ namespace Melmevan.Excel
                 XlUtils.DeletePictureInRange(sheet, delRngLeftColIdx, delRngRightColIdx, sheetUsedRowIdx);
             }
 
-            // The column arguments are passed as row bounds, with ShiftCellsUp, so this deletes
-            // rows delRngLeftColIdx through delRngRightColIdx across columns 1..sheetUsedRowIdx.
-            sheet.Range(delRngLeftColIdx, 1, delRngRightColIdx, sheetUsedRowIdx).Delete(XLShiftDeletedCells.ShiftCellsUp);
+            sheet.Range(1, delRngLeftColIdx, sheetUsedRowIdx, delRngRightColIdx).Delete(XLShiftDeletedCells.ShiftCellsLeft);
         }
 
 
