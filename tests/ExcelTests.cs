@@ -595,5 +595,34 @@ namespace Tests
             Assert.Equal(new[] { "合計", "{total}", "end" }, new[] { "A5", "B5", "B9" }.Select(a => ws.Cell(a).GetString()));
             tpl.Close();
         }
+
+        [Fact]
+        public void DeletedBlockRowsMoveEveryLaterBlock()
+        {
+            var file = Path.Combine(NewDir(), "del.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.AddWorksheet("削除");
+                for (int r = 1; r <= 5; r++) ws.Cell(r, 1).SetValue("行" + r);
+                var opt = OptSheet(wb);
+                int row = Opt(opt, 5, "X", "|シート|削除", "|出力範囲|A1:A3");
+                row = Opt(opt, row, "Y", "|シート|削除", "|出力範囲|A4:A4");
+                Opt(opt, row, "Z", "|シート|削除", "|出力範囲|A5:A5");
+                wb.SaveAs(file);
+            }
+            var tpl = new ReportTpl();
+            tpl.Load(file, "出力設定");
+            XlBlock x = tpl.Block("X"), y = tpl.Block("Y"), z = tpl.Block("Z");
+            var sheet = tpl.GetSheet("削除");
+            x.DeleteRows(2, 2);
+            Assert.Equal(new[] { 3, 4 }, new[] { y.TopRowIdx, z.TopRowIdx });
+            Assert.Equal("行5", sheet.Cell(z.TopRowIdx, 1).GetString());
+            // Deleting all of Y's rows moves Z up as Y.Delete() does.
+            y.DeleteRows(3, 3);
+            Assert.Same(z, x.Next);
+            Assert.Equal(3, z.TopRowIdx);
+            Assert.Equal("行5", sheet.Cell(z.TopRowIdx, 1).GetString());
+            tpl.Close();
+        }
     }
 }

@@ -713,7 +713,7 @@ namespace Melmevan.Excel
         }
         /// <summary>
         /// The given row range is expected to lie within this block. If no rows remain afterwards,
-        /// the block is unlinked and Deleted is raised. Otherwise only the following siblings move
+        /// the block is unlinked and Deleted is raised. Either way all the following siblings move
         /// up.
         /// </summary>
         public void DeleteRows(int sRowIdx, int eRowIdx, bool searchDrawing = false)
@@ -727,14 +727,11 @@ namespace Melmevan.Excel
 
             var deletedCount = (eRowIdx - sRowIdx + 1);
             BottomRowIdx -= deletedCount;
+            OffsetNextBrother(-deletedCount);
             if(BottomRowIdx < TopRowIdx)
             {
                 UpdateLinkAfterDelete();
                 Deleted?.Invoke(this, new TagEventArgs<XlBlock>(this));
-            }
-            else if(Next != null)
-            {
-                Next.Offset(-deletedCount);
             }
             AdjustPBlockRowCount(-deletedCount);
         }
