@@ -624,5 +624,31 @@ namespace Tests
             Assert.Equal("行5", sheet.Cell(z.TopRowIdx, 1).GetString());
             tpl.Close();
         }
+
+        [Fact]
+        public void BatchTableRowsAlternateTheirColours()
+        {
+            var file = Path.Combine(NewDir(), "batch.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.AddWorksheet("表");
+                ws.Cell("A1").SetValue("No"); ws.Cell("A2").SetValue("{no}"); ws.Cell("A3").SetValue("{no}"); ws.Cell("A4").SetValue("end");
+                ws.Cell("A2").Style.Fill.BackgroundColor = XLColor.Yellow;
+                ws.Cell("A3").Style.Fill.BackgroundColor = XLColor.LightGray;
+                Opt(OptSheet(wb), 5, "明細", "|シート|表", "|出力範囲|A1:A3", "|ヘッダー|A1:A1", "|データ行|A2:A3");
+                wb.SaveAs(file);
+            }
+            foreach (var count in new[] { 101, 102, 104 })
+            {
+                var tpl = new ReportTpl();
+                tpl.Load(file, "出力設定");
+                tpl.CreateTableRowData(tpl.Table("明細"), count, i => Data("no", (i + 1).ToString()));
+                var sheet = tpl.GetSheet("表");
+                Assert.Equal(Enumerable.Range(1, count).Select(i => i % 2 == 1 ? XLColor.Yellow : XLColor.LightGray), Enumerable.Range(2, count).Select(r => sheet.Cell(r, 1).Style.Fill.BackgroundColor));
+                Assert.Equal("end", sheet.Cell(count + 2, 1).GetString());
+                Assert.Equal(XLFillPatternValues.None, sheet.Cell(count + 2, 1).Style.Fill.PatternType);
+                tpl.Close();
+            }
+        }
     }
 }

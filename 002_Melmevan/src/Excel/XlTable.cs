@@ -404,6 +404,12 @@ namespace Melmevan.Excel
 
                         Action postInsert = () =>
                         {
+                            // A last batch of 1 or 2 rows already alternates, and its even
+                            // template has been deleted.
+                            if (nextStIdx >= totalCount && newRowCount < 3)
+                            {
+                                return;
+                            }
                             var targerBlocks = new List<XlBlock>();
                             // Each batch starts on an odd data row, so indexes 1, 3, … are even
                             // rows and take the even template's colour.
@@ -416,13 +422,12 @@ namespace Melmevan.Excel
                             if (nextStIdx >= totalCount)
                             {
                                 // With an even total, the order wkOddTplRow, wkEventTplRow, even
-                                // template falls on even, odd, even positions. wkEventTplRow must
-                                // copy from wkOddTplRow before wkOddTplRow is recoloured on the
-                                // next line.
+                                // template falls on even, odd, even positions. The loop above has
+                                // given wkOddTplRow the even colour, so wkEventTplRow takes the
+                                // odd template's.
                                 if (totalCount % 2 == 0)
                                 {
-                                    wkOddTplRow.CopyBackgroundColorTo(new List<XlBlock> { wkEventTplRow });
-                                    TblEvenRowTplBlock.CopyBackgroundColorTo(new List<XlBlock> { wkOddTplRow });
+                                    TblOddRowTplBlock.CopyBackgroundColorTo(new List<XlBlock> { wkEventTplRow });
                                 }
                                 else
                                 {
