@@ -650,5 +650,30 @@ namespace Tests
                 tpl.Close();
             }
         }
+
+        [Fact]
+        public void SubBlockLabelMergedOverTwoColumnsIsRead()
+        {
+            var file = Path.Combine(NewDir(), "merged.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                wb.AddWorksheet("帳票").Cell("A1").SetValue("{v}");
+                var opt = wb.AddWorksheet("出力設定");
+                opt.Cell("A1").SetValue("区分"); opt.Cell("D1").SetValue("設定項目"); opt.Cell("E1").SetValue("設定値");
+                opt.Cell("A3").SetValue("明細"); opt.Range("A3:A5").Merge();
+                opt.Cell("D3").SetValue("シート"); opt.Cell("E3").SetValue("帳票");
+                opt.Cell("D4").SetValue("出力範囲"); opt.Cell("E4").SetValue("A1:A1");
+                opt.Cell("B5").SetValue("Sub"); opt.Range("B5:C5").Merge();
+                opt.Cell("D5").SetValue("余白"); opt.Cell("E5").SetValue("1,2,3,4");
+                wb.SaveAs(file);
+            }
+            var tpl = new XlTemplate();
+            Assert.True(System.Threading.Tasks.Task.Run(() => tpl.Load(file, "出力設定")).Wait(30000));
+            var blk = tpl.OutputOption.FindBlockOption("明細");
+            Assert.Single(blk.GetSubBlockOptions("Sub"));
+            Assert.Equal("1,2,3,4", blk.GetString("Sub", "余白"));
+            Assert.Equal("", blk.GetString("", "余白"));
+            tpl.Close();
+        }
     }
 }

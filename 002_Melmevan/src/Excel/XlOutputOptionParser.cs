@@ -183,15 +183,8 @@ namespace Melmevan.Excel {
                     optStack.Push(blkOpt);
                 }
 
-                // A blank merged cell moves one column forward; otherwise the scan jumps past the
-                // last used column of that range.
-                var lastUsedInBlockCell = blockCell.LastColumnUsed();
-                if (lastUsedInBlockCell == null) {
-                    blockColIdx = blockColIdx + 1;
-                    continue;
-                }
-
-                blockColIdx = lastUsedInBlockCell.ColumnNumber() + 1;
+                // The scan jumps past the last column of the (merged) range.
+                blockColIdx = blockCell.LastColumn().ColumnNumber() + 1;
 
             }
             return optStack.Peek();
