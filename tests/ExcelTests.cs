@@ -675,5 +675,28 @@ namespace Tests
             Assert.Equal("", blk.GetString("", "余白"));
             tpl.Close();
         }
+
+        [Fact]
+        public void PageSetupAndMergesAreCopiedWhole()
+        {
+            using (var wb = new XLWorkbook())
+            {
+                var src = wb.AddWorksheet("S");
+                src.PageSetup.Footer.Center.AddText("Page &P");
+                src.PageSetup.Margins.Header = 0.7;
+                src.PageSetup.Margins.Footer = 0.9;
+                var dst = wb.AddWorksheet("D");
+                XlUtils.CopyPageSetup(src.PageSetup, dst.PageSetup);
+                Assert.Equal("Page &P", dst.PageSetup.Footer.Center.GetText(XLHFOccurrence.OddPages));
+                Assert.Equal(new[] { 0.7, 0.9 }, new[] { dst.PageSetup.Margins.Header, dst.PageSetup.Margins.Footer });
+
+                // A new merge replaces every old one it overlaps, along the rows as along the columns.
+                src.Range("A1:A3").Merge();
+                src.Range("C1:D1").Merge();
+                XlUtils.MergeRange(src, 2, 1, 4, 1);
+                XlUtils.MergeRange(src, 1, 4, 1, 5);
+                Assert.Equal(new[] { "A2:A4", "D1:E1" }, src.MergedRanges.Select(r => r.RangeAddress.ToString()).OrderBy(a => a));
+            }
+        }
     }
 }

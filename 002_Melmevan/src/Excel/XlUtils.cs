@@ -377,6 +377,7 @@ namespace Melmevan.Excel
             var srcHF = srcPs.Header;
             var dstHF = dstPs.Header;
             CopyHeaderFooter(srcHF, dstHF);
+            CopyHeaderFooter(srcPs.Footer, dstPs.Footer);
 
             // Breaks are cleared first so the destination ends up with exactly the source breaks,
             // not a union.
@@ -389,6 +390,7 @@ namespace Melmevan.Excel
             dstPs.Margins.Left = srcPs.Margins.Left;
             dstPs.Margins.Top = srcPs.Margins.Top;
             dstPs.Margins.Header = srcPs.Margins.Header;
+            dstPs.Margins.Footer = srcPs.Margins.Footer;
             dstPs.Margins.Right = srcPs.Margins.Right;
             dstPs.Margins.Bottom = srcPs.Margins.Bottom;
         }
@@ -773,7 +775,7 @@ namespace Melmevan.Excel
                 var targetRng = srcMergedRngs[i];
                 if (IsOverlap(targetRng, dstR1, dstC1, dstR2, dstC2))
                 {
-                    // Merges that lie inside the destination are dropped before the moved copies
+                    // Merges that overlap the destination are dropped before the moved copies
                     // are added.
                     sheet.MergedRanges.Remove(targetRng);
                     continue;
@@ -823,8 +825,7 @@ namespace Melmevan.Excel
         }
 
         /// <summary>
-        /// True only when rng's rows lie inside r1..r2 and its columns meet c1..c2; rows that only
-        /// partly overlap return false.
+        /// True when rng's rows meet r1..r2 and its columns meet c1..c2.
         /// </summary>
         public static bool IsOverlap(IXLRange rng, int r1, int c1, int r2, int c2)
         {
@@ -836,11 +837,11 @@ namespace Melmevan.Excel
             {
                 return false;
             }
-            if (rng.FirstRow().RowNumber() < r1)
+            if (rng.FirstRow().RowNumber() > r2)
             {
                 return false;
             }
-            if (rng.LastRow().RowNumber() > r2)
+            if (rng.LastRow().RowNumber() < r1)
             {
                 return false;
             }
@@ -850,7 +851,7 @@ namespace Melmevan.Excel
 
         #region MergeRange
         /// <summary>
-        /// Removes merges that IsOverlap flags inside the new area, then merges r1..c2.
+        /// Removes merges that overlap the new area, then merges r1..c2.
         /// </summary>
         public static void MergeRange(IXLWorksheet sheet, int r1, int c1, int r2, int c2)
         {
