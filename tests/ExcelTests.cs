@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using ClosedXML.Excel;
 using ClosedXML.Excel.Drawings;
 using Melmevan;
@@ -652,7 +653,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SubBlockLabelMergedOverTwoColumnsIsRead()
+        public async Task SubBlockLabelMergedOverTwoColumnsIsRead()
         {
             var file = Path.Combine(NewDir(), "merged.xlsx");
             using (var wb = new XLWorkbook())
@@ -668,7 +669,9 @@ namespace Tests
                 wb.SaveAs(file);
             }
             var tpl = new XlTemplate();
-            Assert.True(System.Threading.Tasks.Task.Run(() => tpl.Load(file, "出力設定")).Wait(30000));
+            // Load used to loop for ever on this sheet.
+            var load = Task.Run(() => tpl.Load(file, "出力設定"));
+            Assert.Same(load, await Task.WhenAny(load, Task.Delay(30000)));
             var blk = tpl.OutputOption.FindBlockOption("明細");
             Assert.Single(blk.GetSubBlockOptions("Sub"));
             Assert.Equal("1,2,3,4", blk.GetString("Sub", "余白"));
