@@ -598,6 +598,31 @@ namespace Tests
         }
 
         [Fact]
+        public void DeletedRowsAndColumnsTakeTheirPicturesAlong()
+        {
+            foreach (var cols in new[] { false, true })
+            {
+                using (var wb = new XLWorkbook())
+                {
+                    var ws = wb.AddWorksheet("s");
+                    void Pic(string name, string cell, int w, int h)
+                    {
+                        var png = new MemoryStream();
+                        new Bitmap(w, h).Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                        ws.AddPicture(png).MoveTo(ws.Cell(cell)).Name = name;
+                    }
+                    Pic("before", "A1", 20, 10);
+                    Pic("in", "B2", 20, 10);
+                    Pic("after", "D6", 20, 10);
+                    Pic("wide", "A7", 200, 100);
+                    if (cols) new ReportTpl().DeleteCols(ws, 2, 3, 9, true); else new ReportTpl().DeleteRows(ws, 2, 3, 9, true);
+                    Assert.Equal(cols ? "after@B6 before@A1" : "after@D4 before@A1 wide@A5",
+                        string.Join(" ", ws.Pictures.OrderBy(p => p.Name).Select(p => p.Name + "@" + p.TopLeftCell.Address)));
+                }
+            }
+        }
+
+        [Fact]
         public void DeletedBlockRowsMoveEveryLaterBlock()
         {
             var file = Path.Combine(NewDir(), "del.xlsx");

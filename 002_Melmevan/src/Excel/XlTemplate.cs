@@ -1345,7 +1345,13 @@ namespace Melmevan.Excel
         {
             if (searchDrawing)
             {
-                XlUtils.DeletePictureInRange(sheet, delRngLeftColIdx, delRngRightColIdx, sheetUsedRowIdx);
+                // Pictures right of the range move left with their anchor cells.
+                foreach (var pic in sheet.Pictures.Where(p => p.TopLeftCell.Address.ColumnNumber <= delRngRightColIdx
+                    && CalcPicRightColIdx(p) >= delRngLeftColIdx).ToList())
+                {
+                    pic.Delete();
+                    pic.Dispose();
+                }
             }
 
             sheet.Range(1, delRngLeftColIdx, sheetUsedRowIdx, delRngRightColIdx).Delete(XLShiftDeletedCells.ShiftCellsLeft);

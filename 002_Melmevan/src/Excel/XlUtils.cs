@@ -253,8 +253,8 @@ namespace Melmevan.Excel
 
         #region DeletePictureInRange
         /// <summary>
-        /// Deletes pictures that overlap rows delRngTopRowIdx..delRngBotRowIdx and moves pictures
-        /// below up by the number of deleted rows; returns how many were deleted.
+        /// Deletes pictures that overlap rows delRngTopRowIdx..delRngBotRowIdx; pictures below move
+        /// up with their anchor cells when the rows are deleted. Returns how many were deleted.
         /// </summary>
         public static int DeletePictureInRange(IXLWorksheet sheet, int delRngTopRowIdx, int delRngBotRowIdx, int sheetUsedColIdx)
         {
@@ -266,24 +266,22 @@ namespace Melmevan.Excel
             }
 
             // 計算需要刪除之範圍的上下邊界長度
-            var topLen = CalcRowsHeight(sheet, 1, delRngTopRowIdx);
+            var topLen = CalcRowsHeight(sheet, 1, delRngTopRowIdx - 1);
             var botLen = topLen + CalcRowsHeight(sheet, delRngTopRowIdx, delRngBotRowIdx);
 
-            var picBelows = new List<IXLPicture>();
             foreach (var pic in pics)
             {
                 // 如果不在此範圍之下則略過
                 if (pic.TopLeftCell.Address.RowNumber > delRngBotRowIdx)
                 {
-                    picBelows.Add(pic);
                     continue;
                 }
 
                 // 計算目前圖形在(不含)上邊界的長度
-                var curPicTopLen = CalcRowsHeight(sheet, 1, pic.TopLeftCell.Address.RowNumber);
+                var curPicTopLen = CalcRowsHeight(sheet, 1, pic.TopLeftCell.Address.RowNumber - 1);
 
                 // 判斷如果不在範圍内則略過
-                if (curPicTopLen >= botLen || curPicTopLen + ((pic.Top + pic.Height) / 72) <= topLen)
+                if (curPicTopLen >= botLen || curPicTopLen + PixelToXlRowHeight(pic.Top + pic.Height) <= topLen)
                 {
                     continue;
                 }
@@ -291,15 +289,6 @@ namespace Melmevan.Excel
                 pic.Delete();
                 pic.Dispose();
                 ++iCnt;
-            }
-
-            var delRowsCount = delRngBotRowIdx - delRngTopRowIdx + 1;
-            foreach (var pic in picBelows)
-            {
-                var oldAddr = pic.TopLeftCell.Address;
-                // Assumes the rows are already removed, so the anchor moves up by the same count.
-                var newAddr = sheet.Cell(oldAddr.RowNumber - delRowsCount, oldAddr.ColumnNumber).Address;
-                pic.MoveTo(sheet.Cell(newAddr), pic.Left, pic.Top);
             }
             return iCnt;
         }
