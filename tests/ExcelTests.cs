@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using ClosedXML.Excel;
 using ClosedXML.Excel.Drawings;
 using Melmevan;
@@ -582,6 +583,148 @@ namespace Tests
             Assert.All(sheet.CellsUsed(c => c.GetString() == "行"), c => Assert.Equal(100, c.WorksheetRow().Height));
             Assert.Equal(30, sheet.LastRowUsed().Height);
             tpl.Close();
+        }
+
+        [Fact]
+        public void DeletedColumnsShiftTheCellsLeft()
+        {
+            var tpl = new ReportTpl();
+            tpl.Load(ReportTemplate(NewDir()), "出力設定");
+            var ws = tpl.GetSheet("帳票");
+            tpl.DeleteCols(ws, 2, 2, 9);
+            Assert.Equal(new[] { "No", "数量", "" }, Enumerable.Range(1, 3).Select(c => ws.Cell(2, c).GetString()));
+            Assert.Equal(new[] { "合計", "{total}", "end" }, new[] { "A5", "B5", "B9" }.Select(a => ws.Cell(a).GetString()));
+            tpl.Close();
+        }
+
+        [Fact]
+        public void DeletedRowsAndColumnsTakeTheirPicturesAlong()
+        {
+            foreach (var cols in new[] { false, true })
+            {
+                using (var wb = new XLWorkbook())
+                {
+                    var ws = wb.AddWorksheet("s");
+                    void Pic(string name, string cell, int w, int h)
+                    {
+                        var png = new MemoryStream();
+                        new Bitmap(w, h).Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                        ws.AddPicture(png).MoveTo(ws.Cell(cell)).Name = name;
+                    }
+                    Pic("before", "A1", 20, 10);
+                    Pic("in", "B2", 20, 10);
+                    Pic("after", "D6", 20, 10);
+                    Pic("wide", "A7", 200, 100);
+                    if (cols) new ReportTpl().DeleteCols(ws, 2, 3, 9, true); else new ReportTpl().DeleteRows(ws, 2, 3, 9, true);
+                    Assert.Equal(cols ? "after@B6 before@A1" : "after@D4 before@A1 wide@A5",
+                        string.Join(" ", ws.Pictures.OrderBy(p => p.Name).Select(p => p.Name + "@" + p.TopLeftCell.Address)));
+                }
+            }
+        }
+
+        [Fact]
+        public void DeletedBlockRowsMoveEveryLaterBlock()
+        {
+            var file = Path.Combine(NewDir(), "del.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.AddWorksheet("削除");
+                for (int r = 1; r <= 5; r++) ws.Cell(r, 1).SetValue("行" + r);
+                var opt = OptSheet(wb);
+                int row = Opt(opt, 5, "X", "|シート|削除", "|出力範囲|A1:A3");
+                row = Opt(opt, row, "Y", "|シート|削除", "|出力範囲|A4:A4");
+                Opt(opt, row, "Z", "|シート|削除", "|出力範囲|A5:A5");
+                wb.SaveAs(file);
+            }
+            var tpl = new ReportTpl();
+            tpl.Load(file, "出力設定");
+            XlBlock x = tpl.Block("X"), y = tpl.Block("Y"), z = tpl.Block("Z");
+            var sheet = tpl.GetSheet("削除");
+            x.DeleteRows(2, 2);
+            Assert.Equal(new[] { 3, 4 }, new[] { y.TopRowIdx, z.TopRowIdx });
+            Assert.Equal("行5", sheet.Cell(z.TopRowIdx, 1).GetString());
+            // Deleting all of Y's rows moves Z up as Y.Delete() does.
+            y.DeleteRows(3, 3);
+            Assert.Same(z, x.Next);
+            Assert.Equal(3, z.TopRowIdx);
+            Assert.Equal("行5", sheet.Cell(z.TopRowIdx, 1).GetString());
+            tpl.Close();
+        }
+
+        [Fact]
+        public void BatchTableRowsAlternateTheirColours()
+        {
+            var file = Path.Combine(NewDir(), "batch.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.AddWorksheet("表");
+                ws.Cell("A1").SetValue("No"); ws.Cell("A2").SetValue("{no}"); ws.Cell("A3").SetValue("{no}"); ws.Cell("A4").SetValue("end");
+                ws.Cell("A2").Style.Fill.BackgroundColor = XLColor.Yellow;
+                ws.Cell("A3").Style.Fill.BackgroundColor = XLColor.LightGray;
+                Opt(OptSheet(wb), 5, "明細", "|シート|表", "|出力範囲|A1:A3", "|ヘッダー|A1:A1", "|データ行|A2:A3");
+                wb.SaveAs(file);
+            }
+            foreach (var count in new[] { 101, 102, 104 })
+            {
+                var tpl = new ReportTpl();
+                tpl.Load(file, "出力設定");
+                tpl.CreateTableRowData(tpl.Table("明細"), count, i => Data("no", (i + 1).ToString()));
+                var sheet = tpl.GetSheet("表");
+                Assert.Equal(Enumerable.Range(1, count).Select(i => i % 2 == 1 ? XLColor.Yellow : XLColor.LightGray), Enumerable.Range(2, count).Select(r => sheet.Cell(r, 1).Style.Fill.BackgroundColor));
+                Assert.Equal("end", sheet.Cell(count + 2, 1).GetString());
+                Assert.Equal(XLFillPatternValues.None, sheet.Cell(count + 2, 1).Style.Fill.PatternType);
+                tpl.Close();
+            }
+        }
+
+        [Fact]
+        public async Task SubBlockLabelMergedOverTwoColumnsIsRead()
+        {
+            var file = Path.Combine(NewDir(), "merged.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                wb.AddWorksheet("帳票").Cell("A1").SetValue("{v}");
+                var opt = wb.AddWorksheet("出力設定");
+                opt.Cell("A1").SetValue("区分"); opt.Cell("D1").SetValue("設定項目"); opt.Cell("E1").SetValue("設定値");
+                opt.Cell("A3").SetValue("明細"); opt.Range("A3:A5").Merge();
+                opt.Cell("D3").SetValue("シート"); opt.Cell("E3").SetValue("帳票");
+                opt.Cell("D4").SetValue("出力範囲"); opt.Cell("E4").SetValue("A1:A1");
+                opt.Cell("B5").SetValue("Sub"); opt.Range("B5:C5").Merge();
+                opt.Cell("D5").SetValue("余白"); opt.Cell("E5").SetValue("1,2,3,4");
+                wb.SaveAs(file);
+            }
+            var tpl = new XlTemplate();
+            // Load used to loop for ever on this sheet.
+            var load = Task.Run(() => tpl.Load(file, "出力設定"));
+            Assert.Same(load, await Task.WhenAny(load, Task.Delay(30000)));
+            var blk = tpl.OutputOption.FindBlockOption("明細");
+            Assert.Single(blk.GetSubBlockOptions("Sub"));
+            Assert.Equal("1,2,3,4", blk.GetString("Sub", "余白"));
+            Assert.Equal("", blk.GetString("", "余白"));
+            tpl.Close();
+        }
+
+        [Fact]
+        public void PageSetupAndMergesAreCopiedWhole()
+        {
+            using (var wb = new XLWorkbook())
+            {
+                var src = wb.AddWorksheet("S");
+                src.PageSetup.Footer.Center.AddText("Page &P");
+                src.PageSetup.Margins.Header = 0.7;
+                src.PageSetup.Margins.Footer = 0.9;
+                var dst = wb.AddWorksheet("D");
+                XlUtils.CopyPageSetup(src.PageSetup, dst.PageSetup);
+                Assert.Equal("Page &P", dst.PageSetup.Footer.Center.GetText(XLHFOccurrence.OddPages));
+                Assert.Equal(new[] { 0.7, 0.9 }, new[] { dst.PageSetup.Margins.Header, dst.PageSetup.Margins.Footer });
+
+                // A new merge replaces every old one it overlaps, along the rows as along the columns.
+                src.Range("A1:A3").Merge();
+                src.Range("C1:D1").Merge();
+                XlUtils.MergeRange(src, 2, 1, 4, 1);
+                XlUtils.MergeRange(src, 1, 4, 1, 5);
+                Assert.Equal(new[] { "A2:A4", "D1:E1" }, src.MergedRanges.Select(r => r.RangeAddress.ToString()).OrderBy(a => a));
+            }
         }
     }
 }

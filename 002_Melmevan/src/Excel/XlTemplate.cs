@@ -1345,12 +1345,16 @@ namespace Melmevan.Excel
         {
             if (searchDrawing)
             {
-                XlUtils.DeletePictureInRange(sheet, delRngLeftColIdx, delRngRightColIdx, sheetUsedRowIdx);
+                // Pictures right of the range move left with their anchor cells.
+                foreach (var pic in sheet.Pictures.Where(p => p.TopLeftCell.Address.ColumnNumber <= delRngRightColIdx
+                    && CalcPicRightColIdx(p) >= delRngLeftColIdx).ToList())
+                {
+                    pic.Delete();
+                    pic.Dispose();
+                }
             }
 
-            // The column arguments are passed as row bounds, with ShiftCellsUp, so this deletes
-            // rows delRngLeftColIdx through delRngRightColIdx across columns 1..sheetUsedRowIdx.
-            sheet.Range(delRngLeftColIdx, 1, delRngRightColIdx, sheetUsedRowIdx).Delete(XLShiftDeletedCells.ShiftCellsUp);
+            sheet.Range(1, delRngLeftColIdx, sheetUsedRowIdx, delRngRightColIdx).Delete(XLShiftDeletedCells.ShiftCellsLeft);
         }
 
 

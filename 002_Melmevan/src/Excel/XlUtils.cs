@@ -253,8 +253,8 @@ namespace Melmevan.Excel
 
         #region DeletePictureInRange
         /// <summary>
-        /// Deletes pictures that overlap rows delRngTopRowIdx..delRngBotRowIdx and moves pictures
-        /// below up by the number of deleted rows; returns how many were deleted.
+        /// Deletes pictures that overlap rows delRngTopRowIdx..delRngBotRowIdx; pictures below move
+        /// up with their anchor cells when the rows are deleted. Returns how many were deleted.
         /// </summary>
         public static int DeletePictureInRange(IXLWorksheet sheet, int delRngTopRowIdx, int delRngBotRowIdx, int sheetUsedColIdx)
         {
@@ -266,24 +266,22 @@ namespace Melmevan.Excel
             }
 
             // 計算需要刪除之範圍的上下邊界長度
-            var topLen = CalcRowsHeight(sheet, 1, delRngTopRowIdx);
+            var topLen = CalcRowsHeight(sheet, 1, delRngTopRowIdx - 1);
             var botLen = topLen + CalcRowsHeight(sheet, delRngTopRowIdx, delRngBotRowIdx);
 
-            var picBelows = new List<IXLPicture>();
             foreach (var pic in pics)
             {
                 // 如果不在此範圍之下則略過
                 if (pic.TopLeftCell.Address.RowNumber > delRngBotRowIdx)
                 {
-                    picBelows.Add(pic);
                     continue;
                 }
 
                 // 計算目前圖形在(不含)上邊界的長度
-                var curPicTopLen = CalcRowsHeight(sheet, 1, pic.TopLeftCell.Address.RowNumber);
+                var curPicTopLen = CalcRowsHeight(sheet, 1, pic.TopLeftCell.Address.RowNumber - 1);
 
                 // 判斷如果不在範圍内則略過
-                if (curPicTopLen >= botLen || curPicTopLen + ((pic.Top + pic.Height) / 72) <= topLen)
+                if (curPicTopLen >= botLen || curPicTopLen + PixelToXlRowHeight(pic.Top + pic.Height) <= topLen)
                 {
                     continue;
                 }
@@ -291,15 +289,6 @@ namespace Melmevan.Excel
                 pic.Delete();
                 pic.Dispose();
                 ++iCnt;
-            }
-
-            var delRowsCount = delRngBotRowIdx - delRngTopRowIdx + 1;
-            foreach (var pic in picBelows)
-            {
-                var oldAddr = pic.TopLeftCell.Address;
-                // Assumes the rows are already removed, so the anchor moves up by the same count.
-                var newAddr = sheet.Cell(oldAddr.RowNumber - delRowsCount, oldAddr.ColumnNumber).Address;
-                pic.MoveTo(sheet.Cell(newAddr), pic.Left, pic.Top);
             }
             return iCnt;
         }
@@ -377,6 +366,7 @@ namespace Melmevan.Excel
             var srcHF = srcPs.Header;
             var dstHF = dstPs.Header;
             CopyHeaderFooter(srcHF, dstHF);
+            CopyHeaderFooter(srcPs.Footer, dstPs.Footer);
 
             // Breaks are cleared first so the destination ends up with exactly the source breaks,
             // not a union.
@@ -389,6 +379,7 @@ namespace Melmevan.Excel
             dstPs.Margins.Left = srcPs.Margins.Left;
             dstPs.Margins.Top = srcPs.Margins.Top;
             dstPs.Margins.Header = srcPs.Margins.Header;
+            dstPs.Margins.Footer = srcPs.Margins.Footer;
             dstPs.Margins.Right = srcPs.Margins.Right;
             dstPs.Margins.Bottom = srcPs.Margins.Bottom;
         }
@@ -773,7 +764,7 @@ namespace Melmevan.Excel
                 var targetRng = srcMergedRngs[i];
                 if (IsOverlap(targetRng, dstR1, dstC1, dstR2, dstC2))
                 {
-                    // Merges that lie inside the destination are dropped before the moved copies
+                    // Merges that overlap the destination are dropped before the moved copies
                     // are added.
                     sheet.MergedRanges.Remove(targetRng);
                     continue;
@@ -823,8 +814,7 @@ namespace Melmevan.Excel
         }
 
         /// <summary>
-        /// True only when rng's rows lie inside r1..r2 and its columns meet c1..c2; rows that only
-        /// partly overlap return false.
+        /// True when rng's rows meet r1..r2 and its columns meet c1..c2.
         /// </summary>
         public static bool IsOverlap(IXLRange rng, int r1, int c1, int r2, int c2)
         {
@@ -836,11 +826,11 @@ namespace Melmevan.Excel
             {
                 return false;
             }
-            if (rng.FirstRow().RowNumber() < r1)
+            if (rng.FirstRow().RowNumber() > r2)
             {
                 return false;
             }
-            if (rng.LastRow().RowNumber() > r2)
+            if (rng.LastRow().RowNumber() < r1)
             {
                 return false;
             }
@@ -850,7 +840,7 @@ namespace Melmevan.Excel
 
         #region MergeRange
         /// <summary>
-        /// Removes merges that IsOverlap flags inside the new area, then merges r1..c2.
+        /// Removes merges that overlap the new area, then merges r1..c2.
         /// </summary>
         public static void MergeRange(IXLWorksheet sheet, int r1, int c1, int r2, int c2)
         {
