@@ -1345,7 +1345,7 @@ namespace Melmevan.Excel
         {
             if (searchDrawing)
             {
-                // Pictures right of the range move left with their anchor cells.
+                // Pictures over the columns go; those right of them move left with their anchor cells.
                 foreach (var pic in sheet.Pictures.Where(p => p.TopLeftCell.Address.ColumnNumber <= delRngRightColIdx
                     && CalcPicRightColIdx(p) >= delRngLeftColIdx).ToList())
                 {
