@@ -538,5 +538,20 @@ namespace Tests
             x.Update(2, 1, 5, 10);
             Assert.Equal((-100d, 10d, 55d), (x.MinCoord, x.MaxCoord, x.Step));
         }
+
+        [Fact]
+        public void RoundedAxisStepGivesTheTicksUpToTheAxisEnd()
+        {
+            // X 1..5 in 4 splits of at least 1 rounds to steps of 2 over 0..6; Y 5..50 in 4 splits
+            // of at least 10 to steps of 20 over 0..60.
+            var panel = new PolyLineChartPanel();
+            panel.Draw("Monthly", 4, 1, 4, 10, new[] { "a" }, new[] { TextOpt(Color.Red) },
+                new double[,] { { 5 }, { 20 }, { 30 }, { 40 }, { 50 } }, new List<double> { 1, 2, 3, 4, 5 });
+            Assert.Equal(new[] { "0", "2", "4", "6" }, panel.XCoordOpt.GenerateCoords().Select(c => c.XDescription));
+            Assert.Equal(new[] { 0d, 20, 40, 60 }, panel.YCoordOpt.GenerateCoords().Select(c => c.Y));
+            // With no rounding the split count stays as asked.
+            panel.YCoordOpt.Update(5, 10, 0, 50);
+            Assert.Equal((0d, 50d, 10d, 5), (panel.YCoordOpt.MinCoord, panel.YCoordOpt.MaxCoord, panel.YCoordOpt.Step, panel.YCoordOpt.SplitCount));
+        }
 }
 }

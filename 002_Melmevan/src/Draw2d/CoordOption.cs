@@ -79,13 +79,15 @@ namespace Melmevan.Draw2d
             MaxCoord = Math.Max(SplitCount, Math.Ceiling(maxCoord / minStep)) * minStep;
             Step = (MaxCoord - MinCoord) / SplitCount;
             // Rounds the step up to a multiple of minStep and snaps the ends to it. Example: 0..7,
-            // 3 splits, minStep 1 gives a step of 7/3, rounded to 3, so the ends become 0..9.
+            // 3 splits, minStep 1 gives a step of 7/3, rounded to 3, so the ends become 0..9; the
+            // split count follows the new ends.
             double newStep = Math.Ceiling(Step / minStep) * minStep;
             if (newStep.CompareTo(Step) != 0)
             {
                 Step = newStep;
                 MinCoord = Math.Floor(minCoord / Step) * Step;
                 MaxCoord = Math.Ceiling(maxCoord / Step) * Step;
+                SplitCount = (int)Math.Round((MaxCoord - MinCoord) / Step);
             }
             Center = (MinCoord + MaxCoord) / 2;
         }
