@@ -559,7 +559,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PaddingRowKeepsTheHeightsBelowIt()
+        public void PaddingRowsKeepTheHeightsAndTheBlocksBelowThem()
         {
             var file = Path.Combine(NewDir(), "padding.xlsx");
             using (var wb = new XLWorkbook())
@@ -574,11 +574,14 @@ namespace Tests
             tpl.Load(file, "出力設定");
             var head = tpl.Block("明細");
             head.InitPageTitleBlock();
-            head.InnerBlock.InsertBelow(15);
+            var last = head.InnerBlock.InsertBelow(29).Last();
             Assert.True(tpl.SetPageBreak(head));
             var sheet = tpl.GetSheet("余白");
-            Assert.Equal(new[] { 8, 17 }, sheet.PageSetup.RowBreaks);
-            // Pages 2 and 3 start with a padding row and a title copy; the rows below keep their heights.
+            // Each later page holds a padding row, a title copy and 7 rows (730 pt), and the blocks
+            // move down with the padding rows: the 30th row sits in row 39, the total in row 40.
+            Assert.Equal(new[] { 8, 17, 26, 35 }, sheet.PageSetup.RowBreaks);
+            Assert.Equal((39, 40, 40), (last.TopRowIdx, head.BottomRowIdx, sheet.LastRowUsed().RowNumber()));
+            // Later pages start with a padding row and a title copy; the rows below keep their heights.
             Assert.All(sheet.CellsUsed(c => c.GetString() == "見出し"), c => Assert.Equal(20, c.WorksheetRow().Height));
             Assert.All(sheet.CellsUsed(c => c.GetString() == "行"), c => Assert.Equal(100, c.WorksheetRow().Height));
             Assert.Equal(30, sheet.LastRowUsed().Height);

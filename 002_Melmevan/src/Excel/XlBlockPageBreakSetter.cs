@@ -232,6 +232,13 @@ namespace Melmevan.Excel {
               .Clear();
             XlUtils.CorrectRowHeightAfterRngInserted(_sheet, titleRowIdx, titleRowIdx);     // 挿入で下がった行の高さを補正
             _sheet.Row(titleRowIdx).Height = block.PageBreakPaddingRowHeight;
+
+            // The new title block sits just before the block; it, the block and the blocks after it
+            // move down by the padding row, as InsertNewPageTitleBlock moves them by the title rows.
+            var newTitleBlock = block.Prev;
+            newTitleBlock.Offset(1);
+            newTitleBlock.OffsetNextBrother(1);
+            newTitleBlock.AdjustPBlockRowCount(1);
         }
 
         private void CutOverPageMergeCell(int rowIdx) {
