@@ -218,10 +218,10 @@ namespace DXFLib
     public class DxfMLineConst : DxfEntityConst
     {
         /// <summary>
-        /// VertexCount and Flag share code 72, so they cannot be told apart by code alone.
+        /// VertexCount uses code 72 and Flag uses code 71.
         /// </summary>
         public const int VertexCount = 72;
-        public const int Flag = 72;
+        public const int Flag = 71;
         public const int StartX = 10;
         public const int VertexX = 11;
     }
