@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.IO;
+using System.Globalization;
 
 namespace DXFLib
 {
@@ -141,13 +142,13 @@ namespace DXFLib
 
         public DxfWriter WriteLine(double value)
         {
-            this.StreamWriter.WriteLine(value);
+            this.StreamWriter.WriteLine(value.ToString(CultureInfo.InvariantCulture));
             return this;
         }
 
         public DxfWriter WriteLine(float value)
         {
-            this.StreamWriter.WriteLine(value);
+            this.StreamWriter.WriteLine(value.ToString(CultureInfo.InvariantCulture));
             return this;
         }
 
@@ -198,13 +199,13 @@ namespace DXFLib
         public DxfWriter WriteLine(int code, double value)
         {
             WriteCode(code);
-            this.StreamWriter.WriteLine(value);
+            this.StreamWriter.WriteLine(value.ToString(CultureInfo.InvariantCulture));
             return this;
         }
         public DxfWriter WriteLine(int code, float value)
         {
             WriteCode(code);
-            this.StreamWriter.WriteLine(value);
+            this.StreamWriter.WriteLine(value.ToString(CultureInfo.InvariantCulture));
             return this;
         }
         
