@@ -42,14 +42,20 @@ namespace DXFLib.Entity
         {
             // The flag is always Polyline, because the setter ignores its value.
             writer.WriteLine(92, (int)PathTypeFlag);
-            // The bulge flag and the closed flag (1 or 0) come before the single bulge value.
+            // The bulge flag and the closed flag (1 or 0) come before the vertex count.
             writer.WriteLine(72, BulgeFlag);
             writer.WriteLine(73, Closed ? 1 : 0);
-            writer.WriteLine(42, Bulge);
             // The vertex count is read from the list, so it always matches the number of 10/20
             // pairs that follow; an empty list writes 0 and no points.
             writer.WriteLine(93, VertexCount);
-            Vertexes.ForEach(v => { writer.WriteXy(10, 20, v); });
+            Vertexes.ForEach(v =>
+            {
+                writer.WriteXy(10, 20, v);
+                if (BulgeFlag != 0)
+                {
+                    writer.WriteLine(42, Bulge);
+                }
+            });
         }
     }
 }
