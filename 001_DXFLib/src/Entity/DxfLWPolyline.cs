@@ -66,7 +66,7 @@ namespace DXFLib.Entity
             writer.WriteEntityLType(6, this, Layer);
             writer.WriteLine(48, LTypeScale);
             writer.WriteLine(370, LineWidth);
-            writer.WriteLine(39, LineWidth);
+            writer.WriteLine(39, 0.0);
             // The flag is written as an integer: 1 marks the polyline as closed and 128 turns on
             // continuous line type generation.
             writer.WriteLine(70, (int)Flag);
