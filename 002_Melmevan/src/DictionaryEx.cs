@@ -69,7 +69,7 @@ namespace Melmevan
 
         public virtual object Clone()
         {
-            var dst = new DictionaryEx<TKey, TValue>();
+            var dst = new DictionaryEx<TKey, TValue>(this.Comparer);
             foreach (var key in this.Keys)
             {
                 dst[key] = this[key];
@@ -80,11 +80,11 @@ namespace Melmevan
         //ディープコピー
         public virtual DictionaryEx<TKey, TValue> CloneValues()
         {
-            var dst = new DictionaryEx<TKey, TValue>();
+            var dst = new DictionaryEx<TKey, TValue>(this.Comparer);
             foreach (var key in this.Keys)
             {
                 var cloneable = (this[key] as ICloneable);
-                dst[key] = (TValue)(cloneable == null ? null : cloneable.Clone());
+                dst[key] = cloneable == null ? this[key] : (TValue)cloneable.Clone();
             }
             return dst;
         }
