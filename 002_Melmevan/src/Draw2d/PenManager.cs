@@ -82,6 +82,10 @@ namespace Melmevan.Draw2d
             {
                 //没有则生成
                 pen = CreatePen(scale, color, style, width);
+                if (pen != solidPen)
+                {
+                    widthDict[width] = pen;
+                }
             }
             else
             {
