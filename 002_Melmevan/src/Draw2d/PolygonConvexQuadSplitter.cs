@@ -201,16 +201,17 @@ namespace Melmevan.Draw2d
                 return false;
             };
 
-            // The loop runs until every hole has been merged. A hole that can never be bridged
-            // keeps it from ending.
+            // The loop runs until every hole has been merged, or until a pass merges none.
             while (wkSurface.InnerHoles.Count > 0)
             {
+                var hasConnected = false;
                 // Holes are visited in reverse so RemoveAt inside connectByHoleIdx does not skip
                 // any.
                 for (int i = wkSurface.InnerHoles.Count - 1; i >= 0; i--)
                 {
-                    connectByHoleIdx(i);
+                    if (connectByHoleIdx(i)) hasConnected = true;
                 }
+                if (!hasConnected) break;
             }
 
             rlt.Add(wkSurface.OutFrame);
@@ -267,15 +268,17 @@ namespace Melmevan.Draw2d
                 {
                     var wkPolygon = dstPolygons[i];
                     reentrantIdx = 0;
+                    var isSplit = false;
                     // Reflex vertices are tried in turn until one gets a diagonal. The polygon is
                     // then dropped from the work list whatever the outcome.
                     while (reentrantIdx < wkPolygon.VertexCount)
                     {
-                        hasFound = splitByPointIdx(wkPolygon, reentrantIdx);
-                        if (hasFound) break;
+                        isSplit = splitByPointIdx(wkPolygon, reentrantIdx);
+                        if (isSplit) { hasFound = true; break; }
 
                         reentrantIdx++;
                     }
+                    if (!isSplit) rlt.Add(wkPolygon);
                     dstPolygons.RemoveAt(i);
                 }
             }
