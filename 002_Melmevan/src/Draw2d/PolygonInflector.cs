@@ -66,6 +66,7 @@ namespace Melmevan.Draw2d
                 //用顶点是否在膨胀后的边产生的多边形内, 且有重叠部分, 来判断是否继续调整. 
                 var calculator = new Adjuster(this, edges, offsetEdges);
                 calculator.Execute();
+                offsetEdges = calculator.Result;
             }
 
             return newPolygon(isClockwise, offsetEdges);
