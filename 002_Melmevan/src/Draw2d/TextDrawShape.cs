@@ -303,7 +303,7 @@ namespace Melmevan.Draw2d
         public override void Transform(Matrix matrix)
         {
             TextShape.Transform(matrix);
-            KeywordBgShape?.Transform(matrix);
+            this.KeywordBgShape = null;
         }
 
         /// <summary>
