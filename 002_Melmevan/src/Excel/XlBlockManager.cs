@@ -97,7 +97,7 @@ namespace Melmevan.Excel
         }
 
         /// <summary>
-        /// Prev/Next links of the neighbours are left as they are; only the list entry is removed.
+        /// The list entry is removed and the neighbours' Prev/Next links are joined around the block.
         /// </summary>
         public virtual bool DelRootBlock(XlBlock block) {
             if (block.PBlock != null) {
@@ -110,7 +110,16 @@ namespace Melmevan.Excel
                 return false;
             }
 
-            return SheetBlockTplDict[sheet].Remove(block);
+            var removed = SheetBlockTplDict[sheet].Remove(block);
+            if (removed) {
+                if (block.Prev != null) {
+                    block.Prev.Next = block.Next;
+                }
+                if (block.Next != null) {
+                    block.Next.Prev = block.Prev;
+                }
+            }
+            return removed;
         }
 
 
