@@ -117,9 +117,8 @@ namespace Melmevan.Excel {
                         break;
                     pBlock = pBlock.PBlock;
                 }
-                // Last() throws on an empty break list, so at least one break must already exist
-                // at this point.
-                if (pBlock != null && _sheet.PageSetup.RowBreaks.Last() < pBlock.TopRowIdx) {
+                // An empty break list reads as 0, so the break goes above the ancestor.
+                if (pBlock != null && _sheet.PageSetup.RowBreaks.LastOrDefault() < pBlock.TopRowIdx) {
                     _sheet.PageSetup.AddHorizontalPageBreak(pBlock.TopRowIdx - 1);
                     return;
                 }
