@@ -360,7 +360,7 @@ public class DataGridViewEx : DataGridView
         {
             DraggingRows.AddRange(SelectedRowsOnCellMouseDown);
             var ht = HitTest(e.X, e.Y);
-            if (ht != null && !DraggingRows.Contains(ht.RowIndex))
+            if (ht != null && ht.RowIndex >= 0 && !DraggingRows.Contains(ht.RowIndex))
             {
                 DraggingRows.Add(ht.RowIndex);
                 Rows[ht.RowIndex].Selected = true;
@@ -1924,8 +1924,8 @@ public class DataGridViewEx : DataGridView
     protected virtual List<DataGridViewExColHeader> FindHeaderContains(DataGridViewColumn col)
     {
         List<DataGridViewExColHeader> rlt = new List<DataGridViewExColHeader>();
-        // ExColHeaders must be set before this runs; a null list would throw here.
-        ExColHeaders.ForEach(i =>
+        // A null ExColHeaders gives an empty list.
+        ExColHeaders?.ForEach(i =>
         {
             if (i.MinColIdx <= col.Index && col.Index <= i.MaxColIdx)
                 rlt.Add(i);
@@ -2770,9 +2770,8 @@ public class DataGridViewEx : DataGridView
                 boundLeft -= _outer.Columns[i].Width;
             }
             int boundTop = curBound.Top;
-            // The loop subtracts rows from this row down to just past the range start, not the
-            // rows above this row, so the top is right only when all merged rows share one height.
-            for (int i = rowIdx; i > rowRng[0]; i--)
+            // The loop subtracts the visible rows above this row back to the range start.
+            for (int i = rowIdx - 1; i >= rowRng[0]; i--)
             {
                 if (!_outer.Rows[i].Visible)
                     continue;
@@ -2870,16 +2869,15 @@ public class DataGridViewEx : DataGridView
 
         protected virtual Rectangle CalcImageRectByHeight(Image img, Rectangle cellBoundSum)
         {
-            // Integer division runs before the float conversion, so for any non-square image the
-            // ratio is a whole number.
-            float ratio = img.Width / img.Height;
-            return new Rectangle(cellBoundSum.Left, cellBoundSum.Top, (int)(cellBoundSum.Width * ratio), cellBoundSum.Height);
+            // The width follows the cell height scaled by the image's aspect ratio.
+            float ratio = (float)img.Width / img.Height;
+            return new Rectangle(cellBoundSum.Left, cellBoundSum.Top, (int)(cellBoundSum.Height * ratio), cellBoundSum.Height);
         }
 
         protected virtual Rectangle CalcImageRectByWidth(Image img, Rectangle cellBoundSum)
         {
-            float ratio = img.Height / img.Width;
-            return new Rectangle(cellBoundSum.Left, cellBoundSum.Top, cellBoundSum.Width, (int)(cellBoundSum.Height * ratio));
+            float ratio = (float)img.Height / img.Width;
+            return new Rectangle(cellBoundSum.Left, cellBoundSum.Top, cellBoundSum.Width, (int)(cellBoundSum.Width * ratio));
         }
     }
 
