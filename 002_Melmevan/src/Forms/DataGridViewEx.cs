@@ -57,7 +57,8 @@ namespace Melmevan.Forms
             // The new state is the inverse of row 0 and is applied to every row. Mixed rows
             // therefore become uniform rather than each being flipped. This throws if row 0's
             // value is not a bool.
-            var value = !(bool)DataGridView.Rows[0].Cells[Index].Value;
+            var first = DataGridView.Rows[0].Cells[Index].Value;
+            var value = !(first != null && (bool)first);
             for (int rowIdx = 0; rowIdx < DataGridView.RowCount; rowIdx++)
             {
                 ((CheckBoxCellEx)DataGridView.Rows[rowIdx].Cells[Index]).SetChecked(rowIdx, value);
@@ -212,8 +213,8 @@ namespace Melmevan.Forms
                 // Checks this cell's own RowIndex, which is negative for a shared row. The row
                 // passed in is the one that gets written.
                 if (RowIndex < 0) return;
-                // Throws if Value is null or not a bool.
-                SetChecked(rowIndex, !(bool)Value);
+                // Throws if Value is not a bool. A null Value counts as unchecked.
+                SetChecked(rowIndex, !(Value != null && (bool)Value));
             }
 
             /// <summary>
@@ -240,7 +241,7 @@ namespace Melmevan.Forms
                 else if (TrueValue != null)
                 {
                     // こちらを通っている..
-                    return (bool)value ? TrueValue : FalseValue;
+                    return value != null && (bool)value ? TrueValue : FalseValue;
                 }
                 else
                 {
