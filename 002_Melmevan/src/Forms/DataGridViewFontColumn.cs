@@ -69,6 +69,10 @@ namespace Melmevan.Forms
 
 			protected override void Paint(Graphics graphics, Rectangle clipBounds, Rectangle cellBounds, int rowIndex, DataGridViewElementStates elementState, object value, object formattedValue, string errorText, DataGridViewCellStyle cellStyle, DataGridViewAdvancedBorderStyle advancedBorderStyle, DataGridViewPaintParts paintParts) {
 				FontAttrib att = value as FontAttrib;
+				if (att == null) {
+					base.Paint(graphics, clipBounds, cellBounds, rowIndex, elementState, value, formattedValue, errorText, cellStyle, advancedBorderStyle, paintParts);
+					return;
+				}
 				if (DataGridViewElementStates.Selected != elementState) {
 					cellStyle.ForeColor = (value as FontAttrib).Color;
 				}
