@@ -368,14 +368,19 @@ namespace Melmevan.Forms {
         }
 
         /// <summary>
-        /// Only the bounds and decimal places are copied here. Delegates, DisabledText and
-        /// MinusSymble rely on what base.Clone does.
+        /// The bounds, decimal places, delegates, DisabledText and MinusSymble are copied here.
         /// </summary>
         public override object Clone() {
             var result = (DataGridViewNumTextBoxColumn)base.Clone();
             result.MaxValue = MaxValue;
             result.MinValue = MinValue;
             result.DecimalPlaces = DecimalPlaces;
+            result.MinusSymble = MinusSymble;
+            result.DisabledText = DisabledText;
+            result.ShowAsBlank = ShowAsBlank;
+            result.IsCellDisabled = IsCellDisabled;
+            result.IsCellForceDisaledText = IsCellForceDisaledText;
+            result.IsCellEnableDisabledText = IsCellEnableDisabledText;
             return result;
         }
 
