@@ -192,6 +192,7 @@ namespace Melmevan.Forms {
                 // コードの修正では直しきれない可能性があることと
                 // 似たケースは行わなくても大きな問題にはならないと判断し
                 // 修正を行わない。
+				base.OnFormClosing(e);
 				return;
 			}
 			if(!ConfirmOnClosing(e)) {
