@@ -14,12 +14,12 @@ namespace Melmevan.Forms {
         }
 
         /// <summary>
-        /// Parse throws on empty or non-numeric text, so hiding the popup with invalid input will
-        /// throw.
+        /// Reads the input through the control's own Value parser, which handles empty text and
+        /// custom symbols.
         /// </summary>
         protected override decimal GetInputingValue() {
             InputCtrl.Text = InputCtrl.Text;
-            return decimal.Parse(InputCtrl.Text);
+            return InputCtrl.Value;
         }
 
         protected override void InitEventHandlers() {
