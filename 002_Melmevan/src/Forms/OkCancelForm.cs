@@ -165,11 +165,11 @@ namespace Melmevan.Forms
         private void OkCancelForm_Load(object sender, EventArgs e)
         {
             //メインパネルAutoScroll時のmainPanel.Widthの調整  
-            if (this.mainPanel.VerticalScroll.Visible)
+            if (this.mainPanel.HorizontalScroll.Visible)
             {
                 // The form width comes from the scroll range plus the scrollbar width, so content
                 // that overflows sideways stays reachable.
-                int formWidthRight = this.mainPanel.VerticalScroll.Maximum;
+                int formWidthRight = this.mainPanel.HorizontalScroll.Maximum;
                 if (this.mainPanel.VerticalScroll.Visible)
                 {
                     formWidthRight = formWidthRight + SystemInformation.VerticalScrollBarWidth;
