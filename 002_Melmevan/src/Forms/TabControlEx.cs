@@ -86,6 +86,11 @@ namespace Melmevan.Forms
 
             // Filling the strip to the right of the last tab needs at least one page, because
             // GetTabRect(-1) throws when the control has none.
+            if (TabPages.Count == 0)
+            {
+                return;
+            }
+
             Rectangle lastRect = GetTabRect(TabPages.Count - 1);
             // This adds the control's own Left and Top to tab-relative coordinates.
             RectangleF remainingRect = new RectangleF(lastRect.X + lastRect.Width + this.Left, this.Top + lastRect.Y, this.Width - (lastRect.X + lastRect.Width), lastRect.Height);
