@@ -52,13 +52,13 @@ namespace Melmevan.Forms
     {
       base.OnEnter(e);
       // A mouse button held while entering means a click caused the entry, so selecting is put off
-      // to OnMouseDown. Keyboard entry selects at once, and so does any entry when
+      // to OnMouseDown. Keyboard entry selects at once, and no entry selects when
       // SelectAllOnEnter is false.
       if (SelectAllOnEnter&& (Control.MouseButtons != default(MouseButtons)))
       {
         ShouldSelectAllOnMouseDown = true;
       }
-      else
+      else if (SelectAllOnEnter)
       {
         SelectAll();
       }
