@@ -190,8 +190,9 @@ namespace Melmevan.Forms
               TypeConverter formattedValueTypeConverter,
               DataGridViewDataErrorContexts context )
            {
-              // Unlike the plain colour column, this has no null check, so a null cell value
-              // throws on the cast.
+              // A null value, such as an unbound cell, formats as null instead of failing the
+              // Color cast.
+              if( value == null ) return null;
               return Util.ColorToString( (Color)value );
            }
 
@@ -223,6 +224,7 @@ namespace Melmevan.Forms
                   elementState, value, "", errorText,
                   cellStyle, advancedBorderStyle, DataGridViewPaintParts.All );
 
+              if( value == null ) return;
               // The colour is filled 2 pixels inside the cell, as DataGridViewColorColumn's cell does.
               cellBounds.Inflate( -2, -2 );
               graphics.FillRectangle( new SolidBrush( (Color)value ), cellBounds );
