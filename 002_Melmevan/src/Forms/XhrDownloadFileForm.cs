@@ -54,8 +54,8 @@ namespace Melmevan.Forms
                 progBar.Minimum = 0;
                 progBar.Value = 0;
 
-                // This blocks until the response headers arrive, and a failure here throws out of
-                // the try after the finally closes the form.
+                // This blocks until the response headers arrive, and a failure here ends the
+                // download with DialogResult.Abort before the finally closes the form.
                 wr = _req.GetResponse() as HttpWebResponse;
                 // ContentLength is -1 when the server sends no length. The total > 0 guard below
                 // then leaves the bar at 0.
@@ -96,6 +96,18 @@ namespace Melmevan.Forms
                     }
                 }
                 DialogResult = _canceled ? DialogResult.Cancel : DialogResult.OK;
+            }
+            catch (WebException)
+            {
+                DialogResult = DialogResult.Abort;
+            }
+            catch (IOException)
+            {
+                DialogResult = DialogResult.Abort;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                DialogResult = DialogResult.Abort;
             }
             finally
             {
