@@ -69,8 +69,9 @@ namespace Melmevan
     }
     protected virtual void OnInsertRange(int index, IEnumerable<T> collection)
     {
-      base.InsertRange(index, collection);
-      FireAddedRange(collection);
+      var items = new List<T>(collection);
+      base.InsertRange(index, items);
+      FireAddedRange(items);
       FireChanged();
     }
     protected virtual void OnRemoveAt(int index)
@@ -155,8 +156,9 @@ namespace Melmevan
     }
     protected virtual void OnAddRange(IEnumerable<T> collection)
     {
-      base.AddRange(collection);
-      FireAddedRange(collection);
+      var items = new List<T>(collection);
+      base.AddRange(items);
+      FireAddedRange(items);
     }
     protected void FireAddedRange(IEnumerable<T> collection)
     {
