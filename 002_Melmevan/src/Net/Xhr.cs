@@ -344,11 +344,9 @@ namespace Melmevan.Net {
 					}
 					writer.Write("\r\n--" + boundary + "--\r\n");
 					writer.Flush();
-
-					return this.GetResponseAsString(req, encoding);
 				}
 			}
-
+			return this.GetResponseAsString(req, encoding);
 		}
 		#endregion/////////////////////////////////////////////////
 		#region ### Methods - Protected ###
@@ -528,6 +526,10 @@ namespace Melmevan.Net {
 				Uri uri = new Uri(url);
 				string loginUrl = string.Format("https://{0}:{1}", uri.Host, uri.Port);
 				resp = xhr.CreateRequest(loginUrl, "GET", user, pwd).GetResponse() as HttpWebResponse;
+				return true;
+			} catch (WebException ex) when (ex.Status == WebExceptionStatus.ProtocolError && ex.Response != null) {
+				//httpsで応答があった(エラーステータス)
+				ex.Response.Close();
 				return true;
 			} catch {
 				//ネットが有効ではない
