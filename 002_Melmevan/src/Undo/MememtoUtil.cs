@@ -10,6 +10,12 @@ namespace Melmevan.Undo {
     /// </summary>
     public class MememtoUtil {
 
+        /// <summary>
+        /// 再帰中のスナップショット対象（祖先）の並び。
+        /// </summary>
+        [ThreadStatic]
+        private static List<object> shotPath;
+
         #region コンストラクタ
 
         /// <summary>
@@ -44,7 +50,7 @@ namespace Melmevan.Undo {
             foreach (PropertyInfo p in t.GetType().GetProperties()) {
 
                 // 読み書きできないもの、静的なものは無視
-                if (!p.CanRead || !p.CanWrite || p.GetGetMethod().IsStatic) {
+                if (!p.CanRead || !p.CanWrite || p.GetGetMethod().IsStatic || p.GetIndexParameters().Length > 0) {
                     // Only instance properties that can be both read and written are captured,
                     // since a restore has to write every captured value back.
                     continue;
@@ -63,10 +69,16 @@ namespace Melmevan.Undo {
                     // Collections are stored by reference only and never recursed into, because
                     // their contents are tracked by the list mementos instead. Other reference
                     // values get their own nested snapshot.
-                    if (!Util.IsPrimitiveType(val) && !(val is ICollection)) {
+                    if (!Util.IsPrimitiveType(val) && !(val is ICollection) && !IsOnShotPath(val, t)) {
                         // The caller's name is not passed down, so nested snapshots are unnamed. A
-                        // cyclic object graph recurses without end.
-                        EditedMememto subMememto = TakeShot(val,deep: true);
+                        // value that is already being snapshotted higher up is not recursed into.
+                        EditedMememto subMememto;
+                        shotPath.Add(t);
+                        try {
+                            subMememto = TakeShot(val,deep: true);
+                        } finally {
+                            shotPath.RemoveAt(shotPath.Count - 1);
+                        }
                         if(subMememto != null) {
                             ret.AddSubMememto(subMememto);
                         }
@@ -137,6 +149,21 @@ namespace Melmevan.Undo {
                 throw new Exception(string.Format(Resource.ExceptionMethodNotFound, t, "Insert"));
             }
             m.Invoke(container, new object[] { index, item });
+        }
+
+        private static bool IsOnShotPath(object val, object owner) {
+            if (shotPath == null) {
+                shotPath = new List<object>();
+            }
+            if (ReferenceEquals(val, owner)) {
+                return true;
+            }
+            foreach (object o in shotPath) {
+                if (ReferenceEquals(o, val)) {
+                    return true;
+                }
+            }
+            return false;
         }
 
         #endregion
