@@ -32,8 +32,8 @@ namespace Melmevan
             {
                 Major = value.Major;
                 Minor = value.Minor;
-                Build = value.Build;
-                Revision = value.Revision;
+                Build = Math.Max(0, value.Build);
+                Revision = Math.Max(0, value.Revision);
             }
         }
 
