@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
@@ -73,8 +74,8 @@ namespace DXFLib
             /// </summary>
             protected int lastInt { get { return int.Parse(lastString); } }
             protected long lastLong { get { return long.Parse(lastString); } }
-            protected double lastDouble { get { return double.Parse(lastString); } }
-            protected float lastFloat { get { return float.Parse(lastString); } }
+            protected double lastDouble { get { return double.Parse(lastString, CultureInfo.InvariantCulture); } }
+            protected float lastFloat { get { return float.Parse(lastString, CultureInfo.InvariantCulture); } }
 
             /// <summary>
             /// The style name is matched exactly, without trimming, unlike the layer and line type
