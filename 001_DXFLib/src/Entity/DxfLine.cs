@@ -36,7 +36,7 @@ namespace DXFLib.Entity
             writer.WriteLine(100, SubClsName, false);
             writer.WriteEntityLType(6, this, Layer);
             writer.WriteLine(370, LineWidth);
-            writer.WriteLine(39, LineWidth);
+            writer.WriteLine(39, 0.0);
             writer.WriteLine(48, LTypeScale);
             // The start point goes under 10/20/30 and the end point under 11/21/31.
             writer.WriteXyz(10, 20, 30, P1);
