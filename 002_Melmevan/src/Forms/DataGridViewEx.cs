@@ -36,6 +36,19 @@ namespace Melmevan.Forms
         }
 
         /// <summary>
+        /// The base Clone copies only the base column properties, so ShowAsBlank, FalseValue and
+        /// TrueValue are copied here.
+        /// </summary>
+        public override object Clone()
+        {
+            var result = (DataGridViewCheckBoxColumnEx)base.Clone();
+            result.ShowAsBlank = ShowAsBlank;
+            result.FalseValue = FalseValue;
+            result.TrueValue = TrueValue;
+            return result;
+        }
+
+        /// <summary>
         /// TemplateのCellに存在する値
         /// </summary>
         public object FalseValue { get; set; }
