@@ -179,7 +179,9 @@ namespace Tests
             public int Size { get; set; }
             [NotMememto]
             public string Cache { get; set; }
+            public string this[int i] { get => Title; set => Title = value; }
             public Part Child { get; set; }
+            public Part Parent { get; set; }
         }
 
         [Fact]
@@ -188,6 +190,7 @@ namespace Tests
             var list = new List<string> { "a", "b" };
             var dict = new Dictionary<string, int> { ["x"] = 1 };
             var part = new Part { Title = "t1", Size = 1, Cache = "c1", Child = new Part { Title = "child1" } };
+            part.Child.Parent = part;
             var buf = new UndoBuffer(10);
             var restored = new List<string>();
 
@@ -433,6 +436,7 @@ namespace Tests
             Assert.True(beta.CompareTo(VerInfo.Parse("1.2.3")) < 0);
             Assert.True(VerInfo.Parse("1.10").CompareTo(VerInfo.Parse("1.9")) > 0);
             Assert.Equal("1.2.3.0β", beta.ToString());
+            Assert.Equal("1.2.0.0", new VerInfo(new Version(1, 2), false).ToString());
         }
 
         [Fact]

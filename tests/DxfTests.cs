@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -121,15 +122,22 @@ namespace Tests
             };
 
             var path = TempDxf();
-            var writer = new DxfWriter(path);
-            header.Write(writer);
-            tables.Write(writer);
-            writer.WriteSectionStart("ENTITIES");
-            foreach (var e in entities) e.Write(writer);
-            writer.WriteSectionEnd();
-            writer.Close();
+            // Written and read back where the decimal separator is a comma.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var writer = new DxfWriter(path);
+                header.Write(writer);
+                tables.Write(writer);
+                writer.WriteSectionStart("ENTITIES");
+                foreach (var e in entities) e.Write(writer);
+                writer.WriteSectionEnd();
+                writer.Close();
 
-            AssertDoc(new DxfReader().Load(path), "1", mtext);
+                AssertDoc(new DxfReader().Load(path), "1", mtext);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
 
             // The kinds the reader skips: one entity start each, and one 93 per boundary path.
             var lines = File.ReadAllLines(path).Select(l => l.Trim()).ToArray();
@@ -138,6 +146,7 @@ namespace Tests
             Assert.Equal(new[] { "LINE", "CIRCLE", "ARC", "LWPOLYLINE", "TEXT", "MTEXT", "MLINE", "SOLID", "DIMENSION", "HATCH", "HATCH", "HATCH", "ENDSEC", "EOF" }, starts);
             Assert.Equal(pairs.Count(p => p.code == 92), pairs.Count(p => p.code == 93));
             Assert.Contains((5, "4"), pairs);
+            Assert.Contains((40, "2.5"), pairs);
         }
 
         [Fact]

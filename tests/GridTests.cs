@@ -256,6 +256,14 @@ namespace Tests
             Assert.Equal(true, grid.Rows[0].Cells[2].Value);
             Assert.Equal(true, grid.Rows[1].Cells[2].Value);
             Assert.Equal("yes", grid.Rows[0].Cells[2].FormattedValue);
+            // a cell without a value counts as unchecked
+            grid.Rows[0].Cells[2].Value = null;
+            Assert.Equal("no", grid.Rows[0].Cells[2].FormattedValue);
+            colCheck.InvertAll();
+            Assert.Equal(true, grid.Rows[0].Cells[2].Value);
+            grid.Rows[0].Cells[2].Value = null;
+            grid.ClickCell(2, 0);
+            Assert.Equal(true, grid.Rows[0].Cells[2].Value);
 
             // key/value combo: the editor selects by key and stores the chosen key
             grid.CurrentCell = grid.Rows[0].Cells[3];
