@@ -43,6 +43,7 @@ namespace Melmevan.Draw2d
                 //凹箇所有りの場合の補正計算
                 var adjuster = new Adjuster(this, edges, offsetEdges);
                 adjuster.Execute();
+                offsetEdges = adjuster.Result;
             }
             //逆回り補正
             return newPolygon(isReverse, offsetEdges);
