@@ -557,7 +557,7 @@ namespace Tests
 
         #endregion
 
-        #region Issue 16
+        #region Undo, rounding, progress, stacks, the database and fonts
 
         [Fact]
         public void FormUndoBuffer_UndoBringsBackTheValueBeforeEachChange()
@@ -695,7 +695,7 @@ namespace Tests
 
         #endregion
 
-        #region Issue 20
+        #region Tagged mememto batches
 
         [Fact]
         public void TagMememtoBatch_UndoesAndRedoesLikeMememtoBatch()
