@@ -135,7 +135,11 @@ namespace Tests
                 writer.WriteSectionEnd();
                 writer.Close();
 
-                AssertDoc(new DxfReader().Load(path), "1", mtext);
+                var doc = new DxfReader().Load(path);
+                AssertDoc(doc, "1", mtext);
+                // An aligned text also gives the point it is aligned to (11/21), its position unless set.
+                var aligned = ((DxfText)doc.LayerDict[LayerName].Entities[4]).SecondAlignmentPos;
+                Assert.Equal((1d, 1d), (aligned.X, aligned.Y));
             }
             finally { CultureInfo.CurrentCulture = culture; }
 
@@ -147,6 +151,13 @@ namespace Tests
             Assert.Equal(pairs.Count(p => p.code == 92), pairs.Count(p => p.code == 93));
             Assert.Contains((5, "4"), pairs);
             Assert.Contains((40, "2.5"), pairs);
+
+            // A dimension whose definition point was never set is written at the origin.
+            var dimWriter = new DxfWriter(path);
+            new DxfDimension { Layer = layer }.Write(dimWriter);
+            dimWriter.Close();
+            var dim = File.ReadAllLines(path).Select(l => l.Trim()).ToArray();
+            Assert.Contains(Enumerable.Range(0, dim.Length / 2), i => dim[2 * i] == "10" && dim[2 * i + 1] == "0");
         }
 
         [Fact]

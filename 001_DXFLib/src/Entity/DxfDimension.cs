@@ -26,7 +26,7 @@ namespace DXFLib.Entity
         /// <summary>
         /// 定義点
         /// </summary>
-        public DxfPoint3D DefPos { get; set; }
+        public DxfPoint3D DefPos { get; set; } = new DxfPoint3D();
         /// <summary>
         /// 寸法線のタイプ
         /// </summary>

@@ -324,6 +324,10 @@ namespace DXFLib.Entity
             // HAlign and VAlign are written as they are stored; GetAligment uses the same pair to
             // derive the alignment.
             writer.WriteLine(72, HAlign);
+            // Any alignment but baseline-left places the text at the second alignment point, which
+            // is the position itself unless it was set.
+            if (HAlign != 0 || VAlign != 0)
+                writer.WriteXy(11, 21, SecondAlignmentPos ?? Pos);
             writer.WriteLine(73, VAlign);
             // The text content is written last.
             writer.WriteLine(1, Content, true);
