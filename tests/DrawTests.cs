@@ -346,6 +346,9 @@ namespace Tests
             layers.RemoveShapeOf("a");
             Assert.Equal(1, layers.GetShapeCount());
             Assert.Empty(layers.GetObjectDrawShapes("a"));
+            // The list overload takes shapes without an owner, as the single-shape one does.
+            layers.Add(null, Kind.ChartLine, new List<AbstractDrawShape> { new LineDrawShape(new LineShape(new Line(0, 9, 10, 9), opt)) });
+            Assert.Equal(2, layers.GetShapeCount());
 
             var pos = layers.CalcTextPos(0, 100, 0, 20, new TextDrawOption { LineAligment = StringAlignment.Far, Alignment = StringAlignment.Center },
                 new System.Windows.Forms.Padding(1));

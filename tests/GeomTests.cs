@@ -85,6 +85,12 @@ namespace Tests
             Assert.Equal(-400, square.CalcArea());
             polygonUndo.Restore();
             Assert.Equal(-100, square.CalcArea());
+
+            // Undoing a surface's transform gives back the edges of its restored rings.
+            var surfaceUndo = surface.TransformUndoable(scale);
+            Assert.Equal(60, surface.AllSortedEdges.Max(e => Math.Max(e.X1, e.X2)));
+            surfaceUndo.Restore();
+            Assert.Equal(30, surface.AllSortedEdges.Max(e => Math.Max(e.X1, e.X2)));
         }
 
         [Fact]

@@ -179,7 +179,7 @@ namespace Melmevan.Draw2d
         {
             EnsureContainer(obj, kind);
 
-            var objDrawShapes = ObjectDrawShapesDict[obj][kind];
+            var objDrawShapes = obj != null ? ObjectDrawShapesDict[obj][kind] : null;
             var layerDrawShapes = LayerDrawShapesDict[kind];
             foreach(var s in drawShapes)
             {

@@ -178,9 +178,10 @@ namespace Melmevan.Draw2d
             // every hole together.
             innerHoles.ForEach(i => rlt.Add(i.TransformUndoable(matrix)));
 
-            // The cache is cleared after the transform. Undoing through the returned memento does
-            // not clear it here.
+            // The cache is cleared after the transform, and again whenever the returned memento (or
+            // the redo it gives) is restored.
             ClearCache();
+            rlt.Restored += (s, e) => ClearCache();
             return rlt;
         }
         /// <summary>
