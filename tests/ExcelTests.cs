@@ -24,6 +24,7 @@ namespace Tests
                 return BlockManager.FindTplBlocks(name)[0];
             }
             public XlTable Table(string name) { return CreateTableBlock(OutputOption.FindBlockOption(name)); }
+            public void MergesAfterRowsDeleted(IXLWorksheet sheet, int top, int bottom) { CorrectMergedRangeAfterRngDeleted(sheet, top, bottom); }
         }
 
         class UpperModifier : XlAbstractModifier
@@ -678,6 +679,16 @@ namespace Tests
                 Assert.Equal(XLFillPatternValues.None, sheet.Cell(count + 2, 1).Style.Fill.PatternType);
                 tpl.Close();
             }
+
+            // A table left with its odd row only empties it again, then loses it.
+            var one = new ReportTpl();
+            one.Load(file, "出力設定");
+            var table = one.Table("明細");
+            table.SetEmptyRow();
+            table.DeleteDataRows();
+            table.DeleteAllDataRows();
+            Assert.Equal("end", one.GetSheet("表").Cell(1, 1).GetString());
+            one.Close();
         }
 
         [Fact]
@@ -727,6 +738,14 @@ namespace Tests
                 XlUtils.MergeRange(src, 2, 1, 4, 1);
                 XlUtils.MergeRange(src, 1, 4, 1, 5);
                 Assert.Equal(new[] { "A2:A4", "D1:E1" }, src.MergedRanges.Select(r => r.RangeAddress.ToString()).OrderBy(a => a));
+
+                // Rows 5 to 7 deleted: each merge they cut loses only its own rows among them.
+                var cut = wb.AddWorksheet("M");
+                cut.Range("A3:A10").Merge();
+                cut.Range("B6:B10").Merge();
+                cut.Range("C1:C6").Merge();
+                new ReportTpl().MergesAfterRowsDeleted(cut, 5, 7);
+                Assert.Equal(new[] { "A3:A7", "B5:B7", "C1:C4" }, cut.MergedRanges.Select(r => r.RangeAddress.ToString()).OrderBy(a => a));
             }
         }
     }

@@ -142,7 +142,7 @@ namespace Melmevan.Excel
             if (this.TblEvenRowTplBlock == null && this.TblOddRowTplBlock == null)
                 return;
 
-            var bottomRowIdx = this.TblEvenRowTplBlock.BottomRowIdx;
+            var bottomRowIdx = (this.TblEvenRowTplBlock ?? this.TblOddRowTplBlock).BottomRowIdx;
 
             int rowIdx = this.TblOddRowTplBlock.TopRowIdx - 1;
 
@@ -152,7 +152,7 @@ namespace Melmevan.Excel
                 bottomRowIdx, 1, this.RightColIdx);
 
             // bottomRowIdx > rowIdx
-            this.TblEvenRowTplBlock.Delete(false);
+            this.TblEvenRowTplBlock?.Delete(false);
             this.TblOddRowTplBlock.Delete(false);
 
             // 罫線を復元
@@ -177,14 +177,14 @@ namespace Melmevan.Excel
             if (this.TblEvenRowTplBlock == null && this.TblOddRowTplBlock == null)
                 return;
 
-            var bottomRowIdx = this.TblEvenRowTplBlock.BottomRowIdx;
+            var bottomRowIdx = (this.TblEvenRowTplBlock ?? this.TblOddRowTplBlock).BottomRowIdx;
 
             int rowIdx = this.TblOddRowTplBlock.TopRowIdx - 1;
 
             var bottomBorders = this.Tpl.GetBottomBorders(this.Tpl.GetSheet(this.SheetName),
                 bottomRowIdx, 1, this.RightColIdx);
 
-            this.TblEvenRowTplBlock.Delete(false);
+            this.TblEvenRowTplBlock?.Delete(false);
             this.TblEvenRowTplBlock = null;
 
             // A列にセットされる行番号をクリアする

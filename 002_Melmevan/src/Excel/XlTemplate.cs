@@ -1556,14 +1556,14 @@ namespace Melmevan.Excel
                 // 削除部分と重複している部分の高さを減らす
                 if (mergedTopRowIdx < delRngTopIdx || mergedBotRowIdx > delRowBotIdx)
                 {
-                    // The new bottom is worked out from the deleted range alone and not from the
-                    // merge's own bottom. Deleting rows 5–7 gives 7−3=4 for any merge that
-                    // overlaps them.
-                    var newBotRowIdx = delRowBotIdx - delRowCnt;
+                    // Rows below the deleted ones move up by their count, and a merge that starts
+                    // among them now starts at the first deleted row. Deleting rows 5–7 turns 3–10
+                    // into 3–7, 6–10 into 5–7 and 1–6 into 1–4.
+                    var newBotRowIdx = mergedBotRowIdx > delRowBotIdx ? mergedBotRowIdx - delRowCnt : delRngTopIdx - 1;
                     var mergedLeftColIdx = rng.FirstColumn().ColumnNumber();
                     var mergedRightColIdx = rng.LastColumn().ColumnNumber();
 
-                    var newRng = sheet.Range(mergedTopRowIdx, mergedLeftColIdx, newBotRowIdx, mergedRightColIdx);
+                    var newRng = sheet.Range(Math.Min(mergedTopRowIdx, delRngTopIdx), mergedLeftColIdx, newBotRowIdx, mergedRightColIdx);
                     addMerge.Add(newRng);
                     sheet.MergedRanges.Remove(rng);
                 }
