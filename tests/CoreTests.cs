@@ -111,6 +111,17 @@ namespace Tests
             }
         }
 
+        // Another connection adds a row to core_item between this adapter's insert and the
+        // point where the key used to be read back as the column's maximum.
+        private class RacedDbAdapter : MariaDbAdapter
+        {
+            protected override int GetFieldMaxValue<T>(DbFieldAttribute fieldAttrib)
+            {
+                using (var other = new MariaDbAdapter()) other.ExecuteNonQuery("insert into core_item (name) values ('other')");
+                return base.GetFieldMaxValue<T>(fieldAttrib);
+            }
+        }
+
         private class NameLike : ISelectCondition
         {
             private readonly string _pattern;
@@ -137,6 +148,13 @@ namespace Tests
                 var items = new[] { "apple", "avocado", "banana" }.Select((n, i) => new DbItem { Name = n, Price = i + 0.5 }).ToList();
                 items.ForEach(i => Assert.Equal(1, db.Insert(i)));
                 Assert.Equal(new[] { 1, 2, 3 }, items.Select(i => i.Id));
+                using (var raced = new RacedDbAdapter())
+                {
+                    var late = new DbItem { Name = "late" };
+                    raced.Insert(late);
+                    Assert.Equal("late", db.ReadOne<DbItem>(new FixSqlSelectCondition("id = " + late.Id)).Name);
+                    db.ExecuteNonQuery("delete from core_item where id > 3");
+                }
 
                 Assert.Equal("avocado", db.ReadOne<DbItem>(new NameLike("av%")).Name);
                 var page = db.ReadAll(new SearchOption<DbItem> { Cond = new NameLike("a%"), Order = "id desc", CountLimitation = new CountLimitation(1, 5) });

@@ -822,9 +822,12 @@ namespace Melmevan.Db
                 PropertyInfo autoIncProp = FindAutoIncField(typeof(T));
                 DbFieldAttribute fieldAttrib= GetDbFieldAttrib(autoIncProp);
                 if (fieldAttrib!=null) {
-                    // The new key is taken as the column's current maximum and written into obj.
-                    // The auto-increment property must therefore be int.
-                    int lastUsedNo = GetFieldMaxValue<T>(fieldAttrib);
+                    // The new key is the one this connection's insert generated, not the column's
+                    // maximum, which may be another connection's row. It is written into obj, so the
+                    // auto-increment property must be int.
+                    var idCmd = DbCnn.CreateCommand();
+                    idCmd.CommandText = "SELECT LAST_INSERT_ID()";
+                    int lastUsedNo = Convert.ToInt32(idCmd.ExecuteScalar());
                     autoIncProp.SetValue(obj, lastUsedNo);
                 }
             }
