@@ -240,6 +240,8 @@ namespace Tests
             panel.Controls.Add(inner);
             Assert.Equal(42, AbstractHelper.FindHelpId(inner));
             Assert.Equal(42, new OkCancelForm("", panel).HelpId);
+            // a dialog made without a control has no help id, and the lookup goes on past it
+            Assert.Equal(0, AbstractHelper.FindHelpId(new AllCurrentCancelForm()));
         }
 
         [Fact]

@@ -275,6 +275,14 @@ namespace Tests
             cmb.DroppedDown = false;
             Application.DoEvents();
             Assert.Equal(1, grid.Rows[0].Cells[3].Value);
+            // closed without an item chosen, the cell keeps its key
+            grid.BeginEdit(true);
+            cmb = (ComboBox)grid.EditingControl;
+            cmb.SelectedIndex = -1;
+            cmb.DroppedDown = true;
+            cmb.DroppedDown = false;
+            Application.DoEvents();
+            Assert.Equal(1, grid.Rows[0].Cells[3].Value);
 
             // number: shown with its decimal places; disabled cells show the disabled text. Mono's text
             // box cell swaps in its own editor, so the number editor is driven as the grid hands it over.

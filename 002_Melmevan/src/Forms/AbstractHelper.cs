@@ -27,7 +27,7 @@ namespace Melmevan.Forms
 
 		/// <summary>指定コントロールのHelpIdを取得する</summary>
 		public static int GetHelpId(Control wkCtrl) {
-			PropertyInfo helpIdProp = wkCtrl.GetType().GetProperty(HelpIdPropertyName);
+			PropertyInfo helpIdProp = wkCtrl?.GetType().GetProperty(HelpIdPropertyName);
 			if (helpIdProp == null) {
 				return -1;
 			}

@@ -25,8 +25,7 @@ namespace Melmevan.Forms
         public string CancelButtonName { get { return btnCancel.Text; } set { btnCancel.Text = value; } }
         public string Msg { get { return lblMsg.Text; } set { lblMsg.Text = value; } }
         /// <summary>
-        /// The help topic follows the control under confirmation; when ContentControl is null the
-        /// id depends on GetHelpId.
+        /// The help topic follows the control under confirmation; without one, GetHelpId gives -1.
         /// </summary>
         public override int HelpId { get { return AbstractHelper.GetHelpId(ContentControl); } }
         /// <summary>

@@ -93,8 +93,9 @@ namespace Melmevan.Forms
 
         protected override void UpdateSelectedValueToCell(DataGridViewComboBoxEditingControl cmb)
         {
-            // A null SelectedItem throws here, because KeyValuePair is a value type and cannot be
-            // unboxed from null.
+            // Closed without an item chosen, the cell keeps its value; KeyValuePair is a value type
+            // and cannot be unboxed from null.
+            if (cmb.SelectedItem == null) return;
             var arg = (KeyValuePair<TKey, TValue>)cmb.SelectedItem;
             if (IsKeyCellValue)
             {
