@@ -69,6 +69,9 @@ namespace Tests
             Assert.Equal(default(DateTime), items[1].Day);
             Assert.Single(parser.ParseErrors);
             Assert.Contains("Quantity", parser.ParseErrors[0]);
+            // The same parser maps a second file by that file's own headers.
+            var again = parser.Parse("qty,NAME\r\n4,z\r\n");
+            Assert.Equal(("z", 4), (again[0].Name, again[0].Quantity));
 
             var pager = new CsvPageableParser<CsvItem>();
             var page = pager.Parse("25,2,10\r\nName,qty\r\nk,1\r\nl,2\r\n");
@@ -506,13 +509,27 @@ namespace Tests
             var mng = new ProgressStepMng { StepCount = 3 };
             var seen = new ManualResetEvent(false);
             var closed = new List<string>();
-            mng.ProgressUpdated += (s, e) => { if (e.Tag.Value == 1 && e.Tag.Message == "load : f") seen.Set(); };
+            var background = false;
+            mng.ProgressUpdated += (s, e) => { if (e.Tag.Value == 1 && e.Tag.Message == "load : f") { background = Thread.CurrentThread.IsBackground; seen.Set(); } };
             mng.ProgressClosed += (s, e) => closed.Add(e.Tag.Message + (e.Tag.IsDone ? " done" : ""));
             mng.MoveToNextStep("load", "f");
             Assert.True(seen.WaitOne(5000));
             mng.MoveToNextStep(5);
             mng.Finish("end");
             Assert.Equal(new[] { "end done" }, closed);
+            // The update loop does not keep the process alive when Finish is never called.
+            Assert.True(background);
+
+            // A handler that throws on the update loop does not stop Finish from closing.
+            var failing = new ProgressStepMng { StepCount = 2 };
+            var thrown = new ManualResetEvent(false);
+            failing.ProgressUpdated += (s, e) => { if (!thrown.WaitOne(0)) { thrown.Set(); throw new InvalidOperationException(); } };
+            failing.ProgressClosed += (s, e) => closed.Add("failing closed");
+            failing.MoveToNextStep("load");
+            Assert.True(thrown.WaitOne(5000));
+            Thread.Sleep(300);
+            failing.Finish("end");
+            Assert.Equal("failing closed", closed.Last());
         }
         [Fact]
         public void StatusStore_RestoresFormPlaceAndSplitterAfterXmlRoundTrip()
@@ -601,6 +618,15 @@ namespace Tests
                 Assert.Equal("x", cb.Text);
                 buf.Undo();
                 Assert.Equal(-1, cb.SelectedIndex);
+                // A text box inside a group box is recorded too.
+                var grouped = new TextBox();
+                var group = new GroupBox();
+                group.Controls.Add(grouped);
+                frm.Controls.Add(group);
+                buf = new FormUndoBuffer(frm);
+                grouped.Text = "g";
+                buf.Undo();
+                Assert.Equal("", grouped.Text);
             }
         }
 
@@ -672,13 +698,26 @@ namespace Tests
             return db;
         }
 
+        [DbTable("core_blob")]
+        public class DbBlob
+        {
+            [DbField(DbValueType.Int, "id", true)]
+            public int Id { get; set; }
+            [DbField(DbValueType.LongBinary, "data")]
+            public byte[] Data { get; set; }
+        }
+
         [Fact]
-        public void DbAdapter_ReadsNullBooleanAsFalse()
+        public void DbAdapter_ReadsNullBooleanAsFalseAndNullBinaryAsNull()
         {
             using (var db = FlagTable())
             {
                 Assert.Equal(new[] { false, true, false }, db.ReadAll<DbFlag>().Select(i => i.Flag));
                 Assert.False(db.ReadOne<DbFlag>(new FixSqlSelectCondition("id = 1")).Flag);
+                db.DropTable("core_blob");
+                db.ExecuteNonQuery("create table core_blob (id int auto_increment primary key, data blob null)");
+                db.ExecuteNonQuery("insert into core_blob (data) values (null), (x'0102')");
+                Assert.Equal(new[] { null, new byte[] { 1, 2 } }, db.ReadAll<DbBlob>().Select(i => i.Data));
             }
         }
 

@@ -32,6 +32,7 @@ namespace Melmevan
         {
             var rlt = new List<T>();
             ParseErrors = new List<string>();
+            _propIndexDict = null;
             _allLines = Util.SplitLine(csvAllLines);
 
             if (_allLines.Length < _valueStartIndex) return rlt;

@@ -391,7 +391,12 @@ namespace Melmevan
 			}
 			catch (System.IO.IOException)
 			{
-				//他のプロセスがファイルを使っているか、アクセスが拒否された
+				//他のプロセスがファイルを使っている
+				return false;
+			}
+			catch (UnauthorizedAccessException)
+			{
+				//アクセスが拒否された
 				return false;
 			}
 			finally

@@ -207,7 +207,7 @@ namespace Melmevan
             {
                 // Only the first request starts a thread; later requests reuse it until it exits
                 // and clears _fireThread.
-                _fireThread = new Thread(FireEventLoop);
+                _fireThread = new Thread(FireEventLoop) { IsBackground = true };
                 _fireThread.Start();
             }
         }
@@ -243,10 +243,10 @@ namespace Melmevan
             finally
             {
                 // Clearing the reference lets the next FireProgressUpdated start a fresh loop
-                // thread.
+                // thread. The closed state is left as it is, so a loop ended by a failing
+                // handler still lets Finish close.
                 _fireThread = null;
 
-                _closed = true;
                 _firingEvt = false;
                 _evtUpdated = false;
             }

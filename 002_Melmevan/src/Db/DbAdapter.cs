@@ -600,9 +600,8 @@ namespace Melmevan.Db
             var o = r.GetOrdinal(name);
             if (r.IsDBNull(r.GetOrdinal(name)))
             {
-                // NULL comes back as an empty string, not as a byte array, so callers of Binary
-                // and LongBinary must check the type.
-                return "";
+                // NULL comes back as null, which a byte array property takes.
+                return null;
             }
             return r.GetValue(o);
         }

@@ -33,11 +33,10 @@ namespace Melmevan.Undo
         /*監聽TextBox*/
         private void ListenValueChange(Control ctrl)
         {
-            // Only ContainerControl children are walked; controls inside a plain Panel or GroupBox
-            // are not reached.
-            if (ctrl is ContainerControl)
+            // The children of a ContainerControl, Panel or GroupBox are walked.
+            if (ctrl is ContainerControl || ctrl is Panel || ctrl is GroupBox)
             {
-                var con = (ContainerControl)ctrl;
+                var con = ctrl;
                 for (int i = 0; i < con.Controls.Count; i++)
                     ListenValueChange(con.Controls[i]);
             }
