@@ -504,6 +504,10 @@ namespace Tests
             text.Scale(2);
             var fresh = new TextShape(new PointD(20, 20), "Hello", new TextDrawOption(Color.Black, new Font(FontFamily.GenericSansSerif, 20f)));
             Assert.Equal(fresh.Bound.ToString(), text.Bound.ToString());
+            // A fixed height draws the small font as high as the large one.
+            var fixedHigh = new TextShape(new PointD(20, 20), "Hello", new TextDrawOption(Color.Black, new Font(FontFamily.GenericSansSerif, 10f)))
+                { FixHeight = Util.CalcTextLineHeight("Hello", fresh.DrawOption.Font) };
+            Assert.Equal(fresh.TextPath.GetBounds().Height, fixedHigh.TextPath.GetBounds().Height, 3);
 
             // The keyword highlight moves with the text.
             var keyBg = Color.FromArgb(255, 0, 255, 255);

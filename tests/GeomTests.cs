@@ -510,6 +510,10 @@ namespace Tests
             Assert.Equal(100, Area(diff));
             // Edge to edge, as before.
             Assert.Equal(200, Area(op.Add(Rect(0, 0, 10, 10), Rect(10, 0, 20, 10))));
+            // Each polygon keeps the shared part of the edge, cut where the other one ends.
+            var pruned = op.PrunePolygonMutually(Rect(0, 0, 10, 10), Rect(10, 0, 20, 5));
+            Assert.Equal(new[] { 100.0, 50.0 }, pruned.Select(p => Area(new[] { p })));
+            Assert.Equal(5, pruned[0].VertexCount);
         }
 
         [Fact]

@@ -80,16 +80,15 @@ namespace Melmevan.Draw2d
         }
 
         /// <summary>
-        /// This finds an unshared piece of owner that touches the end of the previous piece. The
-        /// piece is flipped when needed, so it starts at preSegInfo.Seg.P2.
+        /// This finds a piece of owner, or a shared piece, that touches the end of the previous
+        /// piece. The piece is flipped when needed, so it starts at preSegInfo.Seg.P2.
         /// </summary>
         protected SegInfo SearchNextSegInfoFor(object owner, SegInfo preSegInfo, List<SegInfo> segInfoes)
         {
             foreach (var i in segInfoes)
             {
-                if (i.Owner != owner) continue;
-
-                if (i.SegType == SegType.ShareIn || i.SegType == SegType.ShareOut) continue;
+                // A shared piece is kept only once, so either owner may follow it.
+                if (i.Owner != owner && i.SegType != SegType.ShareIn && i.SegType != SegType.ShareOut) continue;
 
                 // The check on the other end rejects the previous piece itself when it is met
                 // again, whichever way round it lies.

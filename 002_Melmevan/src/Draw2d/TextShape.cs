@@ -236,7 +236,7 @@ namespace Melmevan.Draw2d
             // を指定できます。
             GraphicsPath textPath = new GraphicsPath();
 
-            float lineHeight = Util.CalcTextLineHeight(text, font);
+            float lineHeight = fixHeight > 0 ? (float)fixHeight : Util.CalcTextLineHeight(text, font);
             if (lineHeight.CompareTo(0) == 0)
                 return textPath;
 
@@ -270,7 +270,7 @@ namespace Melmevan.Draw2d
             if (font == null)
                 return;
 
-            float lineHeight = Util.CalcTextLineHeight(srcText, font);
+            float lineHeight = fixHeight > 0 ? (float)fixHeight : Util.CalcTextLineHeight(srcText, font);
             float halfLineHeight = lineHeight / 2;
             float realLineHieght = lineHeight;
 
