@@ -25,6 +25,7 @@ namespace Tests
             }
             public XlTable Table(string name) { return CreateTableBlock(OutputOption.FindBlockOption(name)); }
             public void MergesAfterRowsDeleted(IXLWorksheet sheet, int top, int bottom) { CorrectMergedRangeAfterRngDeleted(sheet, top, bottom); }
+            public void MergesAfterRowsInserted(IXLWorksheet sheet, int srcTop, int srcBot, int left, int right, int instTop, int instBot) { CorrectMergedRangeAfterRngInserted(sheet, srcTop, srcBot, left, right, instTop, instBot, right); }
         }
 
         class UpperModifier : XlAbstractModifier
@@ -62,13 +63,13 @@ namespace Tests
             return row + rows.Length;
         }
 
-        static IXLWorksheet OptSheet(XLWorkbook wb)
+        static IXLWorksheet OptSheet(XLWorkbook wb, bool common = true)
         {
             var ws = wb.AddWorksheet("出力設定");
             ws.Cell(1, 1).SetValue("区分");
             ws.Cell(1, 3).SetValue("設定項目");
             ws.Cell(1, 4).SetValue("設定値");
-            Opt(ws, 3, "共通設定", "|タイトル|帳票テスト", "シート設定|用紙サイズ|A4");
+            if (common) Opt(ws, 3, "共通設定", "|タイトル|帳票テスト", "シート設定|用紙サイズ|A4");
             return ws;
         }
 
@@ -89,6 +90,7 @@ namespace Tests
                 ws.Cell("A6").FormulaA1 = "LEN(\"{name}\")";
                 ws.PageSetup.Header.Center.AddText("{title}");
                 ws.PageSetup.Footer.Left.AddText("{name}");
+                wb.AddWorksheet("Blank");
                 wb.SaveAs(tplFile);
             }
 
@@ -100,6 +102,7 @@ namespace Tests
             data["price"] = "1,234";
             data["title"] = "A&B";
             tpl.ApplyDataToBook(data);
+            tpl.SetNumberCellFormat(new Dictionary<string, string>());
             Assert.True(tpl.TryToSave(ex => false));
             tpl.SaveTo(outFile);
             tpl.Close();
@@ -494,8 +497,8 @@ namespace Tests
                 for (int r = 1; r <= 4; r++) { ws.Cell(r, 1).SetValue("行" + r); ws.Row(r).Height = r < 4 ? 100 : 30; }
                 var part = wb.AddWorksheet("部品");
                 part.Cell("A1").SetValue("部品"); part.Row(1).Height = 50;
-                var opt = OptSheet(wb);
-                int row = 5;
+                var opt = OptSheet(wb, false);   // no common settings: the paper size is A4
+                int row = 3;
                 foreach (var b in new[] { "明細|1|", "強制|2|強制挿入", "残り|3|", "末尾|4|" })
                 {
                     var p = b.Split('|');
@@ -746,6 +749,13 @@ namespace Tests
                 cut.Range("C1:C6").Merge();
                 new ReportTpl().MergesAfterRowsDeleted(cut, 5, 7);
                 Assert.Equal(new[] { "A3:A7", "B5:B7", "C1:C4" }, cut.MergedRanges.Select(r => r.RangeAddress.ToString()).OrderBy(a => a));
+
+                // Rows 5 to 7 copied below the rows 3 and 4 of column A: only the merge beside them grows.
+                var grow = wb.AddWorksheet("G");
+                grow.Range("B1:B2").Merge();
+                grow.Range("B3:B4").Merge();
+                new ReportTpl().MergesAfterRowsInserted(grow, 3, 4, 1, 1, 5, 7);
+                Assert.Equal(new[] { "B1:B2", "B3:B7" }, grow.MergedRanges.Select(r => r.RangeAddress.ToString()).OrderBy(a => a));
             }
         }
     }

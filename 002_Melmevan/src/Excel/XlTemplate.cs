@@ -311,9 +311,9 @@ namespace Melmevan.Excel
         /// <returns>エクセルシートの使用済み最右列インデックス</returns>
         public virtual int GetUsedRightColIdx(IXLWorksheet sheet)
         {
-            // ColumnsUsed().Last() throws on a sheet with no used cells, so these used-range
-            // helpers assume a non-empty sheet. The same holds for the three below.
-            return sheet.ColumnsUsed().Last().ColumnNumber();
+            // A sheet with no used cells gives 1, here and in the three below, so its used range
+            // is A1.
+            return sheet.ColumnsUsed().LastOrDefault()?.ColumnNumber() ?? 1;
         }
 
 
@@ -325,7 +325,7 @@ namespace Melmevan.Excel
         /// <returns>エクセルシートの使用済み最左列インデックス</returns>
         public virtual int GetUsedLeftColIdx(IXLWorksheet sheet)
         {
-            return sheet.ColumnsUsed().First().ColumnNumber();
+            return sheet.ColumnsUsed().FirstOrDefault()?.ColumnNumber() ?? 1;
         }
 
 
@@ -337,7 +337,7 @@ namespace Melmevan.Excel
         /// <returns>エクセルシートの使用済み最下行インデックス</returns>
         public virtual int GetUsedBotRowIdx(IXLWorksheet sheet)
         {
-            return sheet.RowsUsed().Last().RowNumber();
+            return sheet.RowsUsed().LastOrDefault()?.RowNumber() ?? 1;
         }
 
 
@@ -349,7 +349,7 @@ namespace Melmevan.Excel
         /// <returns>エクセルシートの使用済み最上行インデックス</returns>
         public virtual int GetUsedTopRowIdx(IXLWorksheet sheet)
         {
-            return sheet.RowsUsed().First().RowNumber();
+            return sheet.RowsUsed().FirstOrDefault()?.RowNumber() ?? 1;
         }
 
 
@@ -394,8 +394,7 @@ namespace Melmevan.Excel
         /// <returns>エクセルシートの使用済みセルレンジ</returns>
         public virtual IXLRange GetUsedRange(IXLWorksheet sheet)
         {
-            // Built from the used-row and used-column extremes, so GetUsedRange throws on an empty
-            // sheet.
+            // Built from the used-row and used-column extremes; an empty sheet gives A1.
             return sheet.Range(
                     GetUsedTopRowIdx(sheet),
                     GetUsedLeftColIdx(sheet),
@@ -1446,9 +1445,8 @@ namespace Melmevan.Excel
 
                 // 挿入分、下端を下にずらす
                 var newBotRowIdx = rng.LastRow().RowNumber() + insCnt;
-                // newBotRowIdx already includes insCnt. Merges still ending above the inserted
-                // block after the shift are left alone.
-                if (newBotRowIdx < instRngTopIdx) { continue; }
+                // Merges ending above the row just over the inserted block are left alone.
+                if (rng.LastRow().RowNumber() + 1 < instRngTopIdx) { continue; }
 
                 var newTopRowIdx = mergedTopRowIdx;
 
@@ -2756,8 +2754,8 @@ namespace Melmevan.Excel
 
             // 用紙サイズを取得
             string usePaper = this.OutputOption.FindBlockOption("共通設定")
-                .GetSubBlockOption("シート設定")
-                .GetString(sheet.Name, "用紙サイズ", "A4");
+                ?.GetSubBlockOption("シート設定")
+                ?.GetString(sheet.Name, "用紙サイズ", "A4") ?? "A4";
 
             // 用紙サイズごとに書く行サイズを取得
             _pageSize = XlUtils.GetPrintPagePointPageSize(sheet, usePaper);
