@@ -679,15 +679,33 @@ namespace Tests
             f.Close();
         }
 
-        [Fact]
-        public void NumTextBox_FloatInfinityReadsBack()
+        class KeyedNumBox : NumTextBox
         {
-            var num = new NumTextBox();
+            public void TypeOver(string text, Keys k) { Editor.Text = text; OnKeyUp(new KeyEventArgs(k)); }
+        }
+
+        [Fact]
+        public void NumTextBox_FloatInfinityForcedDisabledTextAndLoneMinusReadBack()
+        {
+            var num = new KeyedNumBox();
             var f = Host(num);
             num.FloatValue = float.PositiveInfinity;
             Assert.Equal((float.PositiveInfinity, double.PositiveInfinity), (num.FloatValue, num.DoubleValue));
             num.FloatValue = float.NegativeInfinity;
             Assert.Equal((float.NegativeInfinity, double.NegativeInfinity), (num.FloatValue, num.DoubleValue));
+
+            // A value over a nonzero one, all selected, replaced by a lone minus stays a minus.
+            num.Value = 5;
+            num.TypeOver("-", Keys.OemMinus);
+            Assert.Equal("-", num.Text);
+
+            // A box that always shows its disabled text keeps the value set on it.
+            var changes = 0;
+            num.ValueChanged += (s, e) => changes++;
+            num.ForceDisaledText = true;
+            num.Value = 7;
+            num.Value = 7;
+            Assert.Equal(("-", 7m, 1), (num.Text, num.Value, changes));
             f.Close();
         }
 

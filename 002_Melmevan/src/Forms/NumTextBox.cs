@@ -330,7 +330,7 @@ namespace Melmevan.Forms {
 			decimal val = LimitValue(value);
 			// "0-" and "-" are normalised to the display minus symbol with the caret after it so a
 			// number can follow.
-			if (Editor.Text == "0-" || Editor.Text == "-" && Editor.Text != MinusSymble) {
+			if (Editor.Text == "0-" || Editor.Text == "-") {
 				Editor.Text = MinusSymble;
 				Editor.SelectionStart = 1;     //カーソルの位置
 			}
@@ -411,11 +411,11 @@ namespace Melmevan.Forms {
 		protected bool _enabled = true;
 
 		/// <summary>
-		/// A disabled box shows DisabledText, so its value comes from LastValue, not from the
-		/// editor.
+		/// A disabled box, or one that always shows DisabledText, takes its value from LastValue,
+		/// not from the editor.
 		/// </summary>
 		protected decimal ParseEditorValue() {
-			if (!Enabled) {
+			if (!Enabled || ForceDisaledText) {
 				return LastValue;
 			}
 			string text = RestoreMinusSymble(Editor.Text);
