@@ -36,9 +36,8 @@ namespace Melmevan.Undo
             // The children of a ContainerControl, Panel or GroupBox are walked.
             if (ctrl is ContainerControl || ctrl is Panel || ctrl is GroupBox)
             {
-                var con = ctrl;
-                for (int i = 0; i < con.Controls.Count; i++)
-                    ListenValueChange(con.Controls[i]);
+                for (int i = 0; i < ctrl.Controls.Count; i++)
+                    ListenValueChange(ctrl.Controls[i]);
             }
             else if (ctrl is TextBox)
             {
